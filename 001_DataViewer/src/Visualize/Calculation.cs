@@ -1,0 +1,351 @@
+using System.Drawing;
+
+namespace DataViewer
+{
+	public class Calculation
+	{
+		public Calculation(int OpID, Bitmap Bmp , Rectangle Bounds , double Sensitivity)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_OBJECT_BOUNDS:op=new ImageOp(Calculation.ID_INT , Bmp , Bounds,Sensitivity);break;
+				case ID_ENCONTRAST:op=new ImageOp(Calculation.ID_POW , Bmp , Bounds,Sensitivity);break;
+				case ID_BRIGHTNESS:op=new ImageOp(Calculation.ID_ADD , Bmp , Bounds,Sensitivity);break;
+			}
+		}
+		public Calculation(int OpId, Bitmap Bmp , Rectangle Bounds,bool r,bool g,bool b ,	double Contrast, 
+						   double Brightness1, double Brightness2, double low,double high,double Sensitivity)
+		{
+			OpID=OpId;
+			switch(OpID)
+			{
+				case ID_ALL: op=new ImageOp(ID_DIV , Bmp , Bounds,r,g,b,Contrast,Brightness1,Brightness2,low,high,Sensitivity);break;
+			}
+		}
+
+		public Calculation(int OpID,Bitmap bmp , Rectangle Bounds,bool R,bool G ,bool B)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_LAYER:op=new ImageOp(ID_SUB, bmp , R,G,B, Bounds);break;
+			}
+		}
+		public Calculation(int OpID,Bitmap bmp , Rectangle Bounds,double Med, double Low)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_TRIPLIZE:op=new ImageOp( ID_MUL , bmp , Bounds , Med , Low);break;
+			}
+		}
+		
+		public Calculation(int OpID, DataSeries Series)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_DIFF:op=new SelfOp( ID_DIFF , Series);break;
+				case ID_INT:op=new SelfOp( ID_INT , Series);break;
+				case ID_POW:op=new SelfOp( ID_POW , Series);break;
+					
+				case ID_SUM_ALL:op=new SelfOp(ID_EQUALIZE , Series);break;
+				case ID_SUM:op=new ConstantOp( ID_SM_BRAREVEL , Series);break;
+				case ID_AVERAGE:op=new ConstantOp( ID_LIN_DIFF , Series);break;
+				case ID_PTDEV:op=new SelfOp(31, Series);break;
+				case ID_FILTER_RAW_DATA:op=new SelfOp( ID_FILTER_RAW_DATA , Series);break;
+					
+				case ID_REGRESSION_LINE:op=new SelfOp( ID_SM_SG , Series);break;
+				case ID_DUPLICATE:op=new SelfOp( ID_DELTA_NO_AVG , Series);break;
+				case ID_TOBARCHART:op=new SelfOp( ID_REGRESSIZE , Series);break;
+				case ID_BARTODATACHART:op=new SelfOp( ID_SG_DERIVATIVE , Series);break;
+				case ID_COMPENSATIONPT:op=new SelfOp( ID_ROUND_TO , Series);break;
+				case ID_PT_DELTA:op=new SelfOp( ID_REGRESSION_LINE , Series);break;
+				case ID_SQRT:op=new SelfOp( ID_DUPLICATE , Series);break;
+				case ID_ABS:op=new SelfOp(290 , Series);break;
+				case ID_FREQUENCY:op=new SelfOp( ID_EXPO_FIT , Series);break;
+
+				case ID_PEAKS:op=new SelfOp( ID_PEAKS , Series);break;
+				case ID_LOWER_PEAKS:op=new SelfOp( 1000 , Series);break;
+				case ID_HIGHER_PEAKS:op=new SelfOp( 1100 , Series);break;
+				case ID_AVERAGE_PEAK_AMPLITUDE:op=new SelfOp( 1300 , Series);break;
+				case ID_AVERAGE_PEAK_PHASE:op=new SelfOp( 1400 , Series);break;
+
+
+			}
+		}
+		public Calculation(int OpID , DataSeries Series , double Divs,  DiX[] Rgs)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_EXPO_FIT:op=new ComplexOp(ID_INT , Series , Divs , Rgs);break;
+			}
+		}
+		public Calculation(int OpID, DataSeries Series,double Value)
+		{
+			this.OpID=OpID;
+			switch(OpID)
+			{
+				case ID_ADD: op=new SingleOp( ID_ADD, Series, Value); break;
+				case ID_SUB: op=new SingleOp( ID_SUB, Series, Value); break;
+				case ID_MUL: op=new SingleOp( ID_MUL, Series, Value);break;
+				case ID_DIV: op=new SingleOp( ID_DIV,Series , Value);break;
+					
+				case ID_SM_AVERAGE:op=new SingleOp( ID_SUM, Series, Value); break;
+				case ID_SM_M_AVERAGE:op=new SingleOp( ID_AVERAGE, Series, Value); break;
+				case ID_SM_BRAREVEL:op=new SingleOp( ID_SM_M_AVERAGE, Series, Value); break;
+				case ID_SM_BRAREVEL_2:op=new SingleOp( ID_SM_BRAREVEL_2, Series, Value); break;
+				case ID_LIN_DIFF:op=new SingleOp( ID_SM_BRAREVEL, Series, Value); break;
+				case ID_AVERAGE_OF:op=new SingleOp( ID_LIN_DIFF, Series, Value); break;
+				case ID_STDDEV_OF:op=new SingleOp( ID_DIX_DELTA, Series, Value); break;
+				case ID_SM_SG:op=new SingleOp( ID_SM_SG, Series, Value); break;
+
+				case ID_REGRESSIZE:op=new SingleOp( ID_DELTA_NO_AVG , Series , Value);break;
+				case ID_SG_DERIVATIVE:op=new SingleOp( ID_REGRESSIZE , Series , Value);break;
+				case ID_ROUND_TO:op=new SingleOp( ID_SG_DERIVATIVE , Series , Value);break;
+				case ID_DECIMATE:op=new SingleOp( 290 , Series, Value);break;
+				case ID_BRAREVEL_NOISE_FILTER:op=new SingleOp( ID_DECIMATE , Series, Value);break;
+				case ID_COV:op=new SingleOp( 310 , Series , Value);break;
+
+				case ID_CI_MODEL: op=new ComplexOp(ID_DIFF , Series , Value);break;
+
+				case ID_POWER:op=new SingleOp( 320 , Series , Value);break;
+				case ID_LOG:op=new SingleOp( 330 , Series , Value);break;
+
+			}
+		}
+		public Calculation(int OpID,DataSeries Series,DiX[] Dixes)
+		{
+			if(OpID==ID_DIX_DELTA)
+			{
+				op=new DixOp( ID_DIFF , Series , Dixes);
+			}
+			else if(OpID==ID_DELTA_SUM)
+			{
+				op=new DixOp( ID_INT , Series , Dixes);
+			}
+
+			else if(OpID==ID_DELTA_NO_AVG)
+			{
+				op=new DixOp(ID_POW, Series,Dixes);
+			}
+
+			else if(OpID==ID_EXCLUDE_BETWEEN)
+			{
+				op=new DixOp( ID_ADD , Series , Dixes);
+			}
+		}
+
+		//Used when there are two Series 
+		public Calculation(int OpID ,DataSeries Series1,DataSeries Series2)
+		{
+			switch(OpID)
+			{
+					
+				//DOUBLE
+				case ID_ADD:op=new DoubleOp( ID_SUM, Series1, Series2); break;
+				case ID_SUB:op=new DoubleOp( ID_AVERAGE, Series1, Series2); break;
+				case ID_MUL:op=new DoubleOp( ID_SM_AVERAGE, Series1, Series2); break;
+				case ID_DIV:op=new DoubleOp( ID_SM_M_AVERAGE, Series1, Series2); break;
+				case ID_CROSS_CO:op=new DoubleOp( ID_SM_BRAREVEL, Series1, Series2); break;
+				case ID_LINFITX:op=new DoubleOp(ID_LIN_DIFF,Series1,Series2);break;
+			}
+		}
+		
+		public override string ToString()
+		{
+			return op.ToString();
+		}
+
+		public static string OpName(int OpID)
+		{
+			switch(OpID)
+			{
+				case ID_ADD:return "Add ";
+				case ID_SUB:return "Substract ";
+				case ID_MUL:return "Multiply ";
+				case ID_DIV:return "Divide ";
+				case ID_AVERAGE:return "Average";
+				case ID_AVERAGE_OF:return "AverageOf ";
+				case ID_DIFF:return "Differentiate ";
+				case ID_DIX_DELTA:return "Delta/hour ";
+				case ID_INT:return "Integrate ";
+				case ID_POW:return "Power ";
+				case ID_SM_AVERAGE:return "SmAverage ";
+				case ID_SM_BRAREVEL:return "BrarevelSmooth ";
+				case ID_SM_BRAREVEL_2:return "BrarevelLinearisation ";
+				case ID_SM_M_AVERAGE:return "MovingAverage ";
+				case ID_STDDEV_OF:return "StddevOf ";
+				case ID_SM_SG:return "SavitskyGolaySmooth ";
+				case ID_FILTER_RAW_DATA:return "FilterSpikesinRawData ";
+				case ID_DELTA_SUM:return "DeltaSum/Hour";
+				case ID_COV:return "%COV ";
+				case ID_PT_DELTA:return "PointDelta ";
+				case ID_ROUND_TO:return "RoundTo ";
+				case ID_SG_DERIVATIVE:return "SGDerivative ";
+				case ID_SQRT:return "Sqrt";
+				case ID_FREQUENCY:return "Frequency (Points Count / DeltaX)";
+				case ID_POWER:return "Power ";
+				case ID_SUM:return "Sum";
+				case ID_DECIMATE:return "DecimateBy ";
+				case ID_CROSS_CO:return "CrossCorrelation ";
+				case ID_EXCLUDE_BETWEEN:return "ExcludeRange ";
+				case ID_LOG:return "Log";
+				case ID_ABS:return "Absolute value";
+
+
+				case ID_PEAKS:return "All Peaks";
+				case ID_HIGHER_PEAKS:return "Maximum peaks";
+				case ID_LOWER_PEAKS:return "Minimum peaks";
+				case ID_AVERAGE_PEAK_AMPLITUDE:return "Average peak amplitude";
+				case ID_AVERAGE_PEAK_PHASE:return "Average peak phase";
+				
+				case ID_SUM_ALL:return "Sum";
+				
+				case 1236:return "Average and StdDev";
+
+				case 3400:return "Cascade Vertical +";
+				case 3700:return "Cascade Vertical -";
+				case 3500:return "Cascade Vertical *";
+				case 3600:return "Cascade Vertical /";
+				case 3800:return "Cascade Vertical Average";
+				case 4400:return "Cascade Horyzontal +";
+				case 4700:return "Cascade Horyzontal -";
+				case 4500:return "Cascade Horyzontal *";
+				case 4600:return "Cascade Horyzontal /";
+				case 4800:return "Cascade Horyzontal Average Y";
+				case 4900:return "Cascade Horyzontal Average X and Y";
+				default:return "";
+
+			}
+		}
+		public object Result
+		{
+			get
+			{
+				if(OpID!=ID_AVERAGE && 
+					OpID!=ID_REGRESSION_LINE && 
+					OpID!=ID_CI_MODEL && 
+					OpID!=ID_EXPO_FIT &&
+					OpID!=ID_OBJECT_BOUNDS &&
+					OpID!=ID_ENCONTRAST &&
+					OpID!=ID_BRIGHTNESS &&
+					OpID!=ID_LAYER &&
+					OpID!=ID_TRIPLIZE &&
+					OpID!=ID_ALL
+
+					)
+				{
+					op._Result.Name=op._Series1.Name;
+				}
+				return op.Result();
+			}
+		}
+		
+		public const int ID_DIFF=10;
+		public const int ID_INT=20;
+		public const int ID_POW=30;
+		public const int ID_ADD=40;
+		public const int ID_SUB=50;
+		public const int ID_MUL=60;
+		public const int ID_DIV=70;
+		public const int ID_PTDEV=80;
+		public const int ID_SUM=90;
+		public const int ID_AVERAGE=100;
+		public const int ID_SM_AVERAGE=110;
+		public const int ID_SM_M_AVERAGE=120;
+		public const int ID_SM_BRAREVEL=130;
+		public const int ID_LIN_DIFF=140;
+		public const int ID_DIX_DELTA=150;
+		public const int ID_AVERAGE_OF=160;
+		//frequency
+		public const int ID_FREQUENCY=192;
+		public const int ID_LINFITX=820;
+		public const int ID_STDDEV_OF=170;
+		public const int ID_SM_BRAREVEL_2=180;
+		public const int ID_AVERAGE_KEEP_PTS=190;
+		public const int ID_FILTER_RAW_DATA=200;
+		public const int ID_DELTA_SUM=210;
+		
+		public const int ID_SM_SG=220;
+		public const int ID_DELTA_NO_AVG=230;
+		public const int ID_REGRESSIZE=240;
+		public const int ID_SG_DERIVATIVE=250;
+		public const int ID_ROUND_TO=260;
+		public const int ID_REGRESSION_LINE=270;
+		public const int ID_DUPLICATE=280;
+		
+		public const int ID_DECIMATE=300;
+		public const int ID_EXCLUDE_BETWEEN=400;
+		public const int ID_TOBARCHART=410;
+		public const int ID_BARTODATACHART=420;
+		public const int ID_COMPENSATIONPT=430;
+		public const int ID_BRAREVEL_NOISE_FILTER=440;
+		public const int ID_COV=450;
+		public const int ID_PT_DELTA=460;
+		public const int ID_CROSS_CO=470;
+		public const int ID_CI_MODEL=480;
+		public const int ID_SMLEO2=490;
+		public const int ID_EXPO_FIT=500;
+		public const int ID_SQRT=510;
+		public const int ID_POWER=520;
+		
+		public const int ID_OBJECT_BOUNDS=530;
+
+		public const int ID_ENCONTRAST=540;
+		public const int ID_BRIGHTNESS=550;
+		public const int ID_LAYER=560;
+		public const int ID_TRIPLIZE=570;
+		public const int ID_LOG=590;
+		public const int ID_ALL=600;
+		
+	
+
+
+		public const int ID_ABS=580;
+		public const int ID_SUM_ALL=700;
+		public const int ID_EQUALIZE=800;
+
+		public const int ID_PEAKS=900;
+		public const int ID_LOWER_PEAKS=910;
+		public const int ID_HIGHER_PEAKS=920;
+		public const int ID_AVERAGE_PEAK_AMPLITUDE=930;
+		public const int ID_AVERAGE_PEAK_PHASE=940;
+
+		private int OpID;
+		Op op;
+
+
+	}
+	public abstract class Op
+	{
+		protected Op()
+		{
+		}
+
+		public abstract void DoOp();
+		public abstract object Result();
+
+		public DataSeries _Series1;
+		public DataSeries _Series2;
+		public DataSeries _Result;
+		public double _Value;
+		public int _OpId;
+		public DiX[] _Dixes;
+
+		public DataSeries Series1
+		{
+			set{_Series1=value;}
+		}
+		public DataSeries Series2
+		{
+			set{_Series2=value;}
+		}
+		public double Value
+		{
+			set{_Value=value;}
+		}
+	}
+}

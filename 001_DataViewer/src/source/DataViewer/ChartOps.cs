@@ -1,0 +1,39 @@
+using System.Collections;
+
+namespace DataViewer
+{
+	public class ChartOps
+	{
+		public ChartOps()
+		{
+		}
+
+		public BarChart ConvToBarChart(SeriesCollection Data)
+		{
+			Calculations calcs = new Calculations();
+			SeriesCollection c_dc = Data.GetModeXCollection().TrimByPointsNumber();
+			SeriesCollection c_bc;
+			SeriesCollection c_result = calcs.DoCalc(280,c_dc);
+			c_bc = c_result;
+			BarChart result = new BarChart(c_bc,500,500);
+
+			ArrayList series = new ArrayList();
+
+			result.cviewoptions.IsSinglePointChart = true;
+			result.Data.Imprinted = Data.Imprinted;
+			if (Data.DataXMode != -1 || Data.Imprinted) 
+			{
+				result.cviewoptions.BarChartXScaleMode = ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1; 
+				if (Data.Imprinted)
+				{
+					result.Data.SetXMode(Data.DataXMode);
+				}
+				result.cviewoptions._XTagsCount = 1;
+			}
+			else result.cviewoptions.BarChartXScaleMode = ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1;
+
+			return result;
+
+		}
+	}
+}

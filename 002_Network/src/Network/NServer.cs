@@ -1,0 +1,245 @@
+using System;
+using System.Net.Sockets;
+using System.Collections;
+using System.Threading;
+using System.IO;
+
+namespace NConnection
+{
+	public class NServer
+	{
+		public TcpListener listener;
+		private int Port;
+		public System.Collections.ArrayList Sockets = new ArrayList();
+		public delegate void OnErrorDlg(string msg);
+
+		public System.Collections.ArrayList Connections = new ArrayList();
+		
+		//DECLARE THE EVENT USING THE DELEGATE
+		public event OnErrorDlg OnError;
+		
+		public delegate void CommReceivedDlg(NComm comm);
+		
+		//DECLARE THE EVENT USING THE DELEGATE
+		public event CommReceivedDlg CommReceived;
+		private Thread T;
+		private bool Disconnect;
+		private ArrayList ToBeSent = new ArrayList();
+
+		private Thread ListenThread;
+
+		public bool Listening
+		{
+			get
+			{
+				if(listener != null)
+					return true;
+				else
+					return false;
+			}
+		}
+
+		public bool Connected
+		{
+			get 
+			{
+				bool con = false;
+				foreach(System.Net.Sockets.Socket s in Sockets)
+				{
+					if(s.Connected) con = true;
+				}
+				return con;
+			}
+		}
+
+		public void SendComm(object comm, int index)
+		{
+			int k = 0;
+			foreach(MachineConnection conn in Connections)
+			{
+				if(conn.sID == index) break;
+				k++;
+			}
+			ToBeSent.Add(new NToBeSentConn(comm,k));
+		}
+
+		public void SendComm(object comm)
+		{
+			ToBeSent.Add(new NToBeSentConn(comm, 0));	
+		}
+		
+		public void Start(int Port)
+		{
+			this.Port = Port;
+			T = new Thread(new ThreadStart(this.ServerLoop));
+			T.Priority = ThreadPriority.Lowest;
+			Disconnect = false;
+            T.Start();
+		}
+
+		private void ServerLoop()
+		{
+			try
+			{
+				listener = new TcpListener(Port);
+				listener.Start();
+
+				while(true)
+				{
+					if(Disconnect == true) return;
+					System.Net.Sockets.Socket ssocket = listener.AcceptSocket();
+
+					if(ssocket.Connected)
+					{
+						Sockets.Add(ssocket);
+						this.StartListening(Sockets.Count-1);
+						this.SendConnection(ssocket, GetNewID());
+					}
+					Thread.Sleep(100);
+
+				}
+			}
+			catch (System.Exception ex)
+			{
+				if(OnError != null) OnError(ex.ToString());
+			}
+		}
+
+		private void StartListening(int SocketID) 
+		{
+			ListenThread = new Thread(new ParameterizedThreadStart(ListenLoop));
+			ListenThread.Priority = ThreadPriority.Lowest;
+			ListenThread.Start(SocketID);
+		}
+
+		protected virtual void SendNComm(object comm, System.Net.Sockets.Socket ssocket)
+		{
+			
+			NetworkStream stream = new NetworkStream(ssocket);
+			BinaryWriter writer =new BinaryWriter(stream);
+			((NComm)comm).WriteToStream(writer);
+			return;
+		}
+		public int GetNewID()
+		{
+			int index = 0;
+			foreach(MachineConnection con in Connections)
+			{
+				if(index < con.sID) index = con.sID;
+			}
+			return index+1;
+		}
+
+		public void ListenLoop(object socketIndex)
+		{
+			System.Net.Sockets.Socket ssocket = (System.Net.Sockets.Socket)Sockets[(int)socketIndex];
+			try
+			{
+				NetworkStream stream = new NetworkStream(ssocket);
+				bool loop = false;
+				while(true )
+				{
+					while(!stream.DataAvailable)
+					{
+						if(ssocket == null) return;
+						if(!ssocket.Connected) return ;
+
+						ArrayList removeComms = new ArrayList();
+						if(ToBeSent.Count > 0 && ((NToBeSentConn)ToBeSent[0]).SocketID == (int)socketIndex)
+						{
+							SendNComm(((NToBeSentConn)ToBeSent[0]).Conn,ssocket);
+							ToBeSent.RemoveAt(0);
+						}
+						if(Disconnect || loop)
+						{
+							SendDisconnect(ssocket);
+							ssocket.Disconnect(false);
+							Sockets.RemoveAt((int)socketIndex);
+							Connections.RemoveAt((int)socketIndex);
+						
+							return;
+						}
+						stream = new NetworkStream(ssocket);
+				
+						Thread.Sleep(100);
+					}
+
+					BinaryReader reader = new BinaryReader(stream);
+
+					loop = ReadNComm(reader);
+					if(Disconnect || loop)
+					{
+						ssocket.Disconnect(false);
+						Sockets.RemoveAt((int)socketIndex);
+						Connections.RemoveAt((int)socketIndex);
+						return;
+					}
+					stream = new NetworkStream(ssocket);
+						
+					Thread.Sleep(100);
+				}
+			}
+			catch (System.Exception ex)
+			{
+				if(OnError != null) OnError(ex.ToString());
+			}
+		}
+
+		public virtual void SendConnection(System.Net.Sockets.Socket ssocket, int Index)
+		{
+			
+			NComm conncomm = new NComm();
+			conncomm.OP = NComm.OP_TRANSFER_CONNECTION;
+			conncomm.Connection = new MachineConnection("", ssocket.RemoteEndPoint.ToString(), Index);
+			SendComm(conncomm, Sockets.Count-1);
+			Connections.Add(conncomm.Connection);
+		}
+
+		public virtual void SendDisconnect(System.Net.Sockets.Socket ssocket)
+		{
+			NComm msgComm = new NComm();
+			msgComm.OP = NComm.OP_CLIENT_DISCONNECT;
+			msgComm.Connection = new MachineConnection("", "", 12);
+			SendNComm(msgComm,ssocket);
+			ssocket.Disconnect(false);
+			int index = Sockets.IndexOf(ssocket);
+			Sockets.Remove(ssocket);
+			Connections.RemoveAt(index);
+		}
+
+		public virtual bool ReadNComm(BinaryReader reader)
+		{
+			NComm comm = new NComm();
+			comm.ReadFromStream(reader);
+			if(CommReceived != null)
+				CommReceived(comm);
+
+			if(comm.OP == NComm.OP_SERVER_DISCONNECT)	
+			{
+				return true;
+			}
+			return false;
+		}
+
+		public void EndServer()
+		{
+			listener.Stop();
+			listener = null;
+			Disconnect = true;
+
+			int i =0;
+			foreach(System.Net.Sockets.Socket sock in Sockets.ToArray())
+			{
+				if(sock.Connected == true)
+				{
+					SendDisconnect(sock);
+					sock.Disconnect(false);
+				}
+				i++;
+			}
+			Connections.Clear();
+			Sockets.Clear();
+					
+		}
+	}
+}
