@@ -44,6 +44,7 @@ namespace DataViewer
 			if(_OpId == POW)Pow();
 			if(_OpId == LOG)Log();
 			if(_OpId == CLEAR_PATTERN)ClearPattern();
+			if(_OpId == TRIM_ABSENT_ELEMENTS)TrimAbsentElements();
 		}
 		public override string ToString()
 		{
@@ -70,6 +71,14 @@ namespace DataViewer
 			if(_OpId==LOG)return CombineString("Log" , _Value.ToString());
 			if(_OpId==CLEAR_PATTERN)return CombineString("Clear Pattern" , _Value.ToString());
 			return "";
+		}
+		public void TrimAbsentElements()
+		{
+			ArrayList arr = new ArrayList();
+			for(int i=0;i<_Series1.PointsCount && i<(int)_Value;i++)
+				if(!double.IsNaN((double)_Series1._YData[i]))
+					arr.Add(_Series1.DataPoint(i));
+			_Result = new DataSeries((DataPoint[])arr.ToArray(typeof(DataPoint)));
 		}
 		public void ClearPattern()
 		{

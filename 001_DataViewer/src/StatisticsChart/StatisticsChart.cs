@@ -583,7 +583,7 @@ namespace DataViewer
                 g.DrawString(s1,cviewoptions.NLaddersFont,b,
                     Bmp.Width-cviewoptions.XOffset/2-s.Width,Height-cviewoptions.YOffset/2);
                 Pen p;
-                p=new Pen(cviewoptions.StatsLinesColor,cviewoptions.LaddersLineWidth);
+                p=new Pen(cviewoptions.StatsLinesColor,(float)cviewoptions.LaddersLineWidth);
                 int GroupsHeight=(this.Height-cviewoptions.YOffset*2)/Groups.Count;
                 //drawing names of statistics groups
                 //calculating min placement at the top
@@ -892,11 +892,11 @@ namespace DataViewer
         private void DrawBorderAndLabels(Graphics g)
         {
             //drawing rectangle
-            Pen p=new Pen(cviewoptions.StatsLinesColor,cviewoptions.LaddersLineWidth);
+            Pen p=new Pen(cviewoptions.StatsLinesColor,(float)cviewoptions.LaddersLineWidth);
             g.DrawRectangle(p,
                 cviewoptions.XOffset,cviewoptions.YOffset,
                 Width-2*cviewoptions.XOffset,Height-cviewoptions.YOffset*2);
-            Pen p2=new Pen(new SolidBrush(cviewoptions.UnitsBackGround),cviewoptions.LaddersLineWidth);
+            Pen p2=new Pen(new SolidBrush(cviewoptions.UnitsBackGround),(float)cviewoptions.LaddersLineWidth);
             g.DrawRectangle(p2,0,0,Bmp.Width,Bmp.Height);
             double Mult=XMult();
             //new lines horizontal

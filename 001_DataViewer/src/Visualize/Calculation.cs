@@ -71,6 +71,7 @@ namespace DataViewer
 				case ID_HIGHER_PEAKS:op=new SelfOp( 1100 , Series);break;
 				case ID_AVERAGE_PEAK_AMPLITUDE:op=new SelfOp( 1300 , Series);break;
 				case ID_AVERAGE_PEAK_PHASE:op=new SelfOp( 1400 , Series);break;
+				case Op.SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL:op=new SelfOp( Op.SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL , Series);break;
 
 
 			}
@@ -334,6 +335,9 @@ namespace DataViewer
 		public double _Value;
 		public int _OpId;
 		public DiX[] _Dixes;
+
+		public const int TRIM_ABSENT_ELEMENTS=350;
+		public const int SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL=1500;
 
 		public DataSeries Series1
 		{

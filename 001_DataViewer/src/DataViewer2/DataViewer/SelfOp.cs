@@ -176,6 +176,12 @@ namespace DataViewer
 				AveragePeakPhase();
 				return;
 			}
+
+			if(this._OpId == SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL)
+			{
+				SortIncrementalX();
+				return;
+			}
 		}
 
 		private void AveragePeakAmplitude()
@@ -563,6 +569,18 @@ namespace DataViewer
 				TempArray.Add(new DataPoint(this._Series1.DataPoint(i).x,this._Series1.DataPoint(i).y));
 			}
 			this._Result=new DataSeries((DataPoint[])TempArray.ToArray(typeof(DataPoint)));
+		}
+
+		public void SortIncrementalX()
+		{
+			double[] Xs=new double[this._Series1.PointsCount];
+			for (int i=0;i<Xs.Length;i++)
+				Xs[i]=this._Series1.DataPoint(i).x;
+			Array.Sort(Xs);
+			DataPoint[] Temp=new DataPoint[Xs.Length];
+			for (int i=0;i<Xs.Length;i++)
+				Temp[i]=new DataPoint(Xs[i],this._Series1.DataPoint(i).y);
+			this._Result=new DataSeries(Temp);
 		}
 
 		public void Duplicate()

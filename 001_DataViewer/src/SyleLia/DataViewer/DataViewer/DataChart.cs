@@ -2746,7 +2746,7 @@ namespace DataViewer
 
 			
 			string largest="";
-			if(cviewoptions.ViewMode == AppOptions.VM_UTS || cviewoptions.ViewMode == AppOptions.VM_SECS || cviewoptions.ViewMode == AppOptions.VM_DAYS || cviewoptions.ViewMode == AppOptions.VM_MINS || cviewoptions.ViewMode == AppOptions.VM_HOURS || Data.Imprinted)
+			if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_SECONDS || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_DAYS || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_MINUTES || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_HOURS || Data.Imprinted)
 			{
 				largest = Math.Round(Data.LargestValue(),0).ToString() + ".";
 				for(int i = 0; i<cviewoptions.NRoundToDecimals; i++)
@@ -2755,7 +2755,7 @@ namespace DataViewer
 				}
 
 			}
-			else if(cviewoptions.ViewMode == AppOptions.VM_DATE || cviewoptions.ViewMode == 1 || cviewoptions.ViewMode == AppOptions.VM_AUTOTIME)
+			else if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE || cviewoptions.ViewMode == 1 || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
 			{
 				if(cviewoptions.ShowLongTime)
 				{
@@ -3856,7 +3856,7 @@ namespace DataViewer
 					string test1 = "";
 					if(Data.DataXMode == -1 && !Data.Imprinted)
 					{
-						if(cviewoptions.ViewMode == AppOptions.VM_DATE) 
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{
 							if(!cviewoptions.ShowLongTime)
 							{
@@ -3882,40 +3882,40 @@ namespace DataViewer
 							
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_SECS )
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_SECONDS )
 						{
 							xden = "Seconds";
 							double chk = System.Math.Round(i-(double)min.dataP.x, cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_MINS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_MINUTES ) 
 						{
 							xden = "Minutes";
 							double chk = System.Math.Round((double)((i-(double)min.dataP.x)/(double)60), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_HOURS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_HOURS ) 
 						{
 							xden = "Hours";
 							double chk = System.Math.Round((double)((i-(double)min.dataP.x)/(double)3600), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_DAYS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_DAYS ) 
 						{
 							xden = "Days";
 							double chk = System.Math.Round((double)((i-(double)min.dataP.x)/(double)86400), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_UTS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES ) 
 						{
 							double chk = System.Math.Round(i, cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 						}
-                        if (cviewoptions.ViewMode == AppOptions.VM_AUTOTIME)
+                        if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
                         {
                             double chk = (double)((i - (double)min.dataP.x));
                             double dbl = System.Math.Round(chk, cviewoptions.NRoundToDecimals);
@@ -3993,12 +3993,12 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != AppOptions.VM_UTS )
+				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
 				}
-				else if (cviewoptions.ViewMode == AppOptions.VM_UTS )
+				else if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name = cviewoptions.ChartXUnits;
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4072,7 +4072,7 @@ namespace DataViewer
 
 						if(Data.DataXMode == -1 && !Data.Imprinted)
 						{							
-							if(cviewoptions.ViewMode == AppOptions.VM_DATE) 
+							if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 							{
 								if(cviewoptions.ShowLongTime)
 								{
@@ -4097,40 +4097,40 @@ namespace DataViewer
 								}
 								test1 = "";
 							}
-							if (cviewoptions.ViewMode == AppOptions.VM_SECS )
+							if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_SECONDS )
 							{
 								xden = "Seconds";
 								double chk = (xval-((DataPoint)XData[0]).x);
 								test = chk.ToString();
 								test1 = "";
 							}
-							if (cviewoptions.ViewMode == AppOptions.VM_MINS ) 
+							if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_MINUTES ) 
 							{
 								xden = "Minutes";
 								double chk = System.Math.Round((double)((xval-((DataPoint)XData[0]).x)/(double)60), cviewoptions.NRoundToDecimals);
 								test = chk.ToString();
 								test1 = "";
 							}
-							if (cviewoptions.ViewMode == AppOptions.VM_HOURS ) 
+							if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_HOURS ) 
 							{
 								xden = "Hours";
 								double chk = System.Math.Round((double)((xval-((DataPoint)XData[0]).x)/(double)3600), cviewoptions.NRoundToDecimals);
 								test = chk.ToString();
 								test1 = "";
 							}
-							if (cviewoptions.ViewMode == AppOptions.VM_DAYS ) 
+							if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_DAYS ) 
 							{
 								xden = "Days";
 								double chk = System.Math.Round((double)((xval-((DataPoint)XData[0]).x)/(double)86400), cviewoptions.NRoundToDecimals);
 								test = chk.ToString();
 								test1 = "";
 							}
-							if (cviewoptions.ViewMode == AppOptions.VM_UTS ) 
+							if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES ) 
 							{
 								double chk = System.Math.Round(xval, cviewoptions.NRoundToDecimals);
 								test = chk.ToString();
 							}
-                            if (cviewoptions.ViewMode == AppOptions.VM_AUTOTIME)
+                            if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
                             {
                                 double chk = System.Math.Round(xval, cviewoptions.NRoundToDecimals);
                                 test = _time.GetTimeString(chk-((DataPoint)XData[0]).x);
@@ -4207,12 +4207,12 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != AppOptions.VM_UTS )
+				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
 				}
-				else if ( cviewoptions.ViewMode == AppOptions.VM_UTS )
+				else if ( cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name = cviewoptions.ChartXUnits;
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4301,7 +4301,7 @@ namespace DataViewer
 
 					if(Data.DataXMode == -1 && !Data.Imprinted)
 					{
-						if(cviewoptions.ViewMode == AppOptions.VM_DATE) 
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{
 							if(!cviewoptions.ShowLongTime)
 							{
@@ -4326,40 +4326,40 @@ namespace DataViewer
 							}
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_SECS )
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_SECONDS )
 						{
 							xden = "Seconds";
 							double chk = System.Math.Round(xval-min.dataP.x, cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_MINS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_MINUTES ) 
 						{
 							xden = "Minutes";
 							double chk = System.Math.Round((double)((xval-min.dataP.x)/(double)60), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_HOURS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_HOURS ) 
 						{
 							xden = "Hours";
 							double chk = System.Math.Round((double)((xval-min.dataP.x)/(double)3600), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_DAYS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_DAYS ) 
 						{
 							xden = "Days";
 							double chk = System.Math.Round((double)((xval-min.dataP.x)/(double)86400), cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 							test1 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_UTS ) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES ) 
 						{
 							double chk = System.Math.Round(xval, cviewoptions.NRoundToDecimals);
 							test = chk.ToString();
 						}
-                        if (cviewoptions.ViewMode == AppOptions.VM_AUTOTIME)
+                        if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
                         {
                             Time tme = new Time();
 
@@ -4437,12 +4437,12 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != AppOptions.VM_UTS)
+				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES)
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
 				}
-				else if(cviewoptions.ViewMode == AppOptions.VM_UTS )
+				else if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name = cviewoptions.ChartXUnits;
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4663,7 +4663,7 @@ namespace DataViewer
 					string t2 = "";
 					if(Data.DataXMode== -1 )
 					{					
-						if(cviewoptions.ViewMode == AppOptions.VM_DATE) 
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{                                        
 							int day = (int)(minx+i*xinc);
 							t1 = _time.ToTimeString(day);
@@ -4675,28 +4675,28 @@ namespace DataViewer
 							t1 = _time.ToTimeString(day);
 							t2 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_SECS) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_SECONDS) 
 						{                                        
 							xden = "Seconds";
 							double ch = System.Math.Round(i*xinc, cviewoptions.NRoundToDecimals);
 							t1 = ch.ToString();
 							t2 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_MINS) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_MINUTES) 
 						{
 							xden = "Minutes";
 							double ch = System.Math.Round((double)((i*xinc)/60), cviewoptions.NRoundToDecimals);
 							t1 = ch.ToString();
 							t2 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_HOURS) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_HOURS) 
 						{
 							xden = "Hours";
 							double ch = System.Math.Round((double)((i*xinc)/3600), cviewoptions.NRoundToDecimals);
 							t1 = ch.ToString();
 							t2 = "";
 						}
-						if (cviewoptions.ViewMode == AppOptions.VM_DAYS) 
+						if (cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_DAYS) 
 						{
 							xden = "Days";
 							double ch = System.Math.Round((double)((i*xinc)/86400), cviewoptions.NRoundToDecimals);

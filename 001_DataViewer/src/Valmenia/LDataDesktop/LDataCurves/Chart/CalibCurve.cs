@@ -201,8 +201,8 @@ namespace DataViewer
 		{
 			if(!double.IsInfinity(beta) && !double.IsInfinity(alpha))
 			{
-				Calculation c1 = new Calculation(Op.COMMON_MUL_BY,series,beta);
-				Calculation c2 = new Calculation(Op.COMMON_ADD_CONST,(DataSeries)c1.Result,alpha);
+				Calculation c1 = new Calculation(Calculation.ID_MUL,series,beta);
+				Calculation c2 = new Calculation(Calculation.ID_ADD,(DataSeries)c1.Result,alpha);
 				return (DataSeries)c2.Result;
 			}
 			return series;
