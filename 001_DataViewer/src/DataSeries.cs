@@ -169,8 +169,8 @@ namespace DataViewer
                 _YData.Add( points[0].y );
                 _Original.Add(points[0].Original);
                 _Text.Add(points[0].Text);
-                _Text2.Add(Points[0].Text2);
-                _Objects.Add(Points[0].Obj);
+                _Text2.Add(points[0].Text2);
+                _Objects.Add(points[0].Obj);
                 CreatePositions();
             }
         }
@@ -180,8 +180,11 @@ namespace DataViewer
         /// <param name="XValues">An Array of values to be the new XValues for this dataseries</param>
         public void SetXSeries(DataSeries XValues)
         {
-            _XData = XValues._YData;
-            this.StartTime = XValues.StartTime;
+            this.StartTime = XValues.DataPoint(0).y;
+            this.TimeUnit = 1;
+            _XData = new ArrayList();
+            foreach(double d in XValues._YData)
+                _XData.Add(d - StartTime);
         }
         /// <summary>
         /// Create and XSeries for this DataSeries
@@ -206,14 +209,14 @@ namespace DataViewer
         {
 
             if( PointsCount >0 )
-                _XData.Add((double)(DP.x - DataPoint(0).x));
+                _XData.Add((double)((DP.x - StartTime)/TimeUnit));
             else
             {
                 StartTime = DP.x;
                 _XData.Add((double)0);
             }
             _YData.Add( DP.y );
-            _Original.Add(true);
+            _Original.Add(DP.Original);
             _Text.Add(DP.Text);
             _Text2.Add(DP.Text2);
             _Objects.Add(DP.Obj);
@@ -306,6 +309,9 @@ namespace DataViewer
             {
                 _XData.Add( (double)i );
                 _Original.Add(true);
+                _Text.Add("");
+                _Text2.Add("");
+                _Objects.Add(null);
             }
         }
         /// <summary>
@@ -390,6 +396,9 @@ namespace DataViewer
                     _XData.Add(breader.ReadDouble());
                     _YData.Add(breader.ReadDouble());
                     this._Original.Add(breader.ReadBoolean());
+                    _Text.Add("");
+                    _Text2.Add("");
+                    _Objects.Add(null);
                 }
 
                 CreatePositions();
@@ -529,7 +538,7 @@ namespace DataViewer
                 DataPoint topPoint = this.DataPoint(i);
                 DataPoint bottomPoint = this.DataPoint(i+1);
 
-                if(xvalue <= topPoint.x && xvalue >= bottomPoint.x)
+                if(xvalue >= topPoint.x && xvalue <= bottomPoint.x)
                 {
                     return (topPoint.y + bottomPoint.y) / 2;
                 }
@@ -650,6 +659,9 @@ namespace DataViewer
                 return DataPoint(0);
 
             DataPoint p = new DataPoint((double)(_XData[index])*TimeUnit + (double)StartTime,(double)_YData[index], (bool)_Original[index]);
+            p.Text = (string)_Text[index];
+            p.Text2 = (string)_Text2[index];
+            p.Obj = _Objects[index];
             return p;
         }
         /// <summary>
@@ -661,7 +673,7 @@ namespace DataViewer
         {
             for(int i = 0; i<PointsCount; i++)
             {
-                if((double)_XData[i] == (double)(AtXValue*TimeUnit))
+                if((double)_XData[i] == (double)(AtXValue/TimeUnit))
                     return DataPoint(i);
             }
             return null;
@@ -758,6 +770,10 @@ namespace DataViewer
                 _YData.Add(d);
             foreach(bool d in series._Original)
                 _Original.Add(d);
+            _Text = new ArrayList(series._Text);
+            _Text2 = new ArrayList(series._Text2);
+            _Objects = new ArrayList(series._Objects);
+            CreatePositions();
 
             TimeUnit = series.TimeUnit;
             StartTime = series.StartTime;

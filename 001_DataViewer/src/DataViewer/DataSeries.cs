@@ -43,7 +43,7 @@ namespace DataViewer
 
 		bool FindStartPoint(DataSeries ofSeries, DataSeries inSeries) 
 		{
-			DataPoint dp = inSeries.DataPointByX(ofSeries.DataPoint(0).x);
+			DataPoint dp = inSeries.DataPointByX(ofSeries.DataPoint(0).x - inSeries.StartTime);
 			if(dp != null) {return true;}
 			return false;
 		}
@@ -300,11 +300,13 @@ namespace DataViewer
                 double slope = (double)(TargetPoints[i+1].y - TargetPoints[i].y)/(TargetPoints[i+1].x - TargetPoints[i].x);
                 for(j = 1; j <= readd; j++)
                 {
-                    Sup.Add(new DataPoint((TargetPoints[i].x + j * newTimeUnits), (TargetPoints[i].y + j*slope), false));
+                    Sup.Add(new DataPoint((TargetPoints[i].x + j * newTimeUnits), (TargetPoints[i].y + j*newTimeUnits*slope), false));
                 }
             }
             Sup.Add(TargetPoints[TargetPoints.Length - 1]);
             series.BecomeDataSeries(new DataSeries((DataPoint[])Sup.ToArray(typeof(DataPoint))));
+            for(i = 0; i < series.PointsCount; i++) {series._XData[i] = (double)series._XData[i] / newTimeUnits;}
+            series.TimeUnit = newTimeUnits;
         }
 
         public void  AdjustTimeUnits(DataSeries Small, DataSeries Large)//Adjusts time to least common multiple
@@ -396,6 +398,7 @@ namespace DataViewer
 		{
 			SeriesArr.RemoveAt(index);
 			if(index == XMode) {SetXMode(TIME_AS_X);}
+			else if(index < XMode) {XMode--;}
 		}
 
         public int SeriesCount {get {return SeriesArr.Count;}}
@@ -454,7 +457,7 @@ namespace DataViewer
 			var pMin = Series(0).SmallestValue();
 			foreach (DataSeries t in SeriesArr)
 			{
-				if(t.BiggestValue() > pMin) {pMin = t.BiggestValue();}
+				if(t.SmallestValue() < pMin) {pMin = t.SmallestValue();}
 			}
 			return pMin;
 		}
@@ -463,31 +466,29 @@ namespace DataViewer
 			var pMax = Series(0).BiggestValue() ;
 			foreach (DataSeries t in SeriesArr)
 			{
-				if(t.BiggestValue() < pMax) {pMax = t.SmallestValue();}
+				if(t.BiggestValue() > pMax) {pMax = t.BiggestValue();}
 			}
 			return pMax;
 		}
 		public double MinAbsValue()
 		{
-			var pMin = Series(0).SmallestValue();
+			var pMin = Math.Abs(Series(0).SmallestValue());
 			foreach (DataSeries t in SeriesArr)
 			{
-				if(Math.Abs(t.BiggestValue()) > pMin)
+				foreach (double y in t._YData)
 				{
-					Math.Abs(pMin = t.BiggestValue());
+					if(Math.Abs(y) < pMin) {pMin = Math.Abs(y);}
 				}
 			}
 			return pMin;
 		}
 		public double                                     MaxAbsValue()
 		{
-			var pMax = Series(0).BiggestValue() ;
+			var pMax = Math.Abs(Series(0).BiggestValue());
 			foreach (DataSeries t in SeriesArr)
 			{
-				if(Math.Abs(t.BiggestValue()) < pMax)
-				{
-					pMax = Math.Abs(t.SmallestValue());
-				}
+				if(Math.Abs(t.BiggestValue()) > pMax) {pMax = Math.Abs(t.BiggestValue());}
+				if(Math.Abs(t.SmallestValue()) > pMax) {pMax = Math.Abs(t.SmallestValue());}
 			}
 			return pMax;
 
@@ -505,7 +506,7 @@ namespace DataViewer
 
 		public int MinPoints()
 		{
-			int min =0;
+			int min = SeriesCount == 0 ? 0 : Series(0).PointsCount;
 			foreach (DataSeries t in SeriesArr)
 			{
 				if(t.PointsCount < min) {min = t.PointsCount;}

@@ -242,7 +242,7 @@ namespace DataViewer
 				if(cviewoptions.NUnitsFont.Size>2)
 				{					
 				 	ret = new Font(cviewoptions.LaddersFont.Name, ret.Size-1.1f);
-					AdjustUnitsFontX(g, ref ret);
+					if(g.MeasureString(largest, ret).Width>250) AdjustUnitsFontX(g, ref ret);
 				}
 			}
 		}
