@@ -50,6 +50,8 @@ namespace DataViewer
             newObj._XStdevOfSeries = _XStdevOfSeries;
             newObj._YStdevOfSeries = _YStdevOfSeries;
             newObj.NumberInSeriesAverage = NumberInSeriesAverage;
+            newObj._AlwaysSoleScaled = _AlwaysSoleScaled;
+            newObj.ShowEventsForSeries = ShowEventsForSeries;
             return newObj;
         }
 

@@ -376,6 +376,14 @@ namespace DataViewer
 			result.AutoArrangeSeries = this.AutoArrangeSeries;
 			result.UnitsBackGround = Color.FromArgb(this._UnitsBackground.A,this._UnitsBackground.R,this._UnitsBackground.G,this._UnitsBackground.B);
 			result.RearrangeSeries = this.RearrangeSeries;
+			result.XOffset = this.XOffset;
+			result.YOffset = this.YOffset;
+			result.TagWidth = this.TagWidth;
+			result.StatsLinesColor = this.StatsLinesColor;
+			result.ShowSeriesNumbering = this.ShowSeriesNumbering;
+			result.ViewLastSeconds = this.ViewLastSeconds;
+			result.DrawEventsSimpleStyle = this.DrawEventsSimpleStyle;
+			result.DrawEventsComplexStyle = this.DrawEventsComplexStyle;
 			return result;
 		}
 

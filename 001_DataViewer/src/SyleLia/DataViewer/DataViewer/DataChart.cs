@@ -79,8 +79,7 @@ namespace DataViewer
 		public DataChart(SeriesCollection Data,int Width, int Height)
 		{
 			this.Data = Data;
-			this.WindowWidth = Width;
-			this.WindowHeight = Height;			
+			SetSize(Width, Height);
 			cviewoptions = new ChartViewOptions();
 			cviewoptions.Highlight = true;
 			cviewoptions.DrawCircles = false;
@@ -268,7 +267,17 @@ namespace DataViewer
 
 		private void AdjustUnitsFontY(Graphics g, ref System.Drawing.Font ret)
 		{
-			ShowingCount();
+			int _n = ShowingCount();
+			if(_n*cviewoptions.LaddersFont.Height<FullBmp.Height)
+			{
+				ret = (Font)cviewoptions.LaddersFont.Clone();
+				return;
+			}
+			if(_n*ret.Height>FullBmp.Height && ret.Size>2)
+			{
+				ret = new Font(cviewoptions.LaddersFont.Name, ret.Size-1.3f);
+				AdjustUnitsFontY(g, ref ret);
+			}
 		}
 
 		/// <summary>
@@ -558,8 +567,7 @@ namespace DataViewer
 		public DataChart(string FileName, int Width, int Height)
 		{
 			Open(FileName);		
-			WindowWidth= Width;
-			WindowHeight = Height;
+			SetSize(Width, Height);
 			CreateBitmap();
 			FillEventsData();
 		}
@@ -567,8 +575,7 @@ namespace DataViewer
 		public DataChart(BinaryReader breader, int Width, int Height)
 		{
 			Open(breader);
-			WindowWidth = Width;
-			WindowHeight = Height;
+			SetSize(Width, Height);
 			CreateBitmap();
 			FillEventsData();
 		}
@@ -587,12 +594,15 @@ namespace DataViewer
 				sviewop.Name = newseries.Name;
 				sviewoptions.Add(sviewop);		
 			//End Add Common View Option 
+			EventsData.AddSeriesNoTrim(new DataSeries());
 		}
 				
 		public void RemoveSeries(int index)
 		{
 			Data.RemoveSeries(index);
 			sviewoptions.RemoveAt(index);
+			EventsData.RemoveSeries(index);
+			if(Selected >= sviewoptions.Count) Selected = 0;
 		}
 
 		/// <summary>
@@ -1193,6 +1203,10 @@ namespace DataViewer
 			sviewoptions.Add(resultsvo);
 			sviewoptions.Add(overnesvo);
 			sviewoptions.Add(stdesvo);
+			for(int i = EventsData.SeriesCount; i<Data.SeriesCount; i++)
+			{
+				EventsData.AddSeriesNoTrim(new DataSeries());
+			}
 
 			Normalize();
 		}
@@ -1237,6 +1251,8 @@ namespace DataViewer
 
 			Data = new SeriesCollection();
 			Data.ReadFromFileStream(breader);
+			sviewoptions.Clear();
+			Events.Clear();
 			
 			for(int i =0; i<Data.SeriesCount; i++)
 			{
@@ -1283,6 +1299,7 @@ namespace DataViewer
 		public void DelUnchecked()
 		{
 			SeriesCollection n = new SeriesCollection();
+			SeriesCollection nev = new SeriesCollection();
 			System.Collections.ArrayList nsvo = new System.Collections.ArrayList();
 			
 			int[] moved = new int[this.sviewoptions.Count];
@@ -1304,6 +1321,7 @@ namespace DataViewer
 				if(((SeriesViewOptions)sviewoptions[i]).Show)
 				{
 					n.AddSeriesNoTrim(Data.Series(i));
+					nev.AddSeriesNoTrim(EventsData.Series(i));
 					nsvo.Add(sviewoptions[i]);
 				}
 				else
@@ -1345,7 +1363,9 @@ namespace DataViewer
 			}
 			n.Imprinted = Data.Imprinted;
 			Data = n;
+			EventsData = nev;
 			sviewoptions = nsvo;
+			if(Selected >= sviewoptions.Count) Selected = 0;
 		}
 
 		public void Draw(int x, int y, int Width, int Height)
@@ -1489,6 +1509,11 @@ namespace DataViewer
                 }
                 Locked = true;
 
+				if(AutoTags)
+				{
+					AutoTagsCalc();
+				}
+
 				g = Graphics.FromImage(Bmp);
 				
 				AdjustTitleFont(g);
@@ -1547,6 +1572,19 @@ namespace DataViewer
 				{
 					oysca = OneScaleConst();
 					ysca = OneYMult(oysca);
+				}
+
+				if(cviewoptions._DisplayEvents)
+				{
+					if(cviewoptions.DrawEventsSimpleStyle)
+					{
+						DrawEventsSimpleStyle(g);
+					}
+
+					if(cviewoptions.DrawEventsComplexStyle)
+					{
+						DrawEventsComplexStyle(g);
+					}
 				}
 
 				System.Drawing.Point smallPointY = new System.Drawing.Point(0,0);
@@ -2119,6 +2157,7 @@ namespace DataViewer
                 {
                     return;
                 }
+				DataSc = Data;
 				g = Graphics.FromImage(Bmp);
 
 				cviewoptions.YOffset = CalcChartYOffset(g);
@@ -2866,6 +2905,7 @@ namespace DataViewer
 			SeriesViewOptions sop = new SeriesViewOptions(SeriesViewOptions.RandomColor());
 			sop.Name = ds.Name;
 			sviewoptions.Add(sop);
+			EventsData.AddSeriesNoTrim(new DataSeries());
 		}
 
 		public SeriesViewOptions SVO(string SeriesName)
@@ -2906,6 +2946,7 @@ namespace DataViewer
 					AutoTagsCalc();
 				}
 				
+				DataSc = Data;
 				g = Graphics.FromImage(Bmp);
 
 				cviewoptions.YOffset = CalcChartYOffset(g);
@@ -3523,10 +3564,10 @@ namespace DataViewer
 				double sc = (min.dataP.y - max.dataP.y)/(cviewoptions._YTagsCount);
 				double scr_inc = (max.scrP.Y - min.scrP.Y)/(double)(cviewoptions._YTagsCount);
 				
-				if(min.dataP.y<0 && max.dataP.y>0 && cviewoptions.DrawLineAtNil)
+				if(max.dataP.y<0 && min.dataP.y>0 && cviewoptions.DrawLineAtNil)
 				{
 					double ss = System.Math.Abs(min.dataP.y);
-					int interp = (int)((double)(ss*(max.scrP.Y - min.scrP.Y))/(max.dataP.y - min.dataP.y));
+					int interp = min.scrP.Y + (int)((double)(ss*(max.scrP.Y - min.scrP.Y))/(min.dataP.y - max.dataP.y));
 					g.DrawLine(pen, cviewoptions.XOffset, interp, this.ChartWidth - cviewoptions.XOffset, interp);
 				}
 				
@@ -4463,20 +4504,6 @@ namespace DataViewer
 
 				g.DrawString(name, cviewoptions.NLaddersFont, brush, 
 					Bmp.Width-(int)(cviewoptions.XOffset/2) - namesize.Width, Bmp.Height-namesize.Height-cviewoptions.TagWidth);
-			
-
-				if(cviewoptions._DisplayEvents)
-				{
-					if(cviewoptions.DrawEventsSimpleStyle)
-					{
-						DrawEventsSimpleStyle(g);
-					}
-
-					if(cviewoptions.DrawEventsComplexStyle)
-					{
-						DrawEventsComplexStyle(g);
-					}
-				}
 			}
 			catch(Exception){}
 		}
@@ -5029,7 +5056,7 @@ namespace DataViewer
 
 		public DataChart Clone()
 		{
-			DataChart dc = new DataChart(Data.Clone(), WindowWidth, WindowHeight);
+			DataChart dc = new DataChart(Data.Clone(), FullBmp.Width, FullBmp.Height);
 
 			dc.sviewoptions.Clear();
 
@@ -5043,6 +5070,9 @@ namespace DataViewer
 			{
 				dc.Events.Add(((ExpEvent)Events[i]).Clone());
 			}
+			dc.EventsData = EventsData.Clone();
+			dc.Selected = Selected;
+			dc.ChartXScale = ChartXScale;
 
 			return dc;
 		}
@@ -5060,6 +5090,7 @@ namespace DataViewer
 		public void SetOneScale(bool OneScale)
 		{
 			cviewoptions.DisplayAllLadders = !OneScale;
+			cviewoptions.OneScaleForAll = OneScale;
 			if(OneScale)
 			{
 				for(int i = 0; i<Data.SeriesCount; i++)

@@ -1,0 +1,208 @@
+using System;
+using System.Drawing;
+using System.IO;
+using DataViewer;
+using Xunit;
+
+namespace Tests.DataViewerTests
+{
+	public class DataChartTests
+	{
+		static readonly DateTime Start = new DateTime(2020, 3, 1, 8, 0, 0);
+
+		// two series of 50 points at one-minute steps; first from 10 to 30, second from 5 to 15
+		static SeriesCollection TwoSeries()
+		{
+			double t0 = new Time().ToSecondUnits(Start);
+			DataPoint[] a = new DataPoint[50], b = new DataPoint[50];
+			for (int i = 0; i < 50; i++)
+			{
+				a[i] = new DataPoint(t0 + 60 * i, 10 + 20.0 * i / 49);
+				b[i] = new DataPoint(t0 + 60 * i, 5 + 10.0 * Math.Abs(Math.Sin(i / 7.0)));
+			}
+			SeriesCollection sc = new SeriesCollection("two");
+			sc.AddSeries(new DataSeries(a, "rising"));
+			sc.AddSeries(new DataSeries(b, "waving"));
+			return sc;
+		}
+
+		static DataChart Chart()
+		{
+			DataChart c = new DataChart(TwoSeries(), 600, 400);
+			c.cviewoptions.DrawLineAtNil = false;
+			((SeriesViewOptions)c.sviewoptions[0]).ViewColor = Color.FromArgb(255, 0, 0);
+			((SeriesViewOptions)c.sviewoptions[1]).ViewColor = Color.FromArgb(0, 255, 0);
+			return c;
+		}
+
+		// rows of the plot where a colour is drawn: {first, last}, or null
+		static int[] RowsOf(Bitmap bmp, Color c, int width)
+		{
+			int first = -1, last = -1;
+			for (int y = 0; y < bmp.Height; y++)
+				for (int x = 0; x < width; x++)
+					if (bmp.GetPixel(x, y).ToArgb() == c.ToArgb())
+					{
+						if (first < 0) first = y;
+						last = y;
+						break;
+					}
+			return first < 0 ? null : new[] { first, last };
+		}
+
+		static bool SamePixels(Bitmap a, Bitmap b)
+		{
+			if (a.Width != b.Width || a.Height != b.Height) return false;
+			for (int y = 0; y < a.Height; y++)
+				for (int x = 0; x < a.Width; x++)
+					if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+			return true;
+		}
+
+		[Fact]
+		public void NewChartHasItsSizeAndTheFirstDrawEqualsTheNext()
+		{
+			DataChart c = Chart();
+			string file = Path.GetTempFileName() + ".bmp";
+			c.SaveAsImage(file);
+			using (Bitmap saved = new Bitmap(file))
+			{
+				Assert.Equal(600, saved.Width);
+				Assert.Equal(400, saved.Height);
+			}
+			File.Delete(file);
+			Bitmap first = (Bitmap)c.FullBmp.Clone();
+			c.Redraw();
+			Assert.True(SamePixels(first, c.FullBmp));
+			Assert.NotNull(RowsOf(c.FullBmp, Color.FromArgb(255, 0, 0), 600 - c.ListBmp.Width));
+			Assert.True(c.GetScreenXFromDataValue(Start.AddMinutes(25)) > 0);
+		}
+
+		[Fact]
+		public void Draw2AndDraw3DrawTheCurves()
+		{
+			DataChart c = Chart();
+			c.Draw2(0, 0);
+			Assert.NotNull(RowsOf(c.Bmp, Color.FromArgb(255, 0, 0), c.Bmp.Width));
+			c.Draw3(0, 0);
+			Assert.NotNull(RowsOf(c.Bmp, Color.FromArgb(0, 255, 0), c.Bmp.Width));
+		}
+
+		[Fact]
+		public void EveryViewAndTagModeDraws()
+		{
+			DataChart c = Chart();
+			for (int view = 0; view < 8; view++)
+				for (int tags = 0; tags < 3; tags++)
+				{
+					c.cviewoptions.ViewMode = view;
+					c.cviewoptions.XTagsMode = tags;
+					c.Redraw();
+					Assert.NotNull(RowsOf(c.FullBmp, Color.FromArgb(255, 0, 0), 600 - c.ListBmp.Width));
+				}
+			c.SetAutoTags(true);
+			c.Redraw();
+			Assert.NotNull(RowsOf(c.FullBmp, Color.FromArgb(0, 255, 0), 600 - c.ListBmp.Width));
+		}
+
+		[Fact]
+		public void SavedChartOpensTheSame()
+		{
+			DataChart c = Chart();
+			ExpEvent ev = new ExpEvent();
+			ev.Desc = "start";
+			ev.AtTime = new Time().ToSecondUnits(Start.AddMinutes(10));
+			c.Events.Add(ev);
+			MemoryStream ms = new MemoryStream();
+			c.Save(new BinaryWriter(ms));
+			ms.Position = 0;
+			DataChart back = new DataChart(new BinaryReader(ms), 600, 400);
+			Assert.Equal(2, back.Data.SeriesCount);
+			Assert.True(back.Data.Series(1).Equals(c.Data.Series(1)));
+			Assert.Equal(2, back.sviewoptions.Count);
+			Assert.Equal(c.SeriesColor(1).ToArgb(), back.SeriesColor(1).ToArgb());
+			Assert.Single(back.Events);
+			Assert.Equal("start", ((ExpEvent)back.Events[0]).Desc);
+
+			ms.Position = 0;
+			back.Open(new BinaryReader(ms));
+			Assert.Equal(2, back.sviewoptions.Count);
+			Assert.Single(back.Events);
+		}
+
+		[Fact]
+		public void SeriesEventsAreHitAndFollowTheSeries()
+		{
+			DataChart c = Chart();
+			c.cviewoptions._DisplayEvents = true;
+			c.cviewoptions.DrawEventsComplexStyle = true;
+			c.AddSeriesEvent(1, Start.AddMinutes(20), "harvest", "http://example/harvest");
+			c.Redraw();
+			Rectangle r = ((ExpEvent)((System.Collections.ArrayList)c.GetListOfEventsRectangles()[1])[0]).Bounds;
+			int cx = r.Left + r.Width / 2, cy = r.Top + r.Height / 2;
+			Assert.Equal("harvest", c.GetEventAtPosition(cx, cy));
+			Assert.Equal("http://example/harvest", c.GetLinkAtPosition(cx, cy));
+			Assert.Equal(Color.Blue.ToArgb(), c.Bmp.GetPixel(cx, cy + c.cviewoptions.TagWidth).ToArgb());
+
+			c.AddSeries(new DataSeries(new double[] { 1, 2 }));
+			c.AddSeriesEvent(2, Start, "third", "");
+			c.RemoveSeries(0);
+			Assert.Equal(2, c.EventsData.SeriesCount);
+			Assert.Equal("harvest", c.EventsData.Series(0).DataPoint(0).Text);
+		}
+
+		[Fact]
+		public void OneScaleDrawsBothSeriesOnOneAxis()
+		{
+			DataChart c = Chart();
+			c.Redraw();
+			int w = 600 - c.ListBmp.Width;
+			int[] own = RowsOf(c.FullBmp, Color.FromArgb(0, 255, 0), w);
+			c.SetOneScale(true);
+			c.Redraw();
+			int[] shared = RowsOf(c.FullBmp, Color.FromArgb(0, 255, 0), w);
+			Assert.True(shared[1] - shared[0] < (own[1] - own[0]) * 0.7);
+		}
+
+		[Fact]
+		public void CloneDrawsTheSamePixels()
+		{
+			DataChart c = Chart();
+			c.ChartXScale = 0.8;
+			c.Selected = 1;
+			c.AddSeriesEvent(0, Start.AddMinutes(5), "e", "");
+			c.Redraw();
+			DataChart d = c.Clone();
+			d.Redraw();
+			Assert.True(SamePixels(c.FullBmp, d.FullBmp));
+		}
+
+		[Fact]
+		public void DeletingUncheckedSeriesKeepsTheChartDrawing()
+		{
+			DataChart c = Chart();
+			c.Selected = 1;
+			c.SetSeriesVisible(1, false);
+			c.DelUnchecked();
+			c.Redraw();
+			Assert.Equal(0, c.Selected);
+			Assert.Equal(1, c.EventsData.SeriesCount);
+			Assert.NotNull(RowsOf(c.FullBmp, Color.FromArgb(255, 0, 0), 600 - c.ListBmp.Width));
+		}
+
+		[Fact]
+		public void ZeroLineAndLongListsFit()
+		{
+			SeriesCollection sc = new SeriesCollection();
+			for (int i = 0; i < 40; i++)
+				sc.AddSeriesNoTrim(new DataSeries(new double[] { -5 - i, 5, -2, 8 }));
+			DataChart c = new DataChart(sc, 600, 300);
+			c.Redraw();
+			Assert.True(40 * c.cviewoptions.NUnitsFont.Height <= 300);
+			Bitmap without = (Bitmap)c.FullBmp.Clone();
+			c.cviewoptions.DrawLineAtNil = true;
+			c.Redraw();
+			Assert.False(SamePixels(without, c.FullBmp));
+		}
+	}
+}
