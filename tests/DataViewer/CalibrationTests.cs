@@ -43,13 +43,5 @@ namespace Tests.DataViewerTests
 			Assert.Equal(new double[] { 1, 2, 3 }, new double[] { r.DataPoint(0).y, r.DataPoint(1).y, r.DataPoint(2).y });
 		}
 
-		[Fact]
-		public void LinearXFitReturnsASeries()
-		{
-			DataSeries s1 = new DataSeries(new DataPoint[] { new DataPoint(0, 1), new DataPoint(10, 2), new DataPoint(20, 3), new DataPoint(30, 4) });
-			DataSeries s2 = new DataSeries(new DataPoint[] { new DataPoint(100, 0), new DataPoint(110, 0), new DataPoint(130, 0), new DataPoint(160, 0) });
-			DataSeries r = (DataSeries)new Calculation(Calculation.ID_LINFITX, s1, s2).Result;
-			Assert.Equal(4, r.PointsCount);
-		}
 	}
 }

@@ -226,17 +226,19 @@ namespace DataViewer
 
 				for(int i=0;i<trimmed.Series(0).PointsCount;i++){
 					double d=trimmed.Series(0).DataPoint(i).y;
+					int first=0;
 					if(sviewoptions!=null){
 						for(int j=0;j<trimmed.SeriesCount;j++){
 							if(((SeriesViewOptions)sviewoptions[j]).Show){
 								d=trimmed.Series(j).DataPoint(i).y;
+								first=j;
 								break;
 							}
 						}
 					}
 					double count=1;
 					for(int j=1;j<trimmed.SeriesCount;j++){
-						if(sviewoptions!=null && j<sviewoptions.Count && !((SeriesViewOptions)sviewoptions[j]).Show){
+						if(j==first || (sviewoptions!=null && j<sviewoptions.Count && !((SeriesViewOptions)sviewoptions[j]).Show)){
 							continue; //skip
 						}
 						if(OpID==ID_CASCADE_ADD||OpID==ID_CASCADE_AVERAGE)d+=trimmed.Series(j).DataPoint(i).y;

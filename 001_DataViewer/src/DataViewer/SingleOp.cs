@@ -199,7 +199,7 @@ namespace DataViewer
 						/(252 * dx));
 				else if(_Value == 4)
 					p[i] = new DataPoint(_Series1.DataPoint(i).x , (86*_Series1.DataPoint(i-4).y -142*_Series1.DataPoint(i-3).y-193*_Series1.DataPoint(i-2).y - 126*_Series1.DataPoint(i-1).y 
-						+129*_Series1.DataPoint(i+1).y + 193*_Series1.DataPoint(i+2).y + 142*_Series1.DataPoint(i+3).y -86*_Series1.DataPoint(i+4).y)
+						+126*_Series1.DataPoint(i+1).y + 193*_Series1.DataPoint(i+2).y + 142*_Series1.DataPoint(i+3).y -86*_Series1.DataPoint(i+4).y)
 						/(1188 * dx));
 				else if(_Value == 5)
 					p[i] = new DataPoint(_Series1.DataPoint(i).x , (300*_Series1.DataPoint(i-5).y -294*_Series1.DataPoint(i-4).y - 532*_Series1.DataPoint(i-3).y 
@@ -222,12 +222,12 @@ namespace DataViewer
 						- 358*_Series1.DataPoint(i-1).y + 358*_Series1.DataPoint(i+1).y + 673*_Series1.DataPoint(i+2).y + 902 * _Series1.DataPoint(i+3).y + 1002 * _Series1.DataPoint(i+4).y + 930 * _Series1.DataPoint(i+5).y + 643 * _Series1.DataPoint(i+6).y + 98 * _Series1.DataPoint(i+7).y - 748 * _Series1.DataPoint(i+8).y)
 						/(23256 * dx));
 				else if(_Value == 9)
-					p[i] = new DataPoint(_Series1.DataPoint(i).x , (6936*_Series1.DataPoint(i-9).y + 68 *_Series1.DataPoint(i-8).y - 4648*_Series1.DataPoint(i-7).y - 7481*_Series1.DataPoint(i-6).y - 8700*_Series1.DataPoint(i-5).y - 8574 * _Series1.DataPoint(i-4).y - 8179*_Series1.DataPoint(i-3).y - 5363 * _Series1.DataPoint(i-2).y
-						- 2816*_Series1.DataPoint(i-1).y + 2816*_Series1.DataPoint(i+1).y + 5363*_Series1.DataPoint(i+2).y + 8179*_Series1.DataPoint(i+3).y + 8574*_Series1.DataPoint(i+4).y + 8700*_Series1.DataPoint(i+5).y + 7481*_Series1.DataPoint(i+6).y + 4648*_Series1.DataPoint(i+7).y - 68*_Series1.DataPoint(i+8).y - 6936 * _Series1.DataPoint(i+9).y)
+					p[i] = new DataPoint(_Series1.DataPoint(i).x , (6936*_Series1.DataPoint(i-9).y + 68 *_Series1.DataPoint(i-8).y - 4648*_Series1.DataPoint(i-7).y - 7481*_Series1.DataPoint(i-6).y - 8700*_Series1.DataPoint(i-5).y - 8574 * _Series1.DataPoint(i-4).y - 7372*_Series1.DataPoint(i-3).y - 5363 * _Series1.DataPoint(i-2).y
+						- 2816*_Series1.DataPoint(i-1).y + 2816*_Series1.DataPoint(i+1).y + 5363*_Series1.DataPoint(i+2).y + 7372*_Series1.DataPoint(i+3).y + 8574*_Series1.DataPoint(i+4).y + 8700*_Series1.DataPoint(i+5).y + 7481*_Series1.DataPoint(i+6).y + 4648*_Series1.DataPoint(i+7).y - 68*_Series1.DataPoint(i+8).y - 6936 * _Series1.DataPoint(i+9).y)
 						/(255816 * dx));
 				else if(_Value == 10)
-					p[i] = new DataPoint(_Series1.DataPoint(i).x , (84075 * _Series1.DataPoint(i-10).y +10032 * _Series1.DataPoint(i-9).y - 43284* _Series1.DataPoint(i-8).y -78176 * _Series1.DataPoint(i-7).y - 96947*_Series1.DataPoint(i-6).y - 101900 * _Series1.DataPoint(i-5).y - 95388* _Series1.DataPoint(i-4).y - 71564 * _Series1.DataPoint(i-3).y - 56881*_Series1.DataPoint(i-2).y
-						- 29592*_Series1.DataPoint(i-1).y + 29592*_Series1.DataPoint(i+1).y + 56881*_Series1.DataPoint(i+2).y + 79504*_Series1.DataPoint(i+3).y + 95338*_Series1.DataPoint(i+4).y + 101900*_Series1.DataPoint(i+5).y + 96947*_Series1.DataPoint(i+6).y + 78176*_Series1.DataPoint(i+7).y + 43284*_Series1.DataPoint(i+8).y -10032*_Series1.DataPoint(i+9).y + 84075*_Series1.DataPoint(i+10).y )
+					p[i] = new DataPoint(_Series1.DataPoint(i).x , (84075 * _Series1.DataPoint(i-10).y +10032 * _Series1.DataPoint(i-9).y - 43284* _Series1.DataPoint(i-8).y -78176 * _Series1.DataPoint(i-7).y - 96947*_Series1.DataPoint(i-6).y - 101900 * _Series1.DataPoint(i-5).y - 95338* _Series1.DataPoint(i-4).y - 79564 * _Series1.DataPoint(i-3).y - 56881*_Series1.DataPoint(i-2).y
+						- 29592*_Series1.DataPoint(i-1).y + 29592*_Series1.DataPoint(i+1).y + 56881*_Series1.DataPoint(i+2).y + 79564*_Series1.DataPoint(i+3).y + 95338*_Series1.DataPoint(i+4).y + 101900*_Series1.DataPoint(i+5).y + 96947*_Series1.DataPoint(i+6).y + 78176*_Series1.DataPoint(i+7).y + 43284*_Series1.DataPoint(i+8).y -10032*_Series1.DataPoint(i+9).y - 84075*_Series1.DataPoint(i+10).y )
 						/(3634092 * dx));
 				else if(_Value == 11)
 					p[i] = new DataPoint(_Series1.DataPoint(i).x , (3938*_Series1.DataPoint(i-11).y +815 * _Series1.DataPoint(i-10).y - 1518* _Series1.DataPoint(i-9).y -3140 * _Series1.DataPoint(i-8).y - 4130*_Series1.DataPoint(i-7).y - 4567 * _Series1.DataPoint(i-6).y - 4530* _Series1.DataPoint(i-5).y - 4098 * _Series1.DataPoint(i-4).y - 3350 * _Series1.DataPoint(i-3).y - 2365*_Series1.DataPoint(i-2).y
@@ -293,9 +293,9 @@ namespace DataViewer
 					120 * _Series1.DataPoint(i+1).y + 60 * _Series1.DataPoint(i+2).y - 10 * _Series1.DataPoint(i+3).y -45 * _Series1.DataPoint(i+4).y + 18 * 
 					_Series1.DataPoint(i+5).y)/429);
 				else if(_Value==6)p[i] = new DataPoint(_Series1.DataPoint(i).x , (110*_Series1.DataPoint(i-6).y + -198*_Series1.DataPoint(i-5).y
-					-160*_Series1.DataPoint(i-4).y+ 110* _Series1.DataPoint(i-3).y + 390* _Series1.DataPoint(i-2).y + 600 * _Series1.DataPoint(i-1).y +
-					677 * _Series1.DataPoint(i).y + 600*_Series1.DataPoint(i+1).y +390*_Series1.DataPoint(i+2).y + 110* _Series1.DataPoint(i+3).y -160 *
-					_Series1.DataPoint(i+4).y-198*_Series1.DataPoint(i+5).y + 110 * _Series1.DataPoint(i+6).y)/(2380.863));
+					-135*_Series1.DataPoint(i-4).y+ 110* _Series1.DataPoint(i-3).y + 390* _Series1.DataPoint(i-2).y + 600 * _Series1.DataPoint(i-1).y +
+					677 * _Series1.DataPoint(i).y + 600*_Series1.DataPoint(i+1).y +390*_Series1.DataPoint(i+2).y + 110* _Series1.DataPoint(i+3).y -135 *
+					_Series1.DataPoint(i+4).y-198*_Series1.DataPoint(i+5).y + 110 * _Series1.DataPoint(i+6).y)/2431);
 				else if(_Value==7)p[i] = new DataPoint(_Series1.DataPoint(i).x,(2145 * _Series1.DataPoint(i-7).y - 2860*_Series1.DataPoint(i-6).y
 					-2937*_Series1.DataPoint(i-5).y - 165 *_Series1.DataPoint(i-4).y + 3755 * _Series1.DataPoint(i-3).y + 7500 *_Series1.DataPoint(i-2).y +
 					10125 *_Series1.DataPoint(i-1).y + 11063*_Series1.DataPoint(i).y + 10125 * _Series1.DataPoint(i+1).y + 7500 *_Series1.DataPoint(i+2).y+
@@ -322,7 +322,7 @@ namespace DataViewer
 					+495*_Series1.DataPoint(i-4).y+705*_Series1.DataPoint(i-3).y+870*_Series1.DataPoint(i-2).y+975*_Series1.DataPoint(i-1).y+1011*_Series1.DataPoint(i).y
 					+975*_Series1.DataPoint(i+1).y+870*_Series1.DataPoint(i+2).y+705*_Series1.DataPoint(i+3).y+495*_Series1.DataPoint(i+4).y+261*_Series1.DataPoint(i+5).y
 					+30*_Series1.DataPoint(i+6).y-165*_Series1.DataPoint(i+7).y-285*_Series1.DataPoint(i+8).y-285*_Series1.DataPoint(i+9).y-114*_Series1.DataPoint(i+10).y
-					-285*_Series1.DataPoint(i+11).y)/6555);
+					+285*_Series1.DataPoint(i+11).y)/6555);
 				else if(_Value==12)p[i] = new DataPoint(_Series1.DataPoint(i).x , (1265 * _Series1.DataPoint(i-12).y -345*_Series1.DataPoint(i-11).y
 					- 1122 * _Series1.DataPoint(i-10).y - 1255* _Series1.DataPoint(i-9).y - 915 * _Series1.DataPoint(i-8).y - 255 * _Series1.DataPoint(i-7).y + 590 *_Series1.DataPoint(i-6).y +
 					1503* _Series1.DataPoint(i-5).y + 2385 *_Series1.DataPoint(i-4).y + 3155 *_Series1.DataPoint(i-3).y + 3750 *_Series1.DataPoint(i-2).y + 
@@ -437,7 +437,7 @@ namespace DataViewer
 		public void AverageOf()
 		{
 			ArrayList arr = new ArrayList();
-			if(_Value==0) return;
+			if(_Value==0) {_Result=new DataSeries(); return;}
 			int PointsPerBin = _Series1.PointsCount/(int)_Value;
 			int Remainder = _Series1.PointsCount % (int)_Value;
 			for(int i=0;i<PointsPerBin;i++)
@@ -567,7 +567,7 @@ namespace DataViewer
 		}
 		public void SmAverage()
 		{
-			if(_Value==0) return;
+			if(_Value==0) {_Result=new DataSeries(); return;}
 			int PointsPerBin = _Series1.PointsCount/(int)_Value;
 			int Remainder = _Series1.PointsCount % (int)_Value;
 			DataPoint[] p;
@@ -595,7 +595,7 @@ namespace DataViewer
 				for(int j=0;j<Remainder;j++)
 					s+=_Series1.DataPoint(_Series1.PointsCount-j - 1).y;
 				s/=Remainder;
-				p[p.Length-1]=new DataPoint(_Series1.DataPoint(_Series1.PointsCount-Remainder-1).x , s);
+				p[p.Length-1]=new DataPoint(_Series1.DataPoint(_Series1.PointsCount-Remainder).x , s);
 			}
 			_Result=new DataSeries(p);
 		}

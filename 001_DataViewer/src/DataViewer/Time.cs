@@ -102,7 +102,7 @@ namespace DataViewer
 
 		public double ToSecondUnits(string FullDate)
 		{
-			return (this.FromFullDate(FullDate).Ticks)/10000000;
+			return this.ToSecondUnits(this.FromFullDate(FullDate));
 		}
 
 		public double ToSecondUnits(DateTime datetime)

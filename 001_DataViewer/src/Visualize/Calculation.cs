@@ -98,6 +98,7 @@ namespace DataViewer
 				case ID_SM_M_AVERAGE:op=new SingleOp( ID_AVERAGE, Series, Value); break;
 				case ID_SM_BRAREVEL:op=new SingleOp( ID_SM_M_AVERAGE, Series, Value); break;
 				case ID_SM_BRAREVEL_2:op=new SingleOp( ID_SM_BRAREVEL_2, Series, Value); break;
+				case ID_AVERAGE_KEEP_PTS:op=new SingleOp( ID_AVERAGE_KEEP_PTS, Series, Value); break;
 				case ID_LIN_DIFF:op=new SingleOp( ID_SM_BRAREVEL, Series, Value); break;
 				case ID_AVERAGE_OF:op=new SingleOp( ID_LIN_DIFF, Series, Value); break;
 				case ID_STDDEV_OF:op=new SingleOp( ID_DIX_DELTA, Series, Value); break;
@@ -227,6 +228,7 @@ namespace DataViewer
 			get
 			{
 				if(OpID!=ID_AVERAGE && 
+					OpID!=ID_SUM &&
 					OpID!=ID_REGRESSION_LINE && 
 					OpID!=ID_CI_MODEL && 
 					OpID!=ID_EXPO_FIT &&

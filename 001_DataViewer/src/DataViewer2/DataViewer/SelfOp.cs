@@ -330,15 +330,15 @@ namespace DataViewer
 				// Check if is a positive peak
 				if((Series.DataPoint(i).y > 0 ) && (Series.DataPoint(i+1).y<0))
 				{
-					PositivePeaks.Add(Series.DataPoint(i).Clone());
-					AllPeaks.Add(Series.DataPoint(i).Clone());
+					PositivePeaks.Add(this._Series1.DataPoint(i).Clone());
+					AllPeaks.Add(this._Series1.DataPoint(i).Clone());
 				}
 
 				// Check if is a negative peak
 				if((Series.DataPoint(i).y < 0 ) && (Series.DataPoint(i+1).y>0))
 				{
-					NegativePeaks.Add(Series.DataPoint(i).Clone());
-					AllPeaks.Add(Series.DataPoint(i).Clone());					
+					NegativePeaks.Add(this._Series1.DataPoint(i).Clone());
+					AllPeaks.Add(this._Series1.DataPoint(i).Clone());					
 				}
 			}
 
@@ -490,7 +490,10 @@ namespace DataViewer
 		public void PtDelta()
 		{
 			if(this._Series1.PointsCount<2)
+			{
+				this._Result=new DataSeries();
 				return;
+			}
 
 			DataPoint[] DiffSeries= new DataPoint[this._Series1.PointsCount];
 
@@ -719,7 +722,7 @@ namespace DataViewer
 				// B is the after y
 				// h = after x - before x
 				// x0=x1
-				Temp[j] = new DataPoint(this._Series1.DataPoint(j).x,(this._Series1.DataPoint(j).y + this._Series1.DataPoint(j+1).y)*(this._Series1.DataPoint(j+1).x - this._Series1.DataPoint(j).x));
+				Temp[j] = new DataPoint(this._Series1.DataPoint(j).x,(this._Series1.DataPoint(j).y + this._Series1.DataPoint(j+1).y)*(this._Series1.DataPoint(j+1).x - this._Series1.DataPoint(j).x)/2);
 				
 				
 			}
@@ -762,7 +765,10 @@ namespace DataViewer
 		private void Diff()
 		{
 			if(this._Series1.PointsCount<2)
+			{
+				this._Result=new DataSeries();
 				return;
+			}
 
 			DataPoint[] DiffSeries= new DataPoint[this._Series1.PointsCount];
 

@@ -167,12 +167,88 @@ namespace DataViewer
             DoOp();
         }
 
+        /// <summary>
+        /// Fits y = a - b*exp(-c*x) to the series by least squares; ACI_MODEL also reads the A/Ci curve from it.
+        /// </summary>
         public override void DoOp()
         {
+            ArrayList pts = new ArrayList();
+            for (int i = 0; i < _Series1.PointsCount; i++)
+            {
+                DataPoint d = _Series1.DataPoint(i);
+                bool inside = _OpId != EXPO_FIT || Ranges == null || Ranges.Length == 0;
+                if (!inside)
+                    foreach (DiX r in Ranges)
+                        if (d.x >= r.x1 && d.x <= r.x2) inside = true;
+                if (inside) pts.Add(d);
+            }
+            MData = new ACiCurveModelData();
+            MData.Fitted = new DataSeries();
+            if (pts.Count < 3) return;
+            double xmin = ((DataPoint)pts[0]).x, xmax = xmin;
+            foreach (DataPoint d in pts)
+            {
+                xmin = Math.Min(xmin, d.x);
+                xmax = Math.Max(xmax, d.x);
+            }
+            double span = xmax > xmin ? xmax - xmin : 1;
+            // scan c on a logarithmic grid, then narrow the best interval by golden section
+            double best = 0, bestSq = double.MaxValue;
+            for (int k = 0; k <= 240; k++)
+            {
+                double c = Math.Pow(10, -3 + k / 40.0) / span;
+                double sq = FitAB(pts, c)[2];
+                if (sq < bestSq) { bestSq = sq; best = c; }
+            }
+            double lo = best / Math.Pow(10, 1 / 40.0), hi = best * Math.Pow(10, 1 / 40.0);
+            for (int k = 0; k < 100; k++)
+            {
+                double m1 = hi - (hi - lo) * 0.618034, m2 = lo + (hi - lo) * 0.618034;
+                if (FitAB(pts, m1)[2] < FitAB(pts, m2)[2]) hi = m2; else lo = m1;
+            }
+            double cfit = (lo + hi) / 2;
+            double[] ab = FitAB(pts, cfit);
+            MData.ABC = new double[] { ab[0], ab[1], cfit };
+            MData.LeastSQ = ab[2];
+            ArrayList fitted = new ArrayList();
+            if (Divisions < 2)
+                foreach (DataPoint d in pts) fitted.Add(new DataPoint(d.x, ab[0] - ab[1] * Math.Exp(-cfit * d.x)));
+            else
+                for (int k = 0; k <= Divisions; k++)
+                {
+                    double x = xmin + (xmax - xmin) * k / Divisions;
+                    fitted.Add(new DataPoint(x, ab[0] - ab[1] * Math.Exp(-cfit * x)));
+                }
+            MData.Fitted = new DataSeries((DataPoint[])fitted.ToArray(typeof(DataPoint)), _Series1.Name);
+            if (_OpId == ACI_MODEL)
+            {
+                MData.Amax = ab[0];
+                MData.CompensationCO2 = Math.Log(ab[1] / ab[0]) / cfit;
+                MData.Ce = ab[0] * cfit;
+            }
+        }
+
+        // for a given c, a and b by linear least squares on u = exp(-c*x); returns {a, b, sum of squared residuals}
+        private static double[] FitAB(ArrayList pts, double c)
+        {
+            double su = 0, sy = 0, suu = 0, suy = 0, n = pts.Count;
+            foreach (DataPoint d in pts)
+            {
+                double u = Math.Exp(-c * d.x);
+                su += u; sy += d.y; suu += u * u; suy += u * d.y;
+            }
+            double det = n * suu - su * su;
+            if (det == 0) return new double[] { sy / n, 0, double.MaxValue };
+            double k = (n * suy - su * sy) / det;
+            double a = (sy - k * su) / n, sq = 0;
+            foreach (DataPoint d in pts)
+                sq += Math.Pow(d.y - a - k * Math.Exp(-c * d.x), 2);
+            return new double[] { a, -k, sq };
         }
 
         public override object Result()
         {
+            if (_OpId == EXPO_FIT) return MData.Fitted;
             return MData;
         }
     }

@@ -86,11 +86,10 @@ namespace DataViewer
 			for (int i = 0; i < Ser.PointsCount; i++)
 			{
 				Numerator += (Ser.DataPoint(i).y-ValuesAverage)*(User[i]-UserAverage);
-				Denominator += Math.Pow(Ser.DataPoint(i).y-ValuesAverage,2);
+				Denominator += Math.Pow(User[i]-UserAverage,2);
 			}
 			beta = Numerator/Denominator;
-			beta = 1;
-			alpha = UserAverage - beta*ValuesAverage;
+			alpha = ValuesAverage - beta*UserAverage;
 		}
 
         public double GetScaledValue(double Value)

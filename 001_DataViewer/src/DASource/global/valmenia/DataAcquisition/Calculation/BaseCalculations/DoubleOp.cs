@@ -41,7 +41,7 @@ namespace DataViewer
 			Calculation c1 = new  Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria1);				
             Calculation c2 = new Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria2);
 			double Shift = Seria2.DataPoint(0).y - Seria1.DataPoint(0).y;
-			Calculation c3 = new Calculation(50,_Series2,Shift);
+			Calculation c3 = new Calculation(50,(DataSeries)c2.Result,Shift);
 			double Mul = ((DataSeries)c3.Result).DataPoint(((DataSeries)c3.Result).PointsCount-1).y/((DataSeries)c1.Result).DataPoint(((DataSeries)c1.Result).PointsCount-1).y;
 			Calculation c5 = new Calculation(70,(DataSeries)c3.Result,Mul);
 			_Result = _Series1.Clone();
