@@ -42,6 +42,5 @@ namespace Tests.DataViewerTests
 			Assert.Equal(new double[] { 1, 2, 3 }, new double[] { r.DataPoint(0).x, r.DataPoint(1).x, r.DataPoint(2).x });
 			Assert.Equal(new double[] { 1, 2, 3 }, new double[] { r.DataPoint(0).y, r.DataPoint(1).y, r.DataPoint(2).y });
 		}
-
 	}
 }

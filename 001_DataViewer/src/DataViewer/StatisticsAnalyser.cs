@@ -45,16 +45,9 @@ namespace DataViewer
 		{
 			var tempArr = new ArrayList();
 			var origLength = Indices.Length;
-			for(var i = 0; i < Indices.Length; i ++)
-			{
-				if(Indices[i] > index)
-				{
-					Indices[i]--;
-				}
-			}
 			for(var i = 0; i < origLength; i++)
 			{
-				if(i != index) {tempArr.Add(Indices[i]);}
+				if(Indices[i] != index) {tempArr.Add(Indices[i] > index ? Indices[i] - 1 : Indices[i]);}
 			}
 			Indices = (int[])tempArr.ToArray(typeof(int));
 		}

@@ -98,6 +98,8 @@ namespace DataViewer
             bwriter.Write(_XStdevOfSeries);
             bwriter.Write(_YStdevOfSeries);
             bwriter.Write(NumberInSeriesAverage);
+            bwriter.Write(_AlwaysSoleScaled);
+            bwriter.Write(ShowEventsForSeries);
             bwriter.Flush();
 
         }
@@ -118,6 +120,8 @@ namespace DataViewer
             _XStdevOfSeries = breader.ReadInt32();
             _YStdevOfSeries = breader.ReadInt32();
             NumberInSeriesAverage = breader.ReadInt32();
+            _AlwaysSoleScaled = breader.ReadBoolean();
+            ShowEventsForSeries = breader.ReadBoolean();
         }
 
         public Boolean Show

@@ -59,11 +59,14 @@ namespace DataViewer
             //data
             Width=toCloneFrom.Width;
             Height=toCloneFrom.Height;
-            Groups           = (ArrayList)toCloneFrom.Groups.Clone();
+            foreach (StatisticsGroup sg in toCloneFrom.Groups)
+                Groups.Add(sg.Clone());
             AllSeriesData    = toCloneFrom.AllSeriesData.Clone();
             AllSeriesNames   = (ArrayList)toCloneFrom.AllSeriesNames.Clone();
             cviewoptions     = toCloneFrom.cviewoptions.Clone();
-            sviewoptions     = (ArrayList)toCloneFrom.sviewoptions.Clone();
+            foreach (SeriesViewOptions svo in toCloneFrom.sviewoptions)
+                sviewoptions.Add(svo.Clone());
+            Selected         = toCloneFrom.Selected;
             Average          = toCloneFrom.Average;
             TTestGroup       = toCloneFrom.TTestGroup;
             Alpha_p_index    = toCloneFrom.Alpha_p_index;
@@ -189,6 +192,7 @@ namespace DataViewer
         {
             if (width==0||height==0) return;
             if (AllSeriesData.PointsCount==0) return;
+            FullBmp=new Bitmap(width,height);
             DrawListBmp();
             Draw(width-ListBmp.Width,height);
             DrawListBmp();
@@ -544,17 +548,9 @@ namespace DataViewer
             DataPoint dp=new DataPoint(AllSeriesData.PointsCount,Value);
             AllSeriesData.AddPoint(dp);
             AllSeriesNames.Add(Name);
-            AllSeriesData.SortByY();
-            //updating Groups indices
-            int pos=0;
-            for (int counter=0;counter<AllSeriesData.Positions.Count;counter++)
-                if (AllSeriesData.DataPoint(counter).x==AllSeriesData.PointsCount)
-                    pos=(int)AllSeriesData.Positions[counter];
-            for (int counter=0;counter<Groups.Count;counter++)
-                for (int counter2=0;counter2<((StatisticsGroup)Groups[counter]).Indices.Length;counter2++)
-                    if (((StatisticsGroup)Groups[counter]).Indices[counter2]>pos)
-                        ((StatisticsGroup)Groups[counter]).Indices[counter2]++;
+            sviewoptions.Add(new SeriesViewOptions(RandomColor()));
             SortData();
+            UpdateSVO();
         }
 
         /// <summary>
@@ -921,12 +917,12 @@ namespace DataViewer
             double sdsd=0;
             if (!Average)
             {
-                SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y)*Mult+cviewoptions.TagWidth+cviewoptions.LineWidth*2;	
+                SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y)*Mult-cviewoptions.TagWidth-cviewoptions.LineWidth*2;	
                 sdsd=(AllSeriesData.DataPoint(SmallestShowingIndex())).y;
             }
             else
             {
-                SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev())*Mult+cviewoptions.TagWidth+cviewoptions.LineWidth*2;
+                SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev())*Mult-cviewoptions.TagWidth-cviewoptions.LineWidth*2;
                 sdsd=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev());
             }
             for (int counter=0;counter<cviewoptions._YTagsCount+1;counter++)
@@ -982,7 +978,7 @@ namespace DataViewer
 
         public double ValueAtMouseX(int MouseX)
         {
-            return Math.Round((MouseX+SmScrX)/XValMult,cviewoptions.NRoundToDecimals);
+            return Math.Round((MouseX-cviewoptions.XOffset+SmScrX)/XValMult,cviewoptions.NRoundToDecimals);
         }
     }
 }

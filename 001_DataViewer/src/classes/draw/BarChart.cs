@@ -87,7 +87,7 @@ namespace DataViewer
 
 			for(int i=1;i<Data.SeriesCount;i++)
 			{
-				for(int j=0;j<Data.Series(0).PointsCount;j++)
+				for(int j=0;j<Data.Series(0).PointsCount && j<Data.Series(i).PointsCount;j++)
 				{
 					Data.Series(i)._XData[j] = Data.Series(0)._XData[j];
 					Data.Series(i).StartTime = Data.Series(0).StartTime;
@@ -494,6 +494,7 @@ namespace DataViewer
 			try 
 			{
 				Data = new SeriesCollection();
+				sviewoptions.Clear();
 				OnAverageMode = breader.ReadBoolean();
 				AveragePts = breader.ReadInt32();
 
@@ -664,8 +665,16 @@ namespace DataViewer
 		public BarChart Clone()
 		{
 			BarChart bc = new BarChart(Data.Clone(), 500, 500);
-			bc.sviewoptions = (ArrayList)this.sviewoptions.Clone();
+			bc.sviewoptions.Clear();
+			foreach(SeriesViewOptions svo in this.sviewoptions)
+				bc.sviewoptions.Add(svo.Clone());
 			bc.cviewoptions = this.cviewoptions.Clone();
+			bc.OnAverageMode = OnAverageMode;
+			bc.AveragePts = AveragePts;
+			bc.IsVertical = IsVertical;
+			bc.Selected = Selected;
+			if (OnAverageMode)
+				bc.CalcAverage(AveragePts);
 			return bc;
 		}
 
@@ -942,7 +951,7 @@ namespace DataViewer
 					double[] d1 = new double[SC2.SeriesCount];
 					for(int i=0;i<SC2.SeriesCount;i++)
 					{
-							d1[i] = SC2.Series(i).DataPoint(j).y;
+							d1[i] = j < SC2.Series(i).PointsCount ? SC2.Series(i).DataPoint(j).y : 0;
 					}
 					DataSeries ds = new DataSeries(d1);
 					if (cviewoptions.RearrangeSeries == true)
@@ -965,7 +974,7 @@ namespace DataViewer
 					{
 						int CurrIndex = (int)((ArrayList)DrawPoints[i])[j];
 
-						if (((SeriesViewOptions)sviewoptions[CurrIndex]).Show==false || ((SeriesViewOptions)sviewoptions[CurrIndex]).YStdevOfSeries!=-1 || ((SeriesViewOptions)sviewoptions[CurrIndex]).XStdevOfSeries!=-1)
+						if (((SeriesViewOptions)sviewoptions[CurrIndex]).Show==false || ((SeriesViewOptions)sviewoptions[CurrIndex]).YStdevOfSeries!=-1 || ((SeriesViewOptions)sviewoptions[CurrIndex]).XStdevOfSeries!=-1 || i+1 >= SC2.Series(CurrIndex).PointsCount)
 							continue;
         				DataPoint dp1 = SC2.Series(CurrIndex).DataPoint(i);
 						DataPoint dp2 = SC2.Series(CurrIndex).DataPoint(i+1);
@@ -1081,7 +1090,7 @@ namespace DataViewer
 						if (cviewoptions.MakeTTest && this.IsVertical == false)
 						{
 							
-							stdev = (int)(yMult*StddevData.Series(CurrIndex).DataPoint(i/2).y);
+							stdev = (int)(yMult*StDev.y);
 							if (tr[CurrIndex].IsSignificant && cviewoptions.TTestRSeries!=CurrIndex)
 							{
 								string s = "*";

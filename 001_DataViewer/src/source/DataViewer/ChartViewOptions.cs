@@ -192,10 +192,10 @@ namespace DataViewer
 			if (min < 1000 && min>=100) this.NRoundToDecimals = this.RoundToDecimals-1; else
 			if (min<100 && min>=10) this.NRoundToDecimals = this.RoundToDecimals; else
 			if (min<10 && min >=1) this.NRoundToDecimals = 1+this.RoundToDecimals; else
-			if (min>0 && min<=1) this.NRoundToDecimals = 2+this.RoundToDecimals; else
+			if (min>=0.1 && min<1) this.NRoundToDecimals = 2+this.RoundToDecimals; else
 			if (min<1 && min>=0.01) this.NRoundToDecimals = 5+this.RoundToDecimals; else
 			if (min<0.01 && min>=0.0001) this.NRoundToDecimals = 7+this.RoundToDecimals; else
-			if (min<0.00001 && min>=0.0000001) this.NRoundToDecimals = 7+this.RoundToDecimals; else
+			if (min<0.0001 && min>=0.0000001) this.NRoundToDecimals = 7+this.RoundToDecimals; else
 			if (min<0.0000001 && min>=0.000000001) this.NRoundToDecimals = 9+this.RoundToDecimals; else
 			if (min<0.000000001 && min>=0.00000000001) this.NRoundToDecimals = 11+this.RoundToDecimals; else
 			if (min<0.00000000001 && min>=0.0000000000001) this.NRoundToDecimals = 13+this.RoundToDecimals;
@@ -459,6 +459,14 @@ namespace DataViewer
 
 				bwriter.Write(this.RearrangeSeries);
 
+				bwriter.Write(this._ChartUnits);
+				bwriter.Write(this._GridColor.ToArgb());
+				bwriter.Write(this._GridWidth);
+				bwriter.Write(this.ShowSeriesNumbering);
+				bwriter.Write(this._DisplayStValues);
+				bwriter.Write(this._DisplayLegendOutside);
+				bwriter.Write(this.StatsLinesColor.ToArgb());
+
 				bwriter.Flush();
 			}
 			catch(Exception)
@@ -603,6 +611,14 @@ namespace DataViewer
 				this._UnitsBackground = Color.FromArgb(R,G,B);
 
 				this.RearrangeSeries = breader.ReadBoolean();
+
+				this._ChartUnits = breader.ReadString();
+				this._GridColor = Color.FromArgb(breader.ReadInt32());
+				this._GridWidth = breader.ReadDouble();
+				this.ShowSeriesNumbering = breader.ReadBoolean();
+				this._DisplayStValues = breader.ReadBoolean();
+				this._DisplayLegendOutside = breader.ReadBoolean();
+				this.StatsLinesColor = Color.FromArgb(breader.ReadInt32());
 			}
 			catch(Exception)
 			{
