@@ -49,9 +49,9 @@ namespace DataViewer
 				{
 					case MODE_SINGLE_POINT:
 					{
-						if(Triggered && TimePeriod != DURATION_ETHERNAL)return false;
-						if(Triggered && TimePeriod == DURATION_ETHERNAL)return true;
-						if ((NewT >= SingleTimePoint) & (NewT <= SingleTimePoint+ActionDuration))
+						if(Triggered && ActionDuration != DURATION_ETHERNAL)return false;
+						if(Triggered && ActionDuration == DURATION_ETHERNAL)return true;
+						if ((NewT >= SingleTimePoint) & (ActionDuration < 0 || NewT <= SingleTimePoint+ActionDuration))
 						{
 							Triggered = true;
 							T = NewT;
@@ -94,6 +94,7 @@ namespace DataViewer
 					ActionStarted = false;
 					return false;
 				}
+				if(ActionDuration == DURATION_ETHERNAL)return true;
 				if(NewT-T <= ActionDuration)return true;
 				else
 				{

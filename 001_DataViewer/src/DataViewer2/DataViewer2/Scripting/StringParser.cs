@@ -44,6 +44,10 @@ public class StringParser
         bool flag = true;
         foreach (string str3 in strArray3)
         {
+            if (Array.IndexOf(strArray2, str3) == -1)
+            {
+                flag = false;
+            }
         }
 
         return flag;
@@ -219,7 +223,12 @@ public class StringParser
         }
         if (Start < Src.Length)
         {
-            return Src.IndexOf(word, Start) + word.Length;
+            int index = Src.IndexOf(word, Start);
+            if (index == -1)
+            {
+                return -1;
+            }
+            return index + word.Length;
         }
         return -1;
     }
@@ -284,7 +293,7 @@ public class StringParser
             if (num2 < num3)
             {
                 str = str.Remove(num2, (num3 - num2) + Right.Length);
-                num = num3;
+                num = num2;
             }
             else
             {
