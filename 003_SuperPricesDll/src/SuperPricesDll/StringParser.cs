@@ -20,6 +20,7 @@ namespace SuperPricesDll
                 System.IO.Stream resStream = response.GetResponseStream();
                 System.IO.StreamReader reader = new System.IO.StreamReader(resStream);
                 string res = reader.ReadToEnd();
+                response.Close();
                 return res;
             }
             catch(System.Exception)
