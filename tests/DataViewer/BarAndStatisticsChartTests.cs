@@ -69,6 +69,13 @@ namespace Tests.DataViewerTests
 			bc.Redraw(500, 400);
 			Assert.True(Count(bc.FullBmp, Color.FromArgb(0, 255, 0)) > 100);
 
+			bc.ShowTopSeries(1, true);
+			Assert.Equal(new[] { false, false, true }, new[] { ((SeriesViewOptions)bc.sviewoptions[0]).Show, ((SeriesViewOptions)bc.sviewoptions[1]).Show, ((SeriesViewOptions)bc.sviewoptions[2]).Show });
+			string file = Path.GetTempFileName() + ".bmp";
+			bc.SaveAsImage(file);
+			using (Bitmap saved = new Bitmap(file)) Assert.Equal(500, saved.Width);
+			File.Delete(file);
+
 			SeriesCollection uneven = ThreeSeries();
 			uneven.Series(1).RemovePoint(5);
 			BarChart ub = new BarChart(uneven, 300, 300);

@@ -221,5 +221,44 @@ namespace Tests.DataViewerTests
 		{
 			Assert.Equal(60, new Time().ToSecondUnits("Sat Jan 1 2000 00:01:00"));
 		}
+
+		[Fact]
+		public void OtherOperationsWithAValue()
+		{
+			DataSeries s = Series(1.26, 2.71, 3.14, 4.5, 5.2, 6.7, 7.1, 8.9, 9.4, 10.2, 11.8, 12.3);
+			Assert.Equal(1.3, Run(Calculation.ID_ROUND_TO, s, 1).DataPoint(0).y, 9);
+			Assert.Equal(6, Run(Calculation.ID_DECIMATE, s, 2).PointsCount);
+			DataSeries av = Run(Calculation.ID_AVERAGE_OF, Series(1, 2, 3, 4), 4);
+			Assert.Equal(2.5, av.DataPoint(0).y, 9);
+			DataSeries sd = Run(Calculation.ID_STDDEV_OF, Series(2, 4, 4, 4, 5, 5, 7, 9), 8);
+			Assert.Equal(2, sd.DataPoint(0).y, 9);
+			Assert.Equal(2.0 / 3, Run(Calculation.ID_LIN_DIFF, Series(0, 1, 2, 3, 4, 5), 3).DataPoint(0).y, 9);
+			foreach (int id in new[] { Calculation.ID_SM_BRAREVEL_2, Calculation.ID_BRAREVEL_NOISE_FILTER, Calculation.ID_COV })
+				Assert.True(Run(id, s, 4).PointsCount > 0);
+		}
+
+		[Fact]
+		public void OtherOneSeriesOperations()
+		{
+			DataSeries s = Series(1, 3, 2, 40, 3, 5);
+			Assert.Equal(12, Run(Calculation.ID_DUPLICATE, s).PointsCount);
+			Assert.Equal(new double[] { 1, 3, 4, 5 }, Ys(Run(Calculation.ID_FILTER_RAW_DATA, Series(1, 3, -50, 5))));
+			Assert.Equal(54, Run(Calculation.ID_SUM_ALL, s).DataPoint(0).y, 9);
+			Assert.Equal(6, Run(Calculation.ID_PTDEV, s).PointsCount);
+			DataSeries bars = Run(Calculation.ID_TOBARCHART, s);
+			Assert.Equal(10, bars.PointsCount);
+			Assert.Equal(new double[] { 1, 3, 2, 40, 3 }, Ys(Run(Calculation.ID_BARTODATACHART, bars)));
+			Assert.InRange(Run(Calculation.ID_COMPENSATIONPT, Series(-3, -1, 1, 3)).DataPoint(0).y, 1, 2);
+			Assert.Equal(-1, Run(Calculation.ID_COMPENSATIONPT, Series(1, 2)).DataPoint(0).y);
+			Assert.True(Run(Calculation.ID_FREQUENCY, s).PointsCount > 0);
+
+			DataSeries a = Series(0, 1, 0, 1, 0, 1, 0, 1), b = Series(0, 1, 0, 1, 0, 1, 0, 1);
+			DataSeries cc = (DataSeries)new Calculation(Calculation.ID_CROSS_CO, a, b).Result;
+			Assert.Equal(1, cc.DataPoint(cc.PointsCount / 2).y, 9);
+
+			SeriesCollection sc = new SeriesCollection();
+			sc.AddSeriesNoTrim(Series(1, 2, 3));
+			Assert.Equal(new double[] { 2, 4, 6 }, Ys(new Calculations().DoCalc(Calculation.ID_ADD, sc, Series(1, 2, 3)).Series(0)));
+		}
 	}
 }

@@ -204,5 +204,67 @@ namespace Tests.DataViewerTests
 			c.Redraw();
 			Assert.False(SamePixels(without, c.FullBmp));
 		}
+
+		[Fact]
+		public void SeriesAreAddedMovedAveragedAndUnified()
+		{
+			DataChart c = Chart();
+			c.Redraw();
+			int[] before = RowsOf(c.FullBmp, Color.FromArgb(0, 255, 0), 600 - c.ListBmp.Width);
+			c.MoveSeries(1, 40);
+			c.Redraw();
+			Assert.NotEqual(before[0], RowsOf(c.FullBmp, Color.FromArgb(0, 255, 0), 600 - c.ListBmp.Width)[0]);
+			c.Normalize();
+			c.SetYScale(0, 0.5);
+			Assert.Equal(0.5, c.GetYScale(0));
+
+			c.UpdateMousePos(300, 200);
+			c.Redraw();
+			Assert.InRange(c.MouseYValue, 10, 30);
+			Assert.InRange(c.MouseXValue, new Time().ToSecondUnits(Start), new Time().ToSecondUnits(Start.AddMinutes(49)));
+
+			c.AddSeries(new DataSeries(c.Data.Series(0).Points, "copy"));
+			c.AverageSeries(new System.Collections.ArrayList { 0, 2 });
+			Assert.Equal(6, c.Data.SeriesCount);
+			Assert.Equal(6, c.EventsData.SeriesCount);
+			Assert.Equal(c.Data.Series(0).DataPoint(3).y, c.Data.Series(3).DataPoint(3).y, 6);
+			c.SelectTopNumber(2, true);
+			c.UnifySeries();
+			Assert.Equal(100, c.Data.Series(6).PointsCount);
+			c.cviewoptions.AutoArrangeSeries = true;
+			c.Redraw();
+
+			Bitmap line = new Bitmap(600, 400);
+			c.RedrawWithTimeLine(Start.AddMinutes(25), ref line);
+			Assert.NotEqual(0, c.GetScreenXFromDataValue(Start.AddMinutes(25)));
+			c.SplitTo(Start.AddMinutes(10), Start.AddMinutes(19));
+			Assert.Equal(10, c.Data.Series(0).PointsCount);
+			Assert.Equal(Start.AddMinutes(10), c.DataRange()[0]);
+		}
+
+		[Fact]
+		public void ViewOptionsAndEventsAreSavedAndCloned()
+		{
+			ChartViewOptions o = new ChartViewOptions();
+			o.SetColorStyle(ChartViewOptions.ST_COLD_FLOURESCENT);
+			Assert.Equal(Color.White.ToArgb(), o.BackColor.ToArgb());
+			o.ChartUnits = "kg";
+			o.RoundToDecimals = 5;
+			MemoryStream ms = new MemoryStream();
+			o.SaveToStream(new BinaryWriter(ms));
+			new ExpEvent(1234, 7, "rain", false).SaveToStream(new BinaryWriter(ms));
+			ms.Position = 0;
+			ChartViewOptions back = new ChartViewOptions();
+			BinaryReader br = new BinaryReader(ms);
+			back.ReadFromStream(br);
+			Assert.Equal("kg", back.ChartUnits);
+			Assert.Equal(5, back.RoundToDecimals);
+			Assert.Equal(Color.White.ToArgb(), back.BackColor.ToArgb());
+			ExpEvent ev = new ExpEvent(br);
+			Assert.Equal("rain", ev.Desc);
+			Assert.Equal(1234, ev.AtTime);
+			Assert.False(ev.IsNorth);
+			Assert.Equal("kg", o.Clone().ChartUnits);
+		}
 	}
 }

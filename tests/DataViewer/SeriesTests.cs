@@ -150,8 +150,14 @@ namespace Tests.DataViewerTests
 			Assert.Equal(new double[] { 100, 101, 102 }, Xs(shifted.Series(1)));
 			Assert.Equal(3, xs.Series(0).PointsCount);
 
+			sc.SetXMode(0);
+			sc.Imprint();
+			Assert.True(sc.Imprinted);
+			Assert.Equal(new double[] { 10, 20, 30 }, Xs(sc.Series(1)));
+			sc.ToRelativeTime();
+			Assert.Equal(0, sc.Series(1).StartTime);
 			sc.ToPointsOrder();
-			Assert.Equal(0, sc.Series(0).DataPoint(0).x);
+			Assert.Equal(new double[] { 0, 1, 2 }, Xs(sc.Series(1)));
 		}
 
 		[Fact]
