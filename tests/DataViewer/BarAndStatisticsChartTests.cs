@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using DataViewer;
 using Xunit;
+using static Tests.DataViewerTests.Helpers;
 
 namespace Tests.DataViewerTests
 {
@@ -33,15 +34,6 @@ namespace Tests.DataViewerTests
 				for (int x = 0; x < b.Width; x++)
 					if (b.GetPixel(x, y).ToArgb() == c.ToArgb()) n++;
 			return n;
-		}
-
-		static bool SamePixels(Bitmap a, Bitmap b)
-		{
-			if (a.Width != b.Width || a.Height != b.Height) return false;
-			for (int y = 0; y < a.Height; y++)
-				for (int x = 0; x < a.Width; x++)
-					if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
-			return true;
 		}
 
 		static StatisticsChart FromValues()

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using DataViewer;
 using Xunit;
+using static Tests.DataViewerTests.Helpers;
 
 namespace Tests.DataViewerTests
 {
@@ -23,20 +24,6 @@ namespace Tests.DataViewerTests
 
 		static DataSeries Run(int id, DataSeries s, double v) { return (DataSeries)new Calculation(id, s, v).Result; }
 		static DataSeries Run(int id, DataSeries s) { return (DataSeries)new Calculation(id, s).Result; }
-
-		static double[] Ys(DataSeries s)
-		{
-			double[] r = new double[s.PointsCount];
-			for (int i = 0; i < r.Length; i++) r[i] = s.DataPoint(i).y;
-			return r;
-		}
-
-		static double[] Xs(DataSeries s)
-		{
-			double[] r = new double[s.PointsCount];
-			for (int i = 0; i < r.Length; i++) r[i] = s.DataPoint(i).x;
-			return r;
-		}
 
 		[Fact]
 		public void ArithmeticByAConstantAndBetweenSeries()

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using DataViewer;
 using Xunit;
+using static Tests.DataViewerTests.Helpers;
 
 namespace Tests.DataViewerTests
 {
@@ -48,15 +49,6 @@ namespace Tests.DataViewerTests
 						break;
 					}
 			return first < 0 ? null : new[] { first, last };
-		}
-
-		static bool SamePixels(Bitmap a, Bitmap b)
-		{
-			if (a.Width != b.Width || a.Height != b.Height) return false;
-			for (int y = 0; y < a.Height; y++)
-				for (int x = 0; x < a.Width; x++)
-					if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
-			return true;
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System.IO;
 using DataViewer;
 using Xunit;
+using static Tests.DataViewerTests.Helpers;
 
 namespace Tests.DataViewerTests
 {
@@ -11,20 +12,6 @@ namespace Tests.DataViewerTests
 			DataPoint[] p = new DataPoint[count];
 			for (int i = 0; i < count; i++) p[i] = new DataPoint(x0 + i * step, x0 + i * step);
 			return new DataSeries(p, name);
-		}
-
-		static double[] Ys(DataSeries s)
-		{
-			double[] r = new double[s.PointsCount];
-			for (int i = 0; i < r.Length; i++) r[i] = s.DataPoint(i).y;
-			return r;
-		}
-
-		static double[] Xs(DataSeries s)
-		{
-			double[] r = new double[s.PointsCount];
-			for (int i = 0; i < r.Length; i++) r[i] = s.DataPoint(i).x;
-			return r;
 		}
 
 		[Fact]
