@@ -230,6 +230,7 @@ namespace DataViewer
                 _XData[i] = (double)i;
 
             StartTime = 0;
+            TimeUnit = 1;
         }
         /// <summary>
         /// Create a Data series from the specified data points
@@ -417,7 +418,7 @@ namespace DataViewer
             try
             {
                 ArrayList tempYData = new ArrayList(),tempXData = new ArrayList();
-                ArrayList tempOrig = new ArrayList();
+                ArrayList tempOrig = new ArrayList(),tempText = new ArrayList(),tempText2 = new ArrayList(),tempObjects = new ArrayList();
 
 
 
@@ -426,11 +427,17 @@ namespace DataViewer
                     tempYData.Add((double)_YData[(int)positions[i]]);
                     tempXData.Add((double)_XData[(int)positions[i]]);
                     tempOrig.Add( (bool)_Original[(int)positions[i]] );
+                    tempText.Add(_Text[(int)positions[i]]);
+                    tempText2.Add(_Text2[(int)positions[i]]);
+                    tempObjects.Add(_Objects[(int)positions[i]]);
                 }
 
                 _XData = tempXData;
                 _YData = tempYData;
                 _Original = tempOrig;
+                _Text = tempText;
+                _Text2 = tempText2;
+                _Objects = tempObjects;
             }
             catch(Exception)
             {
@@ -584,8 +591,8 @@ namespace DataViewer
         {
             for(int i=0;i<this.PointsCount-1;i++)
             {
-                if( (int)(double)_XData[i] +(int)StartTime <= atTime
-                    && (int)(double)_XData[i+1] +(int)StartTime >= atTime)
+                if( (int)((double)_XData[i]*TimeUnit) +(int)StartTime <= atTime
+                    && (int)((double)_XData[i+1]*TimeUnit) +(int)StartTime >= atTime)
                     return i;
             }
             return -1;

@@ -101,6 +101,8 @@ namespace Tests.DataViewerTests
 			Assert.Equal(0, Run(Calculation.ID_PT_DELTA, one).PointsCount);
 			Assert.Equal(0, Run(Calculation.ID_AVERAGE_OF, Series(1, 2), 0).PointsCount);
 			Assert.Equal(0, Run(Calculation.ID_SM_AVERAGE, Series(1, 2), 0).PointsCount);
+			Assert.Equal(0, Run(Calculation.ID_AVERAGE_KEEP_PTS, Series(1, 2), 0).PointsCount);
+			Assert.Equal(0, Run(Calculation.ID_STDDEV_OF, Series(1, 2), 0).PointsCount);
 			SeriesCollection sc = new SeriesCollection();
 			sc.AddSeriesNoTrim(one);
 			Assert.Equal(0, new Calculations().DoCalc(Calculation.ID_DIFF, sc).SeriesCount);

@@ -33,6 +33,7 @@ namespace Tests.DataViewerTests
 			DataSeries t = new DataSeries(new double[] { 5, 6, 7 }, 2, 100);
 			Assert.Equal(102, t.DataPointByX(2).x);
 			Assert.Equal(new double[] { 100, 102, 104 }, Xs(t));
+			Assert.Equal(103, new DataSeries(new double[] { 5, 6, 7, 8 }, 3, 100).DataPointByXNotSpec(104).x);
 		}
 
 		[Fact]
@@ -145,6 +146,19 @@ namespace Tests.DataViewerTests
 			Assert.Equal(0, sc.Series(1).StartTime);
 			sc.ToPointsOrder();
 			Assert.Equal(new double[] { 0, 1, 2 }, Xs(sc.Series(1)));
+			SeriesCollection units = new SeriesCollection();
+			units.AddSeriesNoTrim(new DataSeries(new double[] { 5, 6, 7 }, 3, 100));
+			units.ToPointsOrder();
+			Assert.Equal(new double[] { 0, 1, 2 }, Xs(units.Series(0)));
+
+			DataPoint[] p = new DataPoint[4];
+			for (int i = 0; i < 4; i++) p[i] = new DataPoint(i, i) { Text = "abcd".Substring(i, 1) };
+			SeriesCollection texts = new SeriesCollection();
+			texts.AddSeriesNoTrim(new DataSeries(new double[] { 30, 10, 40, 20 }));
+			texts.AddSeriesNoTrim(new DataSeries(p, "t"));
+			texts.SetXMode(0);
+			texts.SetXMode(SeriesCollection.TIME_AS_X);
+			for (int i = 0; i < 4; i++) Assert.Equal("abcd".Substring(i, 1), texts.Series(1).DataPoint(i).Text);
 		}
 
 		[Fact]

@@ -403,7 +403,7 @@ namespace DataViewer
 		public void SmAverageKeepPts()
 		{
 			DataPoint[] p = new DataPoint[_Series1.PointsCount];
-			if(_Value==0) return;
+			if(_Value==0) {_Result=new DataSeries(); return;}
 			int PointsPerBin = p.Length/(int)_Value;
 			int Remainder = p.Length % (int)_Value;
 			for(int i=0;i<PointsPerBin;i++)
