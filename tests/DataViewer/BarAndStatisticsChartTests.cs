@@ -36,6 +36,21 @@ namespace Tests.DataViewerTests
 			return n;
 		}
 
+		// separate runs of columns holding a colour
+		static int BarsOf(Bitmap b, Color c)
+		{
+			int n = 0;
+			bool before = false;
+			for (int x = 0; x < b.Width; x++)
+			{
+				bool has = false;
+				for (int y = 0; y < b.Height && !has; y++) has = b.GetPixel(x, y).ToArgb() == c.ToArgb();
+				if (has && !before) n++;
+				before = has;
+			}
+			return n;
+		}
+
 		static StatisticsChart FromValues()
 		{
 			DataSeries values = new DataSeries(new double[] { 3, 1, 2, 5 });
@@ -68,12 +83,15 @@ namespace Tests.DataViewerTests
 			using (Bitmap saved = new Bitmap(file)) Assert.Equal(500, saved.Width);
 			File.Delete(file);
 
-			SeriesCollection uneven = ThreeSeries();
-			uneven.Series(1).RemovePoint(5);
-			BarChart ub = new BarChart(uneven, 300, 300);
+			SeriesCollection uneven = new SeriesCollection("uneven");
+			uneven.AddSeriesNoTrim(new DataSeries(new double[] { 3, 3, 5, 5, 4, 4 }, 1, 0) { Name = "a" });
+			uneven.AddSeriesNoTrim(new DataSeries(new double[] { 6, 6, 2, 2 }, 1, 0) { Name = "b" });
+			BarChart ub = new BarChart(uneven, 400, 300);
+			((SeriesViewOptions)ub.sviewoptions[0]).ViewColor = Color.FromArgb(255, 0, 0);
 			((SeriesViewOptions)ub.sviewoptions[1]).ViewColor = Color.FromArgb(0, 255, 0);
-			ub.Redraw(300, 300);
-			Assert.True(Count(ub.FullBmp, Color.FromArgb(0, 255, 0)) > 50);
+			ub.Redraw(400, 300);
+			Assert.Equal(3, BarsOf(ub.Bmp, Color.FromArgb(255, 0, 0)));
+			Assert.Equal(2, BarsOf(ub.Bmp, Color.FromArgb(0, 255, 0)));
 		}
 
 		[Fact]
@@ -196,6 +214,13 @@ namespace Tests.DataViewerTests
 			Assert.NotEqual(0, Math.Round(2e-6, o.NRoundToDecimals));
 			o.AdjustRoundToDecimals(3e-5, 3e-5);
 			Assert.Equal(3e-5, Math.Round(3e-5, o.NRoundToDecimals));
+
+			SeriesCollection tiny = new SeriesCollection();
+			tiny.AddSeriesNoTrim(new DataSeries(new double[] { 3e-12, 4e-12, 2e-12, 3.5e-12 }));
+			DataChart dc = new DataChart(tiny, 400, 300);
+			((SeriesViewOptions)dc.sviewoptions[0]).ViewColor = Color.FromArgb(255, 0, 0);
+			dc.Redraw();
+			Assert.True(Count(dc.Bmp, Color.FromArgb(255, 0, 0)) > 50);
 		}
 
 		[Fact]

@@ -120,6 +120,13 @@ namespace Tests.DataViewerTests
 			back.Open(new BinaryReader(ms));
 			Assert.Equal(2, back.sviewoptions.Count);
 			Assert.Single(back.Events);
+
+			DataChart three = Chart();
+			three.AddSeries(new DataSeries(new double[] { 1, 2 }));
+			ms.Position = 0;
+			three.Open(new BinaryReader(ms));
+			three.Redraw();
+			Assert.Equal("", three.GetEventAtPosition(0, 0));
 		}
 
 		[Fact]
@@ -195,6 +202,33 @@ namespace Tests.DataViewerTests
 			c.cviewoptions.DrawLineAtNil = true;
 			c.Redraw();
 			Assert.False(SamePixels(without, c.FullBmp));
+
+			SeriesCollection one = new SeriesCollection();
+			one.AddSeriesNoTrim(new DataSeries(new double[] { -5, 5, -2, 8 }));
+			DataChart z = new DataChart(one, 600, 300);
+			z.Redraw();
+			without = (Bitmap)z.Bmp.Clone();
+			z.cviewoptions.DrawLineAtNil = true;
+			z.Redraw();
+			int right = 0;
+			for (int y = 0; y < without.Height; y++)
+				for (int x = 0; x < without.Width; x++)
+					if (without.GetPixel(x, y) != z.Bmp.GetPixel(x, y)) right = Math.Max(right, x);
+			Assert.True(right >= z.Bmp.Width - z.cviewoptions.XOffset - 1);
+
+			z.cviewoptions._DisplayEvents = true;
+			z.cviewoptions.DrawEventsSimpleStyle = true;
+			z.Events.Add(new ExpEvent(2, 7, "rain", false));
+			z.Redraw();
+			DataChart clone = z.Clone();
+			clone.Redraw();
+			Assert.True(SamePixels(z.FullBmp, clone.FullBmp));
+			MemoryStream ms = new MemoryStream();
+			z.Save(new BinaryWriter(ms));
+			ms.Position = 0;
+			DataChart back = new DataChart(new BinaryReader(ms), 600, 300);
+			back.Redraw();
+			Assert.True(SamePixels(z.FullBmp, back.FullBmp));
 		}
 
 		[Fact]

@@ -970,7 +970,7 @@ namespace DataViewer
 				int XIndex = 0;
 				for(int j =0; j < SC2.SeriesCount; j++)
 				{
-					if (i < SC2.Series(j).PointsCount)
+					if (i < SC2.Series((int)((ArrayList)DrawPoints[i])[j]).PointsCount)
 					{
 						int CurrIndex = (int)((ArrayList)DrawPoints[i])[j];
 

@@ -199,6 +199,7 @@ namespace DataViewer
 			if (min<0.0000001 && min>=0.000000001) this.NRoundToDecimals = 9+this.RoundToDecimals; else
 			if (min<0.000000001 && min>=0.00000000001) this.NRoundToDecimals = 11+this.RoundToDecimals; else
 			if (min<0.00000000001 && min>=0.0000000000001) this.NRoundToDecimals = 13+this.RoundToDecimals;
+			if (this.NRoundToDecimals > 15) this.NRoundToDecimals = 15;
 	}
 
 		public bool DisplayLegendOutside
@@ -384,6 +385,7 @@ namespace DataViewer
 			result.ViewLastSeconds = this.ViewLastSeconds;
 			result.DrawEventsSimpleStyle = this.DrawEventsSimpleStyle;
 			result.DrawEventsComplexStyle = this.DrawEventsComplexStyle;
+			result.DrawLineAtNil = this.DrawLineAtNil;
 			return result;
 		}
 
@@ -466,6 +468,9 @@ namespace DataViewer
 				bwriter.Write(this._DisplayStValues);
 				bwriter.Write(this._DisplayLegendOutside);
 				bwriter.Write(this.StatsLinesColor.ToArgb());
+				bwriter.Write(this.DrawLineAtNil);
+				bwriter.Write(this.DrawEventsSimpleStyle);
+				bwriter.Write(this.DrawEventsComplexStyle);
 
 				bwriter.Flush();
 			}
@@ -619,6 +624,9 @@ namespace DataViewer
 				this._DisplayStValues = breader.ReadBoolean();
 				this._DisplayLegendOutside = breader.ReadBoolean();
 				this.StatsLinesColor = Color.FromArgb(breader.ReadInt32());
+				this.DrawLineAtNil = breader.ReadBoolean();
+				this.DrawEventsSimpleStyle = breader.ReadBoolean();
+				this.DrawEventsComplexStyle = breader.ReadBoolean();
 			}
 			catch(Exception)
 			{

@@ -1270,6 +1270,7 @@ namespace DataViewer
 			{
 				this.Events.Add(new ExpEvent(breader));
 			}
+			FillEventsData();
 		}
 		
 		public void Open(string FileName)
@@ -3568,7 +3569,7 @@ namespace DataViewer
 				{
 					double ss = System.Math.Abs(min.dataP.y);
 					int interp = min.scrP.Y + (int)((double)(ss*(max.scrP.Y - min.scrP.Y))/(min.dataP.y - max.dataP.y));
-					g.DrawLine(pen, cviewoptions.XOffset, interp, this.ChartWidth - cviewoptions.XOffset, interp);
+					g.DrawLine(pen, cviewoptions.XOffset, interp, this.Bmp.Width - cviewoptions.XOffset, interp);
 				}
 				
 				if(cviewoptions.OneScaleForAll || index == Selected)
