@@ -47,6 +47,41 @@ namespace Tests.Network
 			server.EndServer();
 		}
 
+		static bool Got(System.Collections.ArrayList received, string text, int id)
+		{
+			return Program.WaitFor(() => { lock (received.SyncRoot) foreach (TextComm c in received) if (c.Text == text && c.Connection.sID == id) return true; return false; });
+		}
+
+		[Fact]
+		public void TwoClientsKeepTheirOwnIdsWhenTheFirstLeaves()
+		{
+			int port;
+			TextServer server = StartServer(out port);
+			TextClient a = Connect(port);
+			TextClient b = Connect(port);
+			Assert.Equal(1, a.Connection.sID);
+			Assert.Equal(2, b.Connection.sID);
+
+			a.SendComm(new TextComm("from a"));
+			b.SendComm(new TextComm("from b"));
+			Assert.True(Got(server.Received, "from a", 1));
+			Assert.True(Got(server.Received, "from b", 2));
+			server.SendComm(new TextComm("to b") { Connection = b.Connection }, 2);
+			server.SendComm(new TextComm("to a") { Connection = a.Connection }, 1);
+			Assert.True(Got(b.Received, "to b", 2));
+			Assert.True(Got(a.Received, "to a", 1));
+			Assert.Single(a.Received);
+
+			a.DisconnectClient();
+			Assert.True(Program.WaitFor(() => server.Connections.Count == 1));
+			Assert.Equal(2, ((MachineConnection)server.Connections[0]).sID);
+			server.SendComm(new TextComm("still here") { Connection = b.Connection }, 2);
+			Assert.True(Got(b.Received, "still here", 2));
+			b.SendComm(new TextComm("b again"));
+			Assert.True(Got(server.Received, "b again", 2));
+			server.EndServer();
+		}
+
 		[Fact]
 		public void ClientDisconnectRemovesItsConnection()
 		{

@@ -145,7 +145,7 @@ namespace NConnection
 						if(!ssocket.Connected) return ;
 
 						ArrayList removeComms = new ArrayList();
-						if(ToBeSent.Count > 0 && ((NToBeSentConn)ToBeSent[0]).SocketID == (int)socketIndex)
+						if(ToBeSent.Count > 0 && ((NToBeSentConn)ToBeSent[0]).SocketID == Sockets.IndexOf(ssocket))
 						{
 							SendNComm(((NToBeSentConn)ToBeSent[0]).Conn,ssocket);
 							ToBeSent.RemoveAt(0);
@@ -154,8 +154,6 @@ namespace NConnection
 						{
 							SendDisconnect(ssocket);
 							ssocket.Disconnect(false);
-							Sockets.RemoveAt((int)socketIndex);
-							Connections.RemoveAt((int)socketIndex);
 						
 							return;
 						}
@@ -170,8 +168,8 @@ namespace NConnection
 					if(Disconnect || loop)
 					{
 						ssocket.Disconnect(false);
-						Sockets.RemoveAt((int)socketIndex);
-						Connections.RemoveAt((int)socketIndex);
+						Connections.RemoveAt(Sockets.IndexOf(ssocket));
+						Sockets.Remove(ssocket);
 						return;
 					}
 					stream = new NetworkStream(ssocket);
@@ -191,7 +189,7 @@ namespace NConnection
 			NComm conncomm = new NComm();
 			conncomm.OP = NComm.OP_TRANSFER_CONNECTION;
 			conncomm.Connection = new MachineConnection("", ssocket.RemoteEndPoint.ToString(), Index);
-			SendComm(conncomm, Sockets.Count-1);
+			SendComm(conncomm, Index);
 			Connections.Add(conncomm.Connection);
 		}
 
