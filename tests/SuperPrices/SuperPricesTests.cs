@@ -211,6 +211,8 @@ namespace Tests.SuperPrices
 			Assert.Equal(new[] { 2001, 2003 }, new[] { (int)t.Rows[0]["ID"], (int)t.Rows[1]["ID"] });
 			t = adapter.GetSQLTable("Products", "ID>0" + db.AddToCommandSuperFilter(false, false, true, true, true, false), "", false).Tables[0];
 			Assert.Equal(2, t.Rows.Count);
+			t = adapter.GetSQLTable("Products", db.AddToCommandSuperFilter(false, true, true, true, true, false), "ID", false).Tables[0];
+			Assert.Equal(new[] { 2001, 2003 }, new[] { (int)t.Rows[0]["ID"], (int)t.Rows[1]["ID"] });
 		}
 
 		[Fact]

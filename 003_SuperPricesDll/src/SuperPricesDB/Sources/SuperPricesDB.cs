@@ -278,7 +278,7 @@ namespace SuperPricesDll
             }
               
             if (NoEnd)
-                CommandAdd = CommandAdd.Replace("AND", "");
+                CommandAdd = new System.Text.RegularExpressions.Regex("AND").Replace(CommandAdd, "", 1);
             return CommandAdd;
 
         }
