@@ -970,9 +970,9 @@ namespace DataViewer
 				int XIndex = 0;
 				for(int j =0; j < SC2.SeriesCount; j++)
 				{
-					if (i < SC2.Series((int)((ArrayList)DrawPoints[i])[j]).PointsCount)
+					int CurrIndex = (int)((ArrayList)DrawPoints[i])[j];
+					if (i < SC2.Series(CurrIndex).PointsCount)
 					{
-						int CurrIndex = (int)((ArrayList)DrawPoints[i])[j];
 
 						if (((SeriesViewOptions)sviewoptions[CurrIndex]).Show==false || ((SeriesViewOptions)sviewoptions[CurrIndex]).YStdevOfSeries!=-1 || ((SeriesViewOptions)sviewoptions[CurrIndex]).XStdevOfSeries!=-1 || i+1 >= SC2.Series(CurrIndex).PointsCount)
 							continue;
