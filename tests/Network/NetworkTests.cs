@@ -29,11 +29,13 @@ namespace Tests.Network
 		{
 			int port;
 			TextServer server = StartServer(out port);
-			TextClient client = Connect(port);
+			TextClient client = new TextClient("127.0.0.1", port);
+			client.SendComm(new TextComm("ping"));
+			Assert.Equal("", client.Connect());
+			Assert.True(Program.WaitFor(() => client.Connection != null));
 			Assert.Equal(1, client.Connection.sID);
 			Assert.Equal(1, ((MachineConnection)server.Connections[0]).sID);
 
-			client.SendComm(new TextComm("ping"));
 			Assert.True(Program.WaitFor(() => server.Received.Count == 1));
 			TextComm got = (TextComm)server.Received[0];
 			Assert.Equal("ping", got.Text);
@@ -66,6 +68,7 @@ namespace Tests.Network
 			b.SendComm(new TextComm("from b"));
 			Assert.True(Got(server.Received, "from a", 1));
 			Assert.True(Got(server.Received, "from b", 2));
+			server.SendComm(new TextComm("to nobody") { Connection = b.Connection }, 9);
 			server.SendComm(new TextComm("to b") { Connection = b.Connection }, 2);
 			server.SendComm(new TextComm("to a") { Connection = a.Connection }, 1);
 			Assert.True(Got(b.Received, "to b", 2));

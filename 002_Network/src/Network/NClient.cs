@@ -48,7 +48,7 @@ namespace NConnection
 
 		public void SendComm(object comm)
 		{
-			ToBeSent.Add(comm);	
+			lock(ToBeSent) ToBeSent.Add(comm);	
 		}
 
 		protected virtual void SendNComm(object comm)
@@ -82,7 +82,7 @@ namespace NConnection
 						return;
 					}
 
-					if(ToBeSent.Count >0)
+					lock(ToBeSent) if(ToBeSent.Count >0 && Connection != null)
 					{
 						SendNComm(ToBeSent[0]);
 						ToBeSent.RemoveAt(0);
@@ -101,6 +101,7 @@ namespace NConnection
 			catch (System.Exception ex)
 			{
 				if(OnError != null) OnError(ex.ToString());
+				if(!Connected) break;
 			}	
 		}
 			}
@@ -137,7 +138,7 @@ namespace NConnection
 		public void DisconnectClient()
 		{
 			Disconnect = true;
-			timer.Dispose();
+			if(timer != null) timer.Dispose();
 		}
 
 		public string Connect()

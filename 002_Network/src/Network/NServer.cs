@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Collections;
 using System.Threading;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace NConnection
 {
@@ -60,12 +61,12 @@ namespace NConnection
 				if(conn.sID == index) break;
 				k++;
 			}
-			ToBeSent.Add(new NToBeSentConn(comm,k));
+			lock(ToBeSent) ToBeSent.Add(new NToBeSentConn(comm,k));
 		}
 
 		public void SendComm(object comm)
 		{
-			ToBeSent.Add(new NToBeSentConn(comm, 0));	
+			lock(ToBeSent) ToBeSent.Add(new NToBeSentConn(comm, 0));	
 		}
 		
 		public void Start(int Port)
@@ -145,10 +146,16 @@ namespace NConnection
 						if(!ssocket.Connected) return ;
 
 						ArrayList removeComms = new ArrayList();
-						if(ToBeSent.Count > 0 && ((NToBeSentConn)ToBeSent[0]).SocketID == Sockets.IndexOf(ssocket))
+						lock(ToBeSent)
 						{
-							SendNComm(((NToBeSentConn)ToBeSent[0]).Conn,ssocket);
-							ToBeSent.RemoveAt(0);
+							// sends for this socket, and drops sends for a position no socket holds, so that none blocks the queue
+							foreach(NToBeSentConn toBeSent in ToBeSent)
+								if(toBeSent.SocketID == Sockets.IndexOf(ssocket) || toBeSent.SocketID >= Sockets.Count) removeComms.Add(toBeSent);
+							foreach(NToBeSentConn toBeSent in removeComms)
+							{
+								if(toBeSent.SocketID == Sockets.IndexOf(ssocket)) SendNComm(toBeSent.Conn,ssocket);
+								ToBeSent.Remove(toBeSent);
+							}
 						}
 						if(Disconnect || loop)
 						{
@@ -168,8 +175,7 @@ namespace NConnection
 					if(Disconnect || loop)
 					{
 						ssocket.Disconnect(false);
-						Connections.RemoveAt(Sockets.IndexOf(ssocket));
-						Sockets.Remove(ssocket);
+						RemoveSocket(ssocket);
 						return;
 					}
 					stream = new NetworkStream(ssocket);
@@ -181,6 +187,20 @@ namespace NConnection
 			{
 				if(OnError != null) OnError(ex.ToString());
 			}
+			finally
+			{
+				if(RemoveSocket(ssocket)) ssocket.Close();
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		private bool RemoveSocket(System.Net.Sockets.Socket ssocket)
+		{
+			int index = Sockets.IndexOf(ssocket);
+			if(index < 0) return false;
+			Connections.RemoveAt(index);
+			Sockets.RemoveAt(index);
+			return true;
 		}
 
 		public virtual void SendConnection(System.Net.Sockets.Socket ssocket, int Index)
@@ -193,8 +213,10 @@ namespace NConnection
 			Connections.Add(conncomm.Connection);
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public virtual void SendDisconnect(System.Net.Sockets.Socket ssocket)
 		{
+			if(!Sockets.Contains(ssocket)) return;
 			NComm msgComm = new NComm();
 			msgComm.OP = NComm.OP_CLIENT_DISCONNECT;
 			msgComm.Connection = new MachineConnection("", "", 12);
