@@ -82,7 +82,7 @@ namespace Tests.SuperPrices
 			Assert.Equal(2002, (int)t.Rows[0]["ID"]);
 			Assert.Equal("x", (string)t.Rows[0]["ImageURL"]);
 			Assert.IsType<float>(t.Rows[0]["PriceMega"]);
-			Assert.Null(adapter.GetSQLTable("NoSuchTable", "", "", false));
+			Assert.Contains("nosuchtable", Assert.ThrowsAny<Exception>(() => adapter.CreateDataSet(new ArrayList { "NoSuchTable" })).Message.ToLower());
 
 			LSQLAdapter withPassword = new LSQLAdapter(fixture.Server, "SuperPrices", "superprices", "superprices");
 			Assert.Equal(3, withPassword.GetSQLTable("Products", "", "", false).Tables[0].Rows.Count);
@@ -229,6 +229,8 @@ namespace Tests.SuperPrices
 			int times;
 			float price;
 			Assert.False(db.TranslateSaleString("מבצע מיוחד", out times, out price));
+			Assert.False(db.TranslateSaleString("מבצע", out times, out price));
+			Assert.False(db.TranslateSaleString("קנה שלושה ב- 18", out times, out price));
 			string tagged = db.AddPriceToProduct(db.AddIDToProduct("חלב", 7), "5.9");
 			Assert.Equal("חלב[7]<5.9>", tagged);
 			Assert.Equal(7, db.GetIDFromProduct(tagged));
@@ -243,7 +245,7 @@ namespace Tests.SuperPrices
 			byte[] data = new byte[120];
 			for (int i = 0; i < data.Length; i++) data[i] = (byte)i;
 			Assert.Equal("", parser.SaveBinaryFile(file, data));
-			Assert.Equal(99, parser.OpenBinaryFile(file)[99]);
+			Assert.Equal(data, parser.OpenBinaryFile(file));
 			File.Delete(file);
 			Assert.Equal("", parser.OpenWepPage("http://market.zap.co.il/nothing.aspx"));
 		}

@@ -96,8 +96,9 @@ namespace SuperPricesDll
                 SqlConnection Connection = new SqlConnection(ConnectionString);
                 Connection.Open();
                 SqlCommand Cmd = new SqlCommand(Command, Connection);
-                int Output = Cmd.ExecuteNonQuery();
-                Connection.Close();
+                int Output;
+                try { Output = Cmd.ExecuteNonQuery(); }
+                finally { Connection.Close(); }
                 return (Output).ToString();
             }
             catch (Exception ex)
@@ -142,7 +143,7 @@ namespace SuperPricesDll
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
 
@@ -150,57 +151,69 @@ namespace SuperPricesDll
         {
             SqlConnection cnnPubs = new SqlConnection(ConnectionString);
             cnnPubs.Open();
-            SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
-            cmdTitle.CommandType = CommandType.StoredProcedure;
-            for (int i = 1; i <= parameters.Names.Count; i++)
+            try
             {
-                cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
-            }
-            SqlDataReader rdrPublisher = cmdTitle.ExecuteReader();
-            DataTable schemaTable = rdrPublisher.GetSchemaTable();
-            DataTable t = new DataTable();
-            for (int i = 1; i <= schemaTable.Rows.Count; i++)
-            {
-                DataColumn Column = new DataColumn((string)schemaTable.Rows[i - 1]["ColumnName"], (System.Type)schemaTable.Rows[i - 1]["DataType"]);
-                t.Columns.Add(Column);
-            }
-            while (rdrPublisher.Read())
-            {
-                System.Data.DataRow RowDR = t.NewRow();
-                for (int i = 1; i <= rdrPublisher.FieldCount; i++)
+                SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
+                cmdTitle.CommandType = CommandType.StoredProcedure;
+                for (int i = 1; i <= parameters.Names.Count; i++)
                 {
-                    RowDR[i - 1] = rdrPublisher.GetValue(i - 1);
+                    cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
                 }
-                t.Rows.Add(RowDR);
+                SqlDataReader rdrPublisher = cmdTitle.ExecuteReader();
+                DataTable schemaTable = rdrPublisher.GetSchemaTable();
+                DataTable t = new DataTable();
+                for (int i = 1; i <= schemaTable.Rows.Count; i++)
+                {
+                    DataColumn Column = new DataColumn((string)schemaTable.Rows[i - 1]["ColumnName"], (System.Type)schemaTable.Rows[i - 1]["DataType"]);
+                    t.Columns.Add(Column);
+                }
+                while (rdrPublisher.Read())
+                {
+                    System.Data.DataRow RowDR = t.NewRow();
+                    for (int i = 1; i <= rdrPublisher.FieldCount; i++)
+                    {
+                        RowDR[i - 1] = rdrPublisher.GetValue(i - 1);
+                    }
+                    t.Rows.Add(RowDR);
+                }
+                rdrPublisher.Close();
+                return t;
             }
-            rdrPublisher.Close();
-            cnnPubs.Close();
-            return t;
+            finally
+            {
+                cnnPubs.Close();
+            }
         }
 
         public void GetProcedureOutput(string ProcedureName, Parameters parameters) //returns the values
         {
             SqlConnection cnnPubs = new SqlConnection(ConnectionString);
             cnnPubs.Open();
-            SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
-            cmdTitle.CommandType = CommandType.StoredProcedure;
-            for (int i = 1; i <= parameters.Names.Count; i++)
+            try
             {
-                if (!(bool)parameters.Output[i - 1])
-                    cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
-                else
+                SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
+                cmdTitle.CommandType = CommandType.StoredProcedure;
+                for (int i = 1; i <= parameters.Names.Count; i++)
                 {
-                    cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], (SqlDbType)parameters.Types[i - 1]));
-                    cmdTitle.Parameters[cmdTitle.Parameters.Count - 1].Direction = ParameterDirection.Output;
+                    if (!(bool)parameters.Output[i - 1])
+                        cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
+                    else
+                    {
+                        cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], (SqlDbType)parameters.Types[i - 1]));
+                        cmdTitle.Parameters[cmdTitle.Parameters.Count - 1].Direction = ParameterDirection.Output;
+                    }
+                }
+                int Inserted = cmdTitle.ExecuteNonQuery();
+                for (int i = 1; i <= cmdTitle.Parameters.Count; i++)
+                {
+                    if ((bool)parameters.Output[i - 1])
+                        parameters.Values[i - 1] = cmdTitle.Parameters[i - 1].Value;
                 }
             }
-            int Inserted = cmdTitle.ExecuteNonQuery();
-            for (int i = 1; i <= cmdTitle.Parameters.Count; i++)
+            finally
             {
-                if ((bool)parameters.Output[i - 1])
-                    parameters.Values[i - 1] = cmdTitle.Parameters[i - 1].Value;
+                cnnPubs.Close();
             }
-            cnnPubs.Close();
         }
 
     }

@@ -16,12 +16,14 @@ namespace SuperPricesDll
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.UserAgent = "Mozilla/4.0 (compatible; MSIE 10.0; Windows NT 5.0; .NET CLR 1.1.4322)";
                 request.Method = "GET";
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                System.IO.Stream resStream = response.GetResponseStream();
-                System.IO.StreamReader reader = new System.IO.StreamReader(resStream);
-                string res = reader.ReadToEnd();
-                response.Close();
-                return res;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    System.IO.Stream resStream = response.GetResponseStream();
+                    System.IO.StreamReader reader = new System.IO.StreamReader(resStream);
+                    string res = reader.ReadToEnd();
+                    response.Close();
+                    return res;
+                }
             }
             catch(System.Exception)
             {
@@ -32,11 +34,13 @@ namespace SuperPricesDll
         public byte[] OpenBinaryFile(string FileName)
         {
             FileStream fsSource = File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            BinaryReader br = new BinaryReader(fsSource);
-            byte[] mas = new byte[100];
-            for (int i = 0; i < 100; i++) mas[i] = br.ReadByte();
-            br.Close();
-            return mas;
+            using (BinaryReader br = new BinaryReader(fsSource))
+            {
+                byte[] mas = new byte[fsSource.Length];
+                for (int i = 0; i < mas.Length; i++) mas[i] = br.ReadByte();
+                br.Close();
+                return mas;
+            }
         }
 
         public string SaveBinaryFile(string FileName,byte[] data)

@@ -162,10 +162,10 @@ namespace SuperPricesDll
             string[] secs = str.Split(Deli, StringSplitOptions.RemoveEmptyEntries);
             Times = 0;
             Price = 0;
-            if (secs.Length == 2)
+            if (secs.Length <= 2)
                 return false;
-            Times = int.Parse(secs[1]);
-            Price = float.Parse(secs[secs.Length-1]);
+            if (!int.TryParse(secs[1], out Times) || !float.TryParse(secs[secs.Length-1], out Price))
+                return false;
             return true;
         }
         public DataTable  CreateChosenTable()
@@ -367,15 +367,15 @@ namespace SuperPricesDll
             {
                 if (IsMega((string)v[i - 1]))
                 {
-                    megap = GetPrice((string)pr[i-1]);
+                    megap = Math.Max(GetPrice((string)pr[i-1]), 0);
                 }
                 if (IsSupersal((string)v[i-1]))
                 {
-                    supersalp = GetPrice((string)(pr[i-1]));
+                    supersalp = Math.Max(GetPrice((string)(pr[i-1])), 0);
                 }
                 if (IsRamiLevy((string)v[i-1]))
                 {
-                    levyp = GetPrice((string)(pr[i-1]));
+                    levyp = Math.Max(GetPrice((string)(pr[i-1])), 0);
                 }
             }
             string com="UPDATE PRODUCTS SET PRICEMEGA="+megap.ToString()+" WHERE ID="+Product;
@@ -475,7 +475,8 @@ namespace SuperPricesDll
                 aver += LevyP;
                 divs++;
             }
-            aver /= divs;
+            if (divs != 0)
+                aver /= divs;
             return aver;
         }
         public int GetSupermarketIndex(string txt)
