@@ -71,7 +71,11 @@ namespace DataViewer
         /// <returns>Cloned DataPoint</returns>
         public DataPoint Clone()
         {
-            return new DataPoint(x,y,Original);
+            DataPoint p = new DataPoint(x,y,Original);
+            p.Text = Text;
+            p.Text2 = Text2;
+            p.Obj = Obj;
+            return p;
         }
     }
 
@@ -375,6 +379,7 @@ namespace DataViewer
             }
             catch(Exception)
             {
+                throw;
             }
         }
 
@@ -406,6 +411,7 @@ namespace DataViewer
             }
             catch(Exception)
             {
+                throw;
             }
         }
 
@@ -732,7 +738,7 @@ namespace DataViewer
             }
             catch(Exception)
             {
-                return new DataPoint[] {};
+                throw;
             }
         }
 
@@ -744,15 +750,16 @@ namespace DataViewer
         /// <returns>a DataSeries</returns>
         public DataSeries CreateFromOffsets(double x1, double x2)
         {
-            int count =(int)((x2 - x1)/this.TimeUnit);
-            DataPoint[] points = new DataPoint[count];
+            int count =(int)((x2 - x1)/this.TimeUnit)+1;
+            ArrayList points = new ArrayList();
 
             for(int i=0;i<count;i++)
             {
-                points[i] = DataPointByX(x1 + (double)i*TimeUnit);
+                DataPoint p = DataPointByX(x1 + (double)i*TimeUnit);
+                if(p != null) points.Add(p);
             }
 
-            return new DataSeries(points);
+            return new DataSeries((DataPoint[])points.ToArray(typeof(DataPoint)));
         }
         /// <summary>
         /// Clones this DataSeries to a new DataSeries

@@ -78,7 +78,7 @@ namespace Tests.DataViewerTests
 
 			bc.ShowTopSeries(1, true);
 			Assert.Equal(new[] { false, false, true }, new[] { ((SeriesViewOptions)bc.sviewoptions[0]).Show, ((SeriesViewOptions)bc.sviewoptions[1]).Show, ((SeriesViewOptions)bc.sviewoptions[2]).Show });
-			string file = Path.GetTempFileName() + ".bmp";
+			string file = Path.GetTempFileName() + ".BMP";
 			bc.SaveAsImage(file);
 			using (Bitmap saved = new Bitmap(file)) Assert.Equal(500, saved.Width);
 			File.Delete(file);
@@ -92,6 +92,11 @@ namespace Tests.DataViewerTests
 			ub.Redraw(400, 300);
 			Assert.Equal(3, BarsOf(ub.Bmp, Color.FromArgb(255, 0, 0)));
 			Assert.Equal(2, BarsOf(ub.Bmp, Color.FromArgb(0, 255, 0)));
+			SeriesCollection single = new SeriesCollection("single");
+			single.AddSeriesNoTrim(new DataSeries(new double[] { 7 }) { Name = "one" });
+			BarChart sb = new BarChart(single, 400, 300);
+			sb.Redraw(400, 300);
+			Assert.True(sb.cviewoptions.IsSinglePointChart);
 		}
 
 		[Fact]
@@ -134,6 +139,20 @@ namespace Tests.DataViewerTests
 			Assert.True(((SeriesViewOptions)dback.sviewoptions[0]).AlwaysSoleScaled);
 			dback.Redraw();
 			Assert.True(SamePixels(dc.FullBmp, dback.FullBmp));
+
+			string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "chart");
+			Assert.ThrowsAny<IOException>(() => bc.Save(missing));
+			Assert.ThrowsAny<IOException>(() => st.SaveAs(missing));
+			Assert.ThrowsAny<IOException>(() => dc.Save(missing));
+			Assert.ThrowsAny<IOException>(() => new StatisticsChart(missing, 500, 400));
+			Assert.Throws<NotSupportedException>(() => bc.Save(new BinaryWriter(new MemoryStream(new byte[40]))));
+			Assert.Throws<NotSupportedException>(() => dc.Save(new BinaryWriter(new MemoryStream(new byte[40]))));
+			ms = new MemoryStream();
+			bc.Save(new BinaryWriter(ms));
+			Assert.Throws<EndOfStreamException>(() => new BarChart(new BinaryReader(new MemoryStream(ms.ToArray(), 0, 40)), 500, 400));
+			ms = new MemoryStream();
+			st.SaveAs(new BinaryWriter(ms));
+			Assert.Throws<EndOfStreamException>(() => new StatisticsChart(new BinaryReader(new MemoryStream(ms.ToArray(), 0, 40)), 500, 400));
 		}
 
 		[Fact]

@@ -129,6 +129,7 @@ namespace Tests.DataViewerTests
 			DiX[] r = { new DiX(0, 4 * 3600) };
 			Assert.Equal(new double[] { 10, 10 }, Ys((DataSeries)new Calculation(Calculation.ID_DIX_DELTA, s, r).Result));
 			Assert.Equal(new double[] { 20, 20 }, Ys((DataSeries)new Calculation(Calculation.ID_DELTA_SUM, s, new[] { r[0], new DiX(5 * 3600, 9 * 3600) }).Result));
+			Assert.Equal(0, ((DataSeries)new Calculation(Calculation.ID_DELTA_SUM, s, new[] { new DiX(0, 2 * 3600) }).Result).PointsCount);
 			Assert.Equal(new double[] { 20, 20 }, Ys((DataSeries)new Calculation(Calculation.ID_DELTA_NO_AVG, s, r).Result));
 			Assert.Equal(7, ((DataSeries)new Calculation(Calculation.ID_EXCLUDE_BETWEEN, s, r).Result).PointsCount);
 		}
@@ -153,6 +154,7 @@ namespace Tests.DataViewerTests
 			SeriesCollection avg = all.DoCalc(Calculations.ID_AVERAGE_AND_STDDEV, sc);
 			Assert.Equal(6, avg.SeriesCount);
 			Assert.Equal(40, avg.Series(3).DataPoint(1).y, 9);
+			Assert.Equal(40, all.DoCalc(Calculations.ID_AVERAGE_AND_STDDEV_BCHART, sc).Series(3).DataPoint(1).y, 9);
 			SeriesCollection trends = all.DoCalc(Calculations.ID_ADD_TRENDLINES, sc);
 			Assert.Equal(6, trends.SeriesCount);
 			Assert.Equal(new double[] { 16, 16, 16 }, Ys(all.DoCalc(Calculation.ID_ADD, sc, new double[] { 6, 4 }).Series(0)));
@@ -237,7 +239,8 @@ namespace Tests.DataViewerTests
 			DataSeries bars = Run(Calculation.ID_TOBARCHART, s);
 			Assert.Equal(10, bars.PointsCount);
 			Assert.Equal(new double[] { 1, 3, 2, 40, 3 }, Ys(Run(Calculation.ID_BARTODATACHART, bars)));
-			Assert.InRange(Run(Calculation.ID_COMPENSATIONPT, Series(-3, -1, 1, 3)).DataPoint(0).y, 1, 2);
+			Assert.Equal(1.5, Run(Calculation.ID_COMPENSATIONPT, Series(-3, -1, 1, 3)).DataPoint(0).y, 9);
+			Assert.Equal(1.25, Run(Calculation.ID_COMPENSATIONPT, Series(-3, -1, 3)).DataPoint(0).y, 9);
 			Assert.Equal(-1, Run(Calculation.ID_COMPENSATIONPT, Series(1, 2)).DataPoint(0).y);
 			Assert.True(Run(Calculation.ID_FREQUENCY, s).PointsCount > 0);
 

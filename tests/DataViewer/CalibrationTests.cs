@@ -32,6 +32,10 @@ namespace Tests.DataViewerTests
 			Assert.Equal(0, scaled.DataPoint(0).y, 6);
 			Assert.Equal(10, scaled.DataPoint(1).y, 6);
 			Assert.Equal(30, scaled.DataPoint(2).y, 6);
+			DataSeries lastApart = Steps();
+			lastApart.AddPoint(new DataPoint(12, 80));
+			scaled = new CalibCurve(lastApart, new double[] { 0, 10, 30 }, 5).ScaleSeries(new DataSeries(new double[] { 10, 20, 40 }));
+			Assert.Equal(new double[] { 0, 10, 30 }, new[] { scaled.DataPoint(0).y, scaled.DataPoint(1).y, scaled.DataPoint(2).y });
 		}
 
 		[Fact]

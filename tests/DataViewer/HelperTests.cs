@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -34,18 +35,24 @@ namespace Tests.DataViewerTests
 			Assert.InRange(contrast.GetPixel(15, 15).R, 50, 150);
 			Assert.Equal(255, contrast.GetPixel(30, 30).G);
 
+			Rectangle wide = new Rectangle(5, 5, 50, 10);
 			Bitmap layer = (Bitmap)new Calculation(Calculation.ID_LAYER, Picture(), all, true, false, false).Result;
 			Assert.Equal(Color.FromArgb(100, 0, 0).ToArgb(), layer.GetPixel(15, 15).ToArgb());
+			Assert.Equal(Color.FromArgb(100, 0, 0).ToArgb(), ((Bitmap)new Calculation(Calculation.ID_LAYER, Picture(), wide, true, false, false).Result).GetPixel(15, 10).ToArgb());
 
 			Bitmap three = (Bitmap)new Calculation(Calculation.ID_TRIPLIZE, Picture(), all, 0.5, 0.2).Result;
 			Assert.Equal(Color.Black.ToArgb(), three.GetPixel(15, 15).ToArgb());
 			Assert.Equal(Color.Gray.ToArgb(), three.GetPixel(30, 30).ToArgb());
 			Assert.Equal(Color.White.ToArgb(), three.GetPixel(1, 1).ToArgb());
+			Assert.Equal(Color.Black.ToArgb(), ((Bitmap)new Calculation(Calculation.ID_TRIPLIZE, Picture(), wide, 0.5, 0.2).Result).GetPixel(15, 10).ToArgb());
 
 			Rectangle found = (Rectangle)new Calculation(Calculation.ID_OBJECT_BOUNDS, Picture(), all, 30).Result;
 			Assert.True(found.IntersectsWith(new Rectangle(10, 10, 10, 10)));
 			object both = new Calculation(Calculation.ID_ALL, Picture(), all, true, true, true, 1, 0, 0, 0.2, 0.5, 30).Result;
 			Assert.IsType<Rectangle>(both);
+			Bitmap red = Picture();
+			new Calculation(Calculation.ID_ALL, red, all, true, false, false, 2, 0, 0, 0, 0, 30);
+			Assert.Equal(85, red.GetPixel(15, 15).G);
 		}
 
 		static double Now() { return new Time().ToSecondUnits(DateTime.Now); }
@@ -91,6 +98,7 @@ namespace Tests.DataViewerTests
 			Assert.Equal("one two", StringParser.ClearSpaces("one,  two."));
 			string file = Path.GetTempFileName();
 			StringParser.SaveTextFile(file, "line1\nline2");
+			Assert.ThrowsAny<IOException>(() => StringParser.SaveTextFile(Path.Combine(file, "missing", "f"), "x"));
 			Assert.Equal("line1 line2 ", StringParser.ClearHTML(StringParser.OpenTextFile(file)));
 			File.Delete(file);
 		}
@@ -109,6 +117,13 @@ namespace Tests.DataViewerTests
 			TResult[] r = t.GetSignificance(sc, 0, 5);
 			Assert.True(r[1].IsSignificant);
 			Assert.False(r[2].IsSignificant);
+
+			SeriesCollection bars = new SeriesCollection();
+			foreach (double y in new double[] { 10, 0.5, 10.5, 0.5 }) bars.AddSeriesNoTrim(new DataSeries(new double[] { y, y }));
+			ArrayList svo = new ArrayList();
+			for (int i = 0; i < 4; i++) svo.Add(new SeriesViewOptions { NumberInSeriesAverage = 10, _YStdevOfSeries = i % 2 == 1 ? i - 1 : -1 });
+			TResult vertical = ((TResult[])t.GetSignificance(bars, svo, 0, 5)[0])[2];
+			Assert.Equal(0.5 / Math.Sqrt(0.025 + 0.025), vertical.TValue, 9);
 		}
 
 		[Fact]
@@ -135,6 +150,9 @@ namespace Tests.DataViewerTests
 			Assert.Equal(5, spring.DataPoint(7).y, 3);
 			DataSeries step = new BrarevelSmooth(new DataSeries(new double[] { 500, 500, 500, 500, 1500, 1500, 1500, 1500 }), BrarevelSmooth.ST_1).Result;
 			Assert.InRange(step.DataPoint(4).y, 1000, 1600);
+			DataSeries dip = new BrarevelSmooth(new DataSeries(new double[] { 500, 500, 0, 500, 500, 500 }), BrarevelSmooth.ST_1).Result;
+			Assert.Equal(0, dip.DataPoint(2).y, 9);
+			Assert.InRange(dip.DataPoint(5).y, 400, 600);
 			Assert.Equal(1500, step.DataPoint(7).y, 0);
 		}
 	}

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using DataViewer;
 using Xunit;
@@ -62,6 +63,10 @@ namespace Tests.DataViewerTests
 			DataSeries single = new DataSeries(new DataPoint[] { one });
 			Assert.Equal("t2", single.DataPoint(0).Text2);
 			Assert.Equal("o", single.DataPoint(0).Obj);
+			Assert.Equal("t2", one.Clone().Text2);
+			Assert.Equal("o", one.Clone().Obj);
+			DataSeries gap = new DataSeries(new[] { new DataPoint(0, 0), new DataPoint(1, 1), new DataPoint(3, 3), new DataPoint(4, 4) });
+			Assert.Equal(new double[] { 1, 3 }, Xs(gap.CreateFromOffsets(1, 3)));
 		}
 
 		[Fact]
@@ -89,6 +94,11 @@ namespace Tests.DataViewerTests
 				fromFile.ReadFromFileStream(br);
 			File.Delete(file);
 			Assert.True(fromFile.Series(1).Equals(sc.Series(1)));
+			Assert.ThrowsAny<IOException>(() => sc.SaveToFile(Path.Combine(file, "missing", "c")));
+			Assert.Throws<NotSupportedException>(() => sc.Series(0).SaveToFileStream(new BinaryWriter(new MemoryStream(new byte[10]))));
+			ms = new MemoryStream();
+			sc.Series(0).SaveToFileStream(new BinaryWriter(ms));
+			Assert.Throws<EndOfStreamException>(() => new DataSeries(true).ReadFromFileStream(new BinaryReader(new MemoryStream(ms.ToArray(), 0, 20))));
 		}
 
 		[Fact]
@@ -179,6 +189,9 @@ namespace Tests.DataViewerTests
 			sc.AdjustPhaseM(a, b);
 			Assert.Equal(6, a.PointsCount);
 			Assert.Equal(4, b.PointsCount);
+			DataSeries early = new DataSeries(new double[] { 0, 2, 4 }, 2, 0), late = new DataSeries(new double[] { 1, 2 }, 2, 11);
+			Assert.True(System.Threading.Tasks.Task.Run(() => sc.AdjustPhaseM(early, late)).Wait(5000));
+			Assert.Equal(1, early.TimeUnit);
 		}
 
 		[Fact]

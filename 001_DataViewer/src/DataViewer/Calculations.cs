@@ -139,12 +139,16 @@ namespace DataViewer
 				//find shortest series count
 				ArrayList l=new ArrayList();
 				int cnt=0;
-				foreach(SeriesViewOptions op in sviewoptions){
-					if(op.Show){
-					 	l.Add((double)Data.Series(cnt).PointsCount);
-					 }
-					 cnt++;
-				}
+				if(sviewoptions!=null){
+					foreach(SeriesViewOptions op in sviewoptions){
+						if(op.Show){
+						 	l.Add((double)Data.Series(cnt).PointsCount);
+						 }
+						 cnt++;
+					}
+				}else
+					for(int i=0;i<Data.SeriesCount;i++)
+						l.Add((double)Data.Series(i).PointsCount);
 				DataSeries dataSeries=new DataSeries((double[])l.ToArray(typeof(double)));
 				
 				int pCount=(int)dataSeries.SmallestValue();
@@ -158,7 +162,7 @@ namespace DataViewer
 					ArrayList xvals=new ArrayList();
 					ArrayList yvals=new ArrayList();
 					for(int j=0;j<Data.SeriesCount;j++){
-					if(((SeriesViewOptions)sviewoptions[j]).Show){
+					if(sviewoptions==null||((SeriesViewOptions)sviewoptions[j]).Show){
 						yvals.Add(Data.Series(j).DataPoint(i).y);
 						xvals.Add(Data.Series(j).DataPoint(i).x);
 						sum+=Data.Series(j).DataPoint(i).y;
@@ -340,6 +344,8 @@ namespace DataViewer
 					return "Horyzontal MUL";
 				case ID_TANDEM_AVERAGE_BYPT:
 					return "Horyzontal AVERAGE Y";
+				case ID_TANDEM_AVERAGE_BYRANGE:
+					return "Horyzontal AVERAGE by range";
 				case ID_AVERAGE_AND_STDDEV:
 					return "Average and StddDev";
 				case ID_AVERAGE_STDDEV_ALL:

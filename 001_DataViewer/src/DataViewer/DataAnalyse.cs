@@ -590,7 +590,7 @@ namespace DataViewer
 				{
 					RSearch=RSeries; // must be best stddev because no other
 				}
-				double SD1=Std2.Series(RSearch).DataPoint(dp).y; // rays stddev is y axis value of the 2stddev series
+				double SD1=Math.Pow(Std2.Series(RSearch).DataPoint(dp).y,2); // rays variance: the square of the y axis value of the stddev series
 
 				double mx1=Std2.Series(RSeries).DataPoint(dp).y; // mw of r-ray
 
@@ -603,7 +603,7 @@ namespace DataViewer
 						{
 							double mx2=Std2.Series(i).DataPoint(dp).y; ///y is the avg value of rays	
 	
-							double SD2=Std2.Series(i_search).DataPoint(dp).y;
+							double SD2=Math.Pow(Std2.Series(i_search).DataPoint(dp).y,2);
 							double t=(Math.Abs(mx1-mx2)) / Math.Sqrt(SD2/((SeriesViewOptions)svo[i]).NumberInSeriesAverage+SD1/((SeriesViewOptions)svo[RSeries]).NumberInSeriesAverage); 
 							double dof=(double)((SeriesViewOptions)svo[i]).NumberInSeriesAverage+(double)((SeriesViewOptions)svo[RSeries]).NumberInSeriesAverage;
 							bool Signif=this.IsSignificant(t,Alpha_p_index,(int)(dof-2));

@@ -351,7 +351,7 @@ namespace DataViewer
         public void AdjustPhase(DataSeries First, DataSeries Second) //Assumed S1 TimeUnit < S2 TimeUnit
 		{
             if(IsSamePhase(First, Second)) {return;}
-            while(!IsSamePhase(First, Second))
+            while(!IsSamePhase(First, Second) && First.TimeUnit > 1)
             {
                 for(int i = 1; i < First.TimeUnit; i++)
                 {
@@ -579,6 +579,7 @@ namespace DataViewer
             }           
 			catch(Exception)
 			{
+				throw;
 			}
 		}
 		public void            ReadFromFileStream(BinaryReader breader)
@@ -597,19 +598,23 @@ namespace DataViewer
 			}
 			catch(Exception)
 			{
+				throw;
 			}
         }
 		public void          SaveToFile(string Filename)
 		{
 			try {
-					FileStream fs = File.Open(Filename, FileMode.Create);
-					BinaryWriter bw = new BinaryWriter(fs);
-					SaveToFileStream(bw);
-					bw.Flush();
-					bw.Close();
+					using(FileStream fs = File.Open(Filename, FileMode.Create))
+					{
+						BinaryWriter bw = new BinaryWriter(fs);
+						SaveToFileStream(bw);
+						bw.Flush();
+						bw.Close();
+					}
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 		}
 	}

@@ -270,7 +270,7 @@ namespace DataViewer
 		private void SmSG()
 		{
 			DataPoint[] p = new DataPoint[_Series1.PointsCount];
-			if(_Value < 3)_Value = 3;
+			if(_Value < 2)_Value = 2;
 			else if(_Value >12)_Value=12;
 			double s=0;
 			for(int i=0; i < _Value; i++)

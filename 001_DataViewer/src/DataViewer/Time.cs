@@ -133,7 +133,7 @@ namespace DataViewer
 					return i;
 				}
 			}
-			return 1;
+			return -1;
 		}
 		private string MonthString(int index)
 		{
@@ -229,9 +229,13 @@ namespace DataViewer
 
 		public void Act()
 		{
-			if(this.mass<0)
+			if(this.mass<=0)
 			{
 				this.mass=0;
+				// a massless spring rests at its equilibrium
+				Eq();
+				v=0;
+				return;
 			}
 			double Fg=(double)(this.mass)*(double)this.g;
 			double Fs=(-1)*(double)((double)this.k*(double)this.pos);

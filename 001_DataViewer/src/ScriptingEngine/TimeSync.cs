@@ -80,7 +80,7 @@ namespace DataViewer
 						double Tr = time.ToSecondUnits(t1);
 						if(NewT >= Tr && NewT-T >= 24*3600)
 						{
-							T = NewT;
+							T = Tr;
 							ActionStarted = true;
 							return true;
 						}

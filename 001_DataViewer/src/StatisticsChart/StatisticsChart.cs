@@ -200,6 +200,7 @@ namespace DataViewer
             Graphics g=Graphics.FromImage(b);
             g.DrawImage(Bmp,0,0);
             g.DrawImage(ListBmp,width-ListBmp.Width,0);
+            g.Dispose();
             FullBmp=b;
         }
 
@@ -382,7 +383,7 @@ namespace DataViewer
                         ret=(System.Drawing.Font)cviewoptions.LaddersFont.Clone();
                         return;
                     }
-                    if (cviewoptions.NUnitsFont.Size>2)
+                    if (ret.Size>2)
                     {
                         ret=new Font(cviewoptions.LaddersFont.Name,ret.Size-(float)1.1);
                         AdjustUnitsFontX(g,ref ret);
@@ -449,14 +450,17 @@ namespace DataViewer
         {
             try
             {
-                FileStream FS=File.OpenRead(Filename);
-                BinaryReader BR=new BinaryReader(FS);
-                LoadFromStream(BR);
-                BR.Close();
-                FS.Close();
+                using (FileStream FS=File.OpenRead(Filename))
+                {
+                    BinaryReader BR=new BinaryReader(FS);
+                    LoadFromStream(BR);
+                    BR.Close();
+                    FS.Close();
+                }
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
@@ -491,6 +495,7 @@ namespace DataViewer
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
@@ -498,13 +503,16 @@ namespace DataViewer
         {
             try
             {
-                FileStream FS=File.Open(FileName,FileMode.Create,FileAccess.ReadWrite,FileShare.ReadWrite);
-                BinaryWriter BW=new BinaryWriter(FS);
-                SaveAs(BW);
-                BW.Close();
+                using (FileStream FS=File.Open(FileName,FileMode.Create,FileAccess.ReadWrite,FileShare.ReadWrite))
+                {
+                    BinaryWriter BW=new BinaryWriter(FS);
+                    SaveAs(BW);
+                    BW.Close();
+                }
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 

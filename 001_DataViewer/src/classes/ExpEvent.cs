@@ -79,7 +79,11 @@ namespace DataViewer {
 
         public ExpEvent Clone()
         {
-            return new ExpEvent(this.AtTime, this.YPos, (string) this.Desc.Clone(), this.IsNorth);
+            ExpEvent evt = new ExpEvent(this.AtTime, this.YPos, (string) this.Desc.Clone(), this.IsNorth);
+            evt.SeriesIndex = this.SeriesIndex;
+            evt.Link = this.Link;
+            evt.Bounds = this.Bounds;
+            return evt;
         }
 
     }

@@ -530,11 +530,11 @@ namespace DataViewer
 
 					if (ChangeDivider<1)
 					{
-						CompPtSeries[0]=new DataPoint(1,negative.x+System.Math.Abs(xdelta)*ChangeDivider);
+						CompPtSeries[0]=new DataPoint(1,negative.x+System.Math.Abs(xdelta)*ChangeDivider/(1+ChangeDivider));
 					}
 					else
 					{
-						CompPtSeries[0]=new DataPoint(1,positive.x-System.Math.Abs(xdelta)*(1/ChangeDivider));
+						CompPtSeries[0]=new DataPoint(1,positive.x-System.Math.Abs(xdelta)*(1/ChangeDivider)/(1+1/ChangeDivider));
 					}
 					foundit=true;
 					break;

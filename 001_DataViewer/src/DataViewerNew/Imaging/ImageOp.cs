@@ -40,6 +40,10 @@ namespace DataViewer
             {
                 this.Bounds.Height = Bmp.Height - Bounds.Y - 1;
             }
+            if (Bounds.Right > Bmp.Width)
+            {
+                this.Bounds.Width = Bmp.Width - Bounds.X - 1;
+            }
             this.Med = Med;
             this.Low = Low;
             DoOp();
@@ -73,6 +77,10 @@ namespace DataViewer
             if (Bounds.Bottom > Bmp.Height)
             {
                 this.Bounds.Height = Bmp.Height - Bounds.Y - 1;
+            }
+            if (Bounds.Right > Bmp.Width)
+            {
+                this.Bounds.Width = Bmp.Width - Bounds.X - 1;
             }
             DoOp();
         }
@@ -257,6 +265,10 @@ namespace DataViewer
             double rdiv = ravg / 255;
             double gdiv = gavg / 255;
             double bdiv = bavg / 255;
+            // a channel that is all zero, e.g. turned off, adds nothing
+            if (rdiv == 0) rdiv = 1;
+            if (gdiv == 0) gdiv = 1;
+            if (bdiv == 0) bdiv = 1;
             if (Contrast == 1)
             {
                 rdiv = 1;
@@ -585,8 +597,6 @@ namespace DataViewer
                     al.Add(new DataPoint(i, pos));
                     al2.Add(new DataPoint(i, pos2));
                     al3.Add(new DataPoint(i, (pos + pos2) / 2));
-                    Bmp.SetPixel(pos, i, Color.Red);
-                    Bmp.SetPixel(pos2, i, Color.Red);
                 }
             }
 
@@ -605,6 +615,12 @@ namespace DataViewer
                     Bmp.SetPixel(i, poss, Color.AntiqueWhite);
                     Bmp.SetPixel(i, poss2, Color.AntiqueWhite);
                 }
+            }
+            // the row edges are marked once the columns are read
+            for (int i = 0; i < al.Count; i++)
+            {
+                Bmp.SetPixel((int)((DataPoint)al[i]).y, (int)((DataPoint)al[i]).x, Color.Red);
+                Bmp.SetPixel((int)((DataPoint)al2[i]).y, (int)((DataPoint)al2[i]).x, Color.Red);
             }
 
             DataSeries sp1 = new DataSeries((DataPoint[])al.ToArray(typeof(DataPoint)));

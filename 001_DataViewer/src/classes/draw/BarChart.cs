@@ -143,7 +143,7 @@ namespace DataViewer
 			if (Data.SeriesCount == 0 || Data.Series(0).PointsCount == 0)
 				return;
 			// it was a blank file
-			if (Data.Series(0).DataPoint(0).x == Data.Series(0).DataPoint(1).x)
+			if (Data.Series(0).PointsCount == 1 || Data.Series(0).DataPoint(0).x == Data.Series(0).DataPoint(1).x)
 				cviewoptions.IsSinglePointChart = true;
 			else 
 				cviewoptions.IsSinglePointChart = false;
@@ -472,6 +472,7 @@ namespace DataViewer
 						
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
@@ -479,14 +480,17 @@ namespace DataViewer
 		{
 			try 
 			{
-                FileStream fs = File.Open(FileName, FileMode.Create);
-				BinaryWriter bwriter = new BinaryWriter(fs);
-				Save(bwriter);
-				bwriter.Flush();
-				bwriter.Close();
+                using (FileStream fs = File.Open(FileName, FileMode.Create))
+				{
+					BinaryWriter bwriter = new BinaryWriter(fs);
+					Save(bwriter);
+					bwriter.Flush();
+					bwriter.Close();
+				}
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		public void Open(BinaryReader breader)
@@ -514,19 +518,23 @@ namespace DataViewer
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		public void Open(string FileName)
 		{
 			try 
 			{
-                FileStream fs = File.Open(FileName, FileMode.Open);
-				BinaryReader breader = new BinaryReader(fs);
-				Open(breader);
-				breader.Close();
+                using (FileStream fs = File.Open(FileName, FileMode.Open))
+				{
+					BinaryReader breader = new BinaryReader(fs);
+					Open(breader);
+					breader.Close();
+				}
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
@@ -605,7 +613,7 @@ namespace DataViewer
 					ret = (Font)cviewoptions.LaddersFont.Clone();
 					return;
 				}
-				if (cviewoptions.NUnitsFont.Size > 2)
+				if (ret.Size > 2)
 				{
 					ret = new Font(cviewoptions.LaddersFont.Name, ret.Size - 1.1f);
 					if (g.MeasureString(MLengthString, ret).Width > 250) AdjustUnitsFontX(g,ref ret);
@@ -782,6 +790,8 @@ namespace DataViewer
 			Graphics _Gtmp = Graphics.FromImage(_NewBmp);
 			_Gtmp.DrawImage(Bmp, 0,0);
 			_Gtmp.DrawImage(ListBmp, width-ListBmp.Width, 0);
+			_Gtmp.Dispose();
+			g.Dispose();
 			FullBmp = _NewBmp;
 		}
 
@@ -1414,17 +1424,19 @@ namespace DataViewer
 			{
 				cviewoptions.Highlight = false;
 				this.Redraw();
-                FileStream fs_Open = File.Open(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-				string ext = Path.GetExtension(filename);
-				if (ext.Equals(".bmp"))
-					FullBmp.Save(fs_Open, ImageFormat.Bmp);
-				else if (ext.Equals(".jpg"))
-					FullBmp.Save(fs_Open, ImageFormat.Jpeg);
-				else if (ext.Equals(".gif"))
-					FullBmp.Save(fs_Open, ImageFormat.Gif);
-				fs_Open.Close();
+                using (FileStream fs_Open = File.Open(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+				{
+					string ext = Path.GetExtension(filename).ToLower();
+					if (ext.Equals(".bmp"))
+						FullBmp.Save(fs_Open, ImageFormat.Bmp);
+					else if (ext.Equals(".jpg"))
+						FullBmp.Save(fs_Open, ImageFormat.Jpeg);
+					else if (ext.Equals(".gif"))
+						FullBmp.Save(fs_Open, ImageFormat.Gif);
+					fs_Open.Close();
+				}
 			}
-			catch (Exception) {}
+			catch (Exception) { throw; }
 
 
 		}

@@ -97,6 +97,7 @@ namespace DataViewer
         public void DeltaSum()
         {
             Delta();
+            if (_Result.PointsCount == 0) return;
             DataPoint[] dps = new DataPoint[2];
             double d = 0;
             for (int i = 0; i < _Result.PointsCount; i += 2)

@@ -189,7 +189,7 @@ namespace DataViewer
 				this.NRoundToDecimals = this.RoundToDecimals+3;
 				return;
 			}
-			if (min < 1000 && min>=100) this.NRoundToDecimals = this.RoundToDecimals-1; else
+			if (min>=100) this.NRoundToDecimals = this.RoundToDecimals-1; else
 			if (min<100 && min>=10) this.NRoundToDecimals = this.RoundToDecimals; else
 			if (min<10 && min >=1) this.NRoundToDecimals = 1+this.RoundToDecimals; else
 			if (min>=0.1 && min<1) this.NRoundToDecimals = 2+this.RoundToDecimals; else
@@ -476,6 +476,7 @@ namespace DataViewer
 			}
 			catch(Exception)
 			{
+				throw;
 			}
 		}
 

@@ -272,6 +272,7 @@ public class StringParser
         }
         catch (Exception)
         {
+            throw;
         }
     }
     public static string DeleteBetweenTags(string Left, string Right, string source)

@@ -160,6 +160,7 @@ namespace DataViewer
 			Graphics g = Graphics.FromImage(bmp);
 			g.DrawImage(Bmp,0,0);
 			g.DrawImage(ListBmp, width - ListBmp.Width, 0);
+			g.Dispose();
 			FullBmp = bmp;
 		}
 
@@ -176,6 +177,7 @@ namespace DataViewer
 			Graphics g = Graphics.FromImage(bmp);
 			g.DrawImage(Bmp,0,0);
 			g.DrawImage(ListBmp, width - ListBmp.Width, 0);
+			g.Dispose();
 			FullBmp = bmp;
 		}
 
@@ -238,7 +240,7 @@ namespace DataViewer
 					return;
 				}
 
-				if(cviewoptions.NUnitsFont.Size>2)
+				if(ret.Size>2)
 				{					
 				 	ret = new Font(cviewoptions.LaddersFont.Name, ret.Size-1.1f);
 					if(g.MeasureString(largest, ret).Width>250) AdjustUnitsFontX(g, ref ret);
@@ -1186,6 +1188,8 @@ namespace DataViewer
 			SeriesCollection sc = calc.DoCalc(1236, Data);
 			
 			Data = sc;
+			for(int i = 0; i<svocopy.Count; i++)
+				((SeriesViewOptions)sviewoptions[i]).Show = ((SeriesViewOptions)svocopy[i]).Show;
 		
 			SeriesViewOptions resultsvo = new SeriesViewOptions(RandomColor());
 			resultsvo.Name = Data.Series(Data.SeriesCount-3).Name;
@@ -1231,19 +1235,21 @@ namespace DataViewer
 				}
 			
 			}
-			catch (Exception){}
+			catch (Exception){ throw; }
 		}
 		
 		public void Save(string FileName)
 		{
 			try
 			{
-				FileStream ffile = File.Open(FileName, FileMode.Create);
-				BinaryWriter bw = new BinaryWriter(ffile);
-				Save(bw);
-				bw.Close();
+				using(FileStream ffile = File.Open(FileName, FileMode.Create))
+				{
+					BinaryWriter bw = new BinaryWriter(ffile);
+					Save(bw);
+					bw.Close();
+				}
   			}
-			catch (Exception){}
+			catch (Exception){ throw; }
 		}
 
 		public void Open(BinaryReader breader)
@@ -1275,10 +1281,12 @@ namespace DataViewer
 		
 		public void Open(string FileName)
 		{
-			FileStream ffile = File.Open(FileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
-			BinaryReader breader = new BinaryReader(ffile);
-			Open(breader);
-			breader.Close();
+			using(FileStream ffile = File.Open(FileName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+			{
+				BinaryReader breader = new BinaryReader(ffile);
+				Open(breader);
+				breader.Close();
+			}
 		}
 
 		public void SetYScale(int index, double value)
@@ -1468,7 +1476,7 @@ namespace DataViewer
 		public void SaveAsImage(string filename)
 		{
 			this.Redraw();
-			string ext = System.IO.Path.GetExtension(filename);
+			string ext = System.IO.Path.GetExtension(filename).ToLower();
 
 			if(ext.Equals(".bmp"))
 			{
@@ -1515,6 +1523,7 @@ namespace DataViewer
 					AutoTagsCalc();
 				}
 
+				if(g != null) g.Dispose();
 				g = Graphics.FromImage(Bmp);
 				
 				AdjustTitleFont(g);
@@ -2159,6 +2168,7 @@ namespace DataViewer
                     return;
                 }
 				DataSc = Data;
+				if(g != null) g.Dispose();
 				g = Graphics.FromImage(Bmp);
 
 				cviewoptions.YOffset = CalcChartYOffset(g);
@@ -2911,7 +2921,7 @@ namespace DataViewer
 
 		public SeriesViewOptions SVO(string SeriesName)
 		{
-			int index = 0;
+			int index = -1;
 			for(int i = 0 ; i<Data.SeriesCount; i++)
 			{
 				if(Data.Series(i).Name==SeriesName)
@@ -2948,6 +2958,7 @@ namespace DataViewer
 				}
 				
 				DataSc = Data;
+				if(g != null) g.Dispose();
 				g = Graphics.FromImage(Bmp);
 
 				cviewoptions.YOffset = CalcChartYOffset(g);
@@ -3755,6 +3766,7 @@ namespace DataViewer
 		
 		private void CalculateFonts(string Example)
 		{
+			if(g != null) g.Dispose();
 			g = Graphics.FromImage(Bmp);
 
 			switch(cviewoptions.XTagsMode)
@@ -4951,7 +4963,7 @@ namespace DataViewer
 				if(((SeriesViewOptions)sviewoptions[i]).Show && !((SeriesViewOptions)sviewoptions[i]).AlwaysSoleScaled && ((SeriesViewOptions)sviewoptions[i])._XStdevOfSeries==-1 && ((SeriesViewOptions)sviewoptions[i])._YStdevOfSeries == -1)
 				{
 					int pedi = FindYStddev(i);
-					
+					difma1 = 0;
 					if(pedi!=-1)
 					{
 						difma1+= Data.Series(pedi).BiggestValue();

@@ -37,18 +37,19 @@ namespace DataViewer
             double Sum2 = Series.Points[0].x;
             int Count = 1;
             ArrayList TakenPts = new ArrayList();
+            TakenPts.Add(Series.Points[0]);
             AllPts.Clear();
             double Diff = 0;
-            for (int i = 0; i < Series.PointsCount; i++)
+            for (int i = 1; i < Series.PointsCount; i++)
             {
                 double Aver = Sum/Count;
                 double Aver2 = Sum2 / Count;
                     Diff = Math.Abs((Series.Points[i].y - Aver) / Aver * 100);
-                if (i == Series.PointsCount - 1)
+                if (i == Series.PointsCount - 1 && !(Diff >= UnstPercent && Count > 1))
                 {
                     Ret.Add(Aver);
                     Ret2.Add(Aver2);
-                    if (AllPts.Count > 0) AllPts.Add(TakenPts);
+                    if (TakenPts.Count > 0) AllPts.Add(TakenPts);
                 }
                 if (Diff >= UnstPercent)
                 {
@@ -199,7 +200,7 @@ namespace DataViewer
 		}
 		public override DataSeries ScaleSeries(DataSeries series)
 		{
-			if(!double.IsInfinity(beta) && !double.IsInfinity(alpha))
+			if(!double.IsInfinity(beta) && !double.IsInfinity(alpha) && !double.IsNaN(beta))
 			{
 				Calculation c1 = new Calculation(Calculation.ID_MUL,series,beta);
 				Calculation c2 = new Calculation(Calculation.ID_ADD,(DataSeries)c1.Result,alpha);

@@ -20,13 +20,13 @@ namespace DataViewer
 			if(series == null)return;
 			this.series = series;
 			
-			int Count=  series.PointsCount/pts;
+			int Count=  (series.PointsCount+pts-1)/pts;
 			int Mod=series.PointsCount;
 			ArrayList al_res = new ArrayList();
 			for (int j = 0; j < Count; j++)
 			{				
 				ArrayList al_pts = new ArrayList();
-				for (int i = 0; i < pts; i++)
+				for (int i = 0; i < pts && j*pts+i < series.PointsCount; i++)
 				{
 					al_pts.Add(series.DataPoint(j*pts+i));
 				}
@@ -88,7 +88,7 @@ namespace DataViewer
 				Numerator += (Ser.DataPoint(i).y-ValuesAverage)*(User[i]-UserAverage);
 				Denominator += Math.Pow(User[i]-UserAverage,2);
 			}
-			beta = Numerator/Denominator;
+			beta = Denominator == 0 ? 0 : Numerator/Denominator;
 			alpha = ValuesAverage - beta*UserAverage;
 		}
 
