@@ -149,11 +149,12 @@ namespace NConnection
 						lock(ToBeSent)
 						{
 							// sends for this socket, and drops sends for a position no socket holds, so that none blocks the queue
+							int currentIndex = Sockets.IndexOf(ssocket);
 							foreach(NToBeSentConn toBeSent in ToBeSent)
-								if(toBeSent.SocketID == Sockets.IndexOf(ssocket) || toBeSent.SocketID >= Sockets.Count) removeComms.Add(toBeSent);
+								if(toBeSent.SocketID == currentIndex || toBeSent.SocketID >= Sockets.Count) removeComms.Add(toBeSent);
 							foreach(NToBeSentConn toBeSent in removeComms)
 							{
-								if(toBeSent.SocketID == Sockets.IndexOf(ssocket)) SendNComm(toBeSent.Conn,ssocket);
+								if(toBeSent.SocketID == currentIndex) SendNComm(toBeSent.Conn,ssocket);
 								ToBeSent.Remove(toBeSent);
 							}
 						}
