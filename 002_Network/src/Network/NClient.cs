@@ -120,10 +120,10 @@ namespace NConnection
 		{
 				NComm comm = new NComm();
 				comm.ReadFromStream(reader);
-				if(CommReceived != null && comm.OP != 25)
+				if(CommReceived != null && comm.OP != NComm.OP_TRANSFER_CONNECTION)
 					CommReceived(comm);
 
-				if(comm.OP == 25)
+				if(comm.OP == NComm.OP_TRANSFER_CONNECTION)
 				{
 					Connection =comm.Connection;
 				}

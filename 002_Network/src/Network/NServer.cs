@@ -137,7 +137,7 @@ namespace NConnection
 			try
 			{
 				NetworkStream stream = new NetworkStream(ssocket);
-				bool loop = false;
+				bool clientDisconnecting = false;
 				while(true )
 				{
 					while(!stream.DataAvailable)
@@ -158,7 +158,7 @@ namespace NConnection
 								ToBeSent.Remove(toBeSent);
 							}
 						}
-						if(Disconnect || loop)
+						if(Disconnect || clientDisconnecting)
 						{
 							SendDisconnect(ssocket);
 							ssocket.Disconnect(false);
@@ -172,8 +172,8 @@ namespace NConnection
 
 					BinaryReader reader = new BinaryReader(stream);
 
-					loop = ReadNComm(reader);
-					if(Disconnect || loop)
+					clientDisconnecting = ReadNComm(reader);
+					if(Disconnect || clientDisconnecting)
 					{
 						ssocket.Disconnect(false);
 						RemoveSocket(ssocket);
@@ -248,7 +248,6 @@ namespace NConnection
 			listener = null;
 			Disconnect = true;
 
-			int i =0;
 			foreach(System.Net.Sockets.Socket sock in Sockets.ToArray())
 			{
 				if(sock.Connected == true)
@@ -256,7 +255,6 @@ namespace NConnection
 					SendDisconnect(sock);
 					sock.Disconnect(false);
 				}
-				i++;
 			}
 			Connections.Clear();
 			Sockets.Clear();
