@@ -60,8 +60,7 @@ namespace SuperPricesDll
         //SQL commands.
         public string GetConnectionString(string Server, string Database)
         {
-            string ConnectionString = "Data Source=^;Initial Catalog=*;Integrated Security=True;";
-            string returner = ConnectionString;
+            string returner = "Data Source=^;Initial Catalog=*;Integrated Security=True;";
             returner = returner.Replace("^", Server);
             returner = returner.Replace("*", Database);
             return returner;
@@ -69,8 +68,7 @@ namespace SuperPricesDll
 
         public string GetConnectionString(string Server, string Database, string Username, string Password)
         {
-            string ConnectionString = "Server=^;Database=*;User Id=+; Password=~;";
-            string returner = ConnectionString;
+            string returner = "Server=^;Database=*;User Id=+; Password=~;";
             returner = returner.Replace("^", Server);
             returner = returner.Replace("*", Database);
             returner = returner.Replace("+", Username);
@@ -117,8 +115,7 @@ namespace SuperPricesDll
                 string SQLScript = "";
                 SQLScript += "SELECT * FROM " + Table;
                 SqlCommand Cmd;
-                int retval;
-                DataRow[] Text;
+                DataRow[] Rows;
                 if (select != "") SQLScript += " WHERE " + select;
                 if (sort != "") SQLScript += " ORDER BY " + sort;
                 if (!SavedDataset)
@@ -126,7 +123,7 @@ namespace SuperPricesDll
                     Connection = new SqlConnection(ConnectionString);
                     Cmd = new SqlCommand(SQLScript, Connection);
                     SqlDataAdapter.SelectCommand = Cmd;
-                    retval = SqlDataAdapter.Fill(DataSet);
+                    SqlDataAdapter.Fill(DataSet);
                     DataSet.Tables[0].TableName = Table;
                     if (DataSet == null)
                     {
@@ -135,8 +132,8 @@ namespace SuperPricesDll
                 }
                 else
                 {
-                    Text = DataBase.Tables[Table].Select(select, sort);
-                    DataSet.Merge(Text);
+                    Rows = DataBase.Tables[Table].Select(select, sort);
+                    DataSet.Merge(Rows);
                     return DataSet;
                 }
                 return DataSet;
@@ -149,70 +146,70 @@ namespace SuperPricesDll
 
         public DataTable GetProcedureSelect(string ProcedureName, Parameters parameters)
         {
-            SqlConnection cnnPubs = new SqlConnection(ConnectionString);
-            cnnPubs.Open();
+            SqlConnection Connection = new SqlConnection(ConnectionString);
+            Connection.Open();
             try
             {
-                SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
-                cmdTitle.CommandType = CommandType.StoredProcedure;
+                SqlCommand Cmd = new SqlCommand(ProcedureName, Connection);
+                Cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 1; i <= parameters.Names.Count; i++)
                 {
-                    cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
+                    Cmd.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
                 }
-                SqlDataReader rdrPublisher = cmdTitle.ExecuteReader();
-                DataTable schemaTable = rdrPublisher.GetSchemaTable();
+                SqlDataReader Reader = Cmd.ExecuteReader();
+                DataTable schemaTable = Reader.GetSchemaTable();
                 DataTable t = new DataTable();
                 for (int i = 1; i <= schemaTable.Rows.Count; i++)
                 {
                     DataColumn Column = new DataColumn((string)schemaTable.Rows[i - 1]["ColumnName"], (System.Type)schemaTable.Rows[i - 1]["DataType"]);
                     t.Columns.Add(Column);
                 }
-                while (rdrPublisher.Read())
+                while (Reader.Read())
                 {
                     System.Data.DataRow RowDR = t.NewRow();
-                    for (int i = 1; i <= rdrPublisher.FieldCount; i++)
+                    for (int i = 1; i <= Reader.FieldCount; i++)
                     {
-                        RowDR[i - 1] = rdrPublisher.GetValue(i - 1);
+                        RowDR[i - 1] = Reader.GetValue(i - 1);
                     }
                     t.Rows.Add(RowDR);
                 }
-                rdrPublisher.Close();
+                Reader.Close();
                 return t;
             }
             finally
             {
-                cnnPubs.Close();
+                Connection.Close();
             }
         }
 
         public void GetProcedureOutput(string ProcedureName, Parameters parameters) //returns the values
         {
-            SqlConnection cnnPubs = new SqlConnection(ConnectionString);
-            cnnPubs.Open();
+            SqlConnection Connection = new SqlConnection(ConnectionString);
+            Connection.Open();
             try
             {
-                SqlCommand cmdTitle = new SqlCommand(ProcedureName, cnnPubs);
-                cmdTitle.CommandType = CommandType.StoredProcedure;
+                SqlCommand Cmd = new SqlCommand(ProcedureName, Connection);
+                Cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 1; i <= parameters.Names.Count; i++)
                 {
                     if (!(bool)parameters.Output[i - 1])
-                        cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
+                        Cmd.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], parameters.Values[i - 1]));
                     else
                     {
-                        cmdTitle.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], (SqlDbType)parameters.Types[i - 1]));
-                        cmdTitle.Parameters[cmdTitle.Parameters.Count - 1].Direction = ParameterDirection.Output;
+                        Cmd.Parameters.Add(new SqlParameter("@" + (string)parameters.Names[i - 1], (SqlDbType)parameters.Types[i - 1]));
+                        Cmd.Parameters[Cmd.Parameters.Count - 1].Direction = ParameterDirection.Output;
                     }
                 }
-                int Inserted = cmdTitle.ExecuteNonQuery();
-                for (int i = 1; i <= cmdTitle.Parameters.Count; i++)
+                Cmd.ExecuteNonQuery();
+                for (int i = 1; i <= Cmd.Parameters.Count; i++)
                 {
                     if ((bool)parameters.Output[i - 1])
-                        parameters.Values[i - 1] = cmdTitle.Parameters[i - 1].Value;
+                        parameters.Values[i - 1] = Cmd.Parameters[i - 1].Value;
                 }
             }
             finally
             {
-                cnnPubs.Close();
+                Connection.Close();
             }
         }
 

@@ -36,10 +36,10 @@ namespace SuperPricesDll
             FileStream fsSource = File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             using (BinaryReader br = new BinaryReader(fsSource))
             {
-                byte[] mas = new byte[fsSource.Length];
-                for (int i = 0; i < mas.Length; i++) mas[i] = br.ReadByte();
+                byte[] bytes = new byte[fsSource.Length];
+                for (int i = 0; i < bytes.Length; i++) bytes[i] = br.ReadByte();
                 br.Close();
-                return mas;
+                return bytes;
             }
         }
 
@@ -70,14 +70,14 @@ namespace SuperPricesDll
         {
             int lastIndex=StartIndex;
             
-            ArrayList As = new ArrayList();
+            ArrayList found = new ArrayList();
             
             while (lastIndex<EndIndex)
             {
                 int leftIndex = ParseForWord(Left, source, lastIndex);
                 int rightIndex = 0;
                 if (leftIndex != -1) rightIndex = ParseForWord(Right, source, leftIndex + Left.Length);
-                if (leftIndex == -1 || rightIndex == -1) return As;
+                if (leftIndex == -1 || rightIndex == -1) return found;
                 if (leftIndex < rightIndex)
                 {
                     char[] Words = new char[rightIndex - leftIndex-Left.Length];
@@ -86,13 +86,13 @@ namespace SuperPricesDll
 
                     lastIndex = rightIndex;
 
-                    if (lastIndex < EndIndex) As.Add(new string(Words));
+                    if (lastIndex < EndIndex) found.Add(new string(Words));
                 }
                 else lastIndex++;
                 
 
             }
-            return As;
+            return found;
             
         }
 

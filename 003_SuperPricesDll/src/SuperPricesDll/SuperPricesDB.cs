@@ -53,8 +53,8 @@ namespace SuperPricesDll
         {
             DataSet dt = Adapter.GetSQLTable("Products", "ID=" + ID, "", true);
             DataRow[] rows = dt.Tables["Products"].Select();
-            string id = (string)rows[0]["Name"];
-            return id;
+            string name = (string)rows[0]["Name"];
+            return name;
         }
         public string CreatePriceString(float mega,float supersal,float levy)
         {
@@ -82,8 +82,8 @@ namespace SuperPricesDll
         }
         public void UpdateRowWithBestPrice(DataRow row, DataRow ProdRow, out float PriceMega, out float PriceSupersal, out float PriceRamiLevy, bool Mega, bool Supersal, bool RamiLevy)
         {
-            ArrayList ar = new ArrayList();
-            ArrayList ar1 = new ArrayList();
+            ArrayList names = new ArrayList();
+            ArrayList points = new ArrayList();
             float mega = 0;
             float supersal = 0;
             float levy = 0;
@@ -95,17 +95,17 @@ namespace SuperPricesDll
                 {
                     int times = 0;
                     float price = 0;
-                    bool b = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleMega"]), out times, out price);
-                    if (b)
+                    bool isSale = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleMega"]), out times, out price);
+                    if (isSale)
                     {
                         int Shares = (int)((float)row["Quantity"] / times);
                         float NewPrice = Shares * price + ((float)row["Quantity"] - Shares * times) * (float)ProdRow["PriceMega"];
                         Temp = NewPrice / (float)row["Quantity"];
                     }
                 }
-                ar.Add("מגה");
-                DataPoint p = new DataPoint(ar1.Count + 1, Temp);
-                ar1.Add(p);
+                names.Add("מגה");
+                DataPoint p = new DataPoint(points.Count + 1, Temp);
+                points.Add(p);
                 mega = Temp;
             }
             if ((float)ProdRow["PriceSupersal"] != 0 && Supersal)
@@ -115,17 +115,17 @@ namespace SuperPricesDll
                 {
                     int times = 0;
                     float price = 0;
-                    bool b = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleSupersal"]), out times, out price);
-                    if (b)
+                    bool isSale = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleSupersal"]), out times, out price);
+                    if (isSale)
                     {
                         int Shares = (int)((float)row["Quantity"] / times);
                         float NewPrice = Shares * price + ((float)row["Quantity"] - Shares * times) * (float)ProdRow["PriceSupersal"];
                         Temp = NewPrice / (float)row["Quantity"];
                     }
                 }
-                ar.Add("שופרסל");
-                DataPoint p = new DataPoint(ar1.Count + 1, Temp);
-                ar1.Add(p);
+                names.Add("שופרסל");
+                DataPoint p = new DataPoint(points.Count + 1, Temp);
+                points.Add(p);
                 supersal = Temp;
             }
             if ((float)ProdRow["PriceRamiLevy"] != 0&&RamiLevy)
@@ -135,8 +135,8 @@ namespace SuperPricesDll
                 {
                     int times = 0;
                     float price = 0;
-                    bool b = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleRamiLevy"]), out times, out price);
-                    if (b)
+                    bool isSale = TranslateSaleString(Adapter.Decode((string)ProdRow["SaleRamiLevy"]), out times, out price);
+                    if (isSale)
                     {
                         int Shares = (int)((float)row["Quantity"] / times);
                         float NewPrice = Shares * price + ((float)row["Quantity"] - Shares * times) * (float)ProdRow["PriceRamiLevy"];
@@ -144,22 +144,22 @@ namespace SuperPricesDll
 
                     }
                 }
-                ar.Add("רמי לוי");
-                DataPoint p = new DataPoint(ar1.Count + 1, Temp);
-                ar1.Add(p);
+                names.Add("רמי לוי");
+                DataPoint p = new DataPoint(points.Count + 1, Temp);
+                points.Add(p);
                 levy = Temp;
             }           
-            DataSeries ds = new DataSeries((DataPoint[])ar1.ToArray(typeof(DataPoint)));
+            DataSeries ds = new DataSeries((DataPoint[])points.ToArray(typeof(DataPoint)));
             row["Cheapest"] = ds.SmallestValue();
-            row["CheapestSupermarket"] = (string)ar[ds.Smallest()];
+            row["CheapestSupermarket"] = (string)names[ds.Smallest()];
             PriceMega = mega;
             PriceSupersal = supersal;
             PriceRamiLevy = levy;
         }
         public bool TranslateSaleString(string str, out int Times, out float Price)
         {
-            char[] Deli = { ' ', '-' };
-            string[] secs = str.Split(Deli, StringSplitOptions.RemoveEmptyEntries);
+            char[] Delimiters = { ' ', '-' };
+            string[] secs = str.Split(Delimiters, StringSplitOptions.RemoveEmptyEntries);
             Times = 0;
             Price = 0;
             if (secs.Length <= 2)
@@ -197,8 +197,7 @@ namespace SuperPricesDll
         } 
         public DataRow GetProductRow(int Product)
         {
-            DataSet ds = new DataSet();
-            ds = Adapter.GetSQLTable("Products","id="+Product,"",true);
+            DataSet ds = Adapter.GetSQLTable("Products","id="+Product,"",true);
             DataRow[] r = ds.Tables["Products"].Select();
             return r[0];
 
@@ -331,17 +330,17 @@ namespace SuperPricesDll
         }
         public void GetProductPrices(int Product)
         {
-            string weban = "http://market.zap.co.il/productcard.aspx?modelid=" + Product;
-            string doc = Parser.OpenWepPage(weban);
+            string address = "http://market.zap.co.il/productcard.aspx?modelid=" + Product;
+            string doc = Parser.OpenWepPage(address);
             if (doc == "")
             {
-                doc = Parser.OpenWepPage(weban);
+                doc = Parser.OpenWepPage(address);
                 if (doc == "")
                     return;
             }
             ArrayList tag = Parser.ReturnBetweenTags("<div class=\"prices\">", "<div class=\"bottom\">", doc);
-            ArrayList v = Parser.ReturnBetweenTags("<img id=\"img_SiteImage\"", "/>", (string)tag[0]);
-            ArrayList pr = Parser.ReturnBetweenTags("<span class=\"sprice\">", "</span>", (string)tag[0]);
+            ArrayList sites = Parser.ReturnBetweenTags("<img id=\"img_SiteImage\"", "/>", (string)tag[0]);
+            ArrayList prices = Parser.ReturnBetweenTags("<span class=\"sprice\">", "</span>", (string)tag[0]);
             ArrayList name = Parser.ReturnBetweenTags("<img id=\"uc_ProductDetails_img_ProdImage\" title=\"", "\" src=", doc);
             ArrayList img = Parser.ReturnBetweenTags("<img id=\"uc_ProductDetails_img_ProdImage\"", "style=", doc);
             string imgurl = "";
@@ -363,19 +362,19 @@ namespace SuperPricesDll
             else
                 unit = "ללא";
             float megap = 0, supersalp = 0, levyp = 0;
-            for (int i = 1; i < v.Count + 1; i++)
+            for (int i = 1; i < sites.Count + 1; i++)
             {
-                if (IsMega((string)v[i - 1]))
+                if (IsMega((string)sites[i - 1]))
                 {
-                    megap = Math.Max(GetPrice((string)pr[i-1]), 0);
+                    megap = Math.Max(GetPrice((string)prices[i-1]), 0);
                 }
-                if (IsSupersal((string)v[i-1]))
+                if (IsSupersal((string)sites[i-1]))
                 {
-                    supersalp = Math.Max(GetPrice((string)(pr[i-1])), 0);
+                    supersalp = Math.Max(GetPrice((string)prices[i-1]), 0);
                 }
-                if (IsRamiLevy((string)v[i-1]))
+                if (IsRamiLevy((string)sites[i-1]))
                 {
-                    levyp = Math.Max(GetPrice((string)(pr[i-1])), 0);
+                    levyp = Math.Max(GetPrice((string)prices[i-1]), 0);
                 }
             }
             string com="UPDATE PRODUCTS SET PRICEMEGA="+megap.ToString()+" WHERE ID="+Product;
@@ -412,27 +411,27 @@ namespace SuperPricesDll
         public void UpdateSalesForProduct(string Doc)
         {
             ArrayList arr = Parser.ReturnBetweenTags("<div class=\"ProductDetailsDiv\"", "<div class=\"bottom\">", Doc);
-            ArrayList artemp = Parser.ReturnBetweenTags("model=\"", "unit=", (string)arr[0]);
+            ArrayList modelTags = Parser.ReturnBetweenTags("model=\"", "unit=", (string)arr[0]);
             string[] Garb = { "\r", "\n", "\"" };
-            int ID = int.Parse(Parser.ClearOccurences((string)artemp[0], Garb));
+            int ID = int.Parse(Parser.ClearOccurences((string)modelTags[0], Garb));
             ArrayList prices = Parser.ReturnBetweenTags("<span class=\"sprice\">", "</div>", (string)arr[0]);
-            ArrayList imagesnames1 = Parser.ReturnBetweenTags("<div class=\"imgDiv\">", "</div>", (string)arr[0]);
+            ArrayList siteImages = Parser.ReturnBetweenTags("<div class=\"imgDiv\">", "</div>", (string)arr[0]);
             string Megasale="";
             string Supersalsale="";
             string Levysale ="";
 
-            for (int i = 1; i < imagesnames1.Count + 1; i++)
+            for (int i = 1; i < siteImages.Count + 1; i++)
             {
-                if (GetSupermarketIndex((string)imagesnames1[i-1]) == SUPER_MEGA)
+                if (GetSupermarketIndex((string)siteImages[i-1]) == SUPER_MEGA)
                 {
                     Megasale = GetSaleFromText((string)prices[i-1]);
 
                 }
-                else if (GetSupermarketIndex((string)imagesnames1[i-1]) == SUPER_SUPERSAL)
+                else if (GetSupermarketIndex((string)siteImages[i-1]) == SUPER_SUPERSAL)
                 {
                     Supersalsale = GetSaleFromText((string)prices[i-1]);
                 }
-                else if (GetSupermarketIndex((string)imagesnames1[i-1]) == SUPER_RAMI_LEVY)
+                else if (GetSupermarketIndex((string)siteImages[i-1]) == SUPER_RAMI_LEVY)
                 {
                     Levysale = GetSaleFromText((string)prices[i-1]);
                 }
