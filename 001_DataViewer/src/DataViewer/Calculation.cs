@@ -9,9 +9,9 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_OBJECT_BOUNDS:op=new ImageOp(Calculation.ID_INT , Bmp , Bounds,Sensitivity);break;
-				case ID_ENCONTRAST:op=new ImageOp(Calculation.ID_POW , Bmp , Bounds,Sensitivity);break;
-				case ID_BRIGHTNESS:op=new ImageOp(Calculation.ID_ADD , Bmp , Bounds,Sensitivity);break;
+				case ID_OBJECT_BOUNDS:op=new ImageOp(ImageOp.SPHERE_DIAMETER_AND_CENTER , Bmp , Bounds,Sensitivity);break;
+				case ID_ENCONTRAST:op=new ImageOp(ImageOp.ENCONTRAST , Bmp , Bounds,Sensitivity);break;
+				case ID_BRIGHTNESS:op=new ImageOp(ImageOp.BRIGHTNESS , Bmp , Bounds,Sensitivity);break;
 			}
 		}
 		public Calculation(int OpId, Bitmap Bmp , Rectangle Bounds,bool r,bool g,bool b ,	double Contrast, 
@@ -20,7 +20,7 @@ namespace DataViewer
 			OpID=OpId;
 			switch(OpID)
 			{
-				case ID_ALL: op=new ImageOp(ID_DIV , Bmp , Bounds,r,g,b,Contrast,Brightness1,Brightness2,low,high,Sensitivity);break;
+				case ID_ALL: op=new ImageOp(ImageOp.ALL , Bmp , Bounds,r,g,b,Contrast,Brightness1,Brightness2,low,high,Sensitivity);break;
 			}
 		}
 
@@ -29,7 +29,7 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_LAYER:op=new ImageOp(ID_SUB, bmp , R,G,B, Bounds);break;
+				case ID_LAYER:op=new ImageOp(ImageOp.LAYER, bmp , R,G,B, Bounds);break;
 			}
 		}
 		public Calculation(int OpID,Bitmap bmp , Rectangle Bounds,double Med, double Low)
@@ -37,7 +37,7 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_TRIPLIZE:op=new ImageOp( ID_MUL , bmp , Bounds , Med , Low);break;
+				case ID_TRIPLIZE:op=new ImageOp( ImageOp.TRIPLIZE , bmp , Bounds , Med , Low);break;
 			}
 		}
 		
@@ -46,31 +46,31 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_DIFF:op=new SelfOp( ID_DIFF , Series);break;
-				case ID_INT:op=new SelfOp( ID_INT , Series);break;
-				case ID_POW:op=new SelfOp( ID_POW , Series);break;
+				case ID_DIFF:op=new SelfOp( SelfOp.DIFF , Series);break;
+				case ID_INT:op=new SelfOp( SelfOp.INT , Series);break;
+				case ID_POW:op=new SelfOp( SelfOp.POW , Series);break;
 					
-				case ID_SUM_ALL:op=new SelfOp(ID_EQUALIZE , Series);break;
-				case ID_SUM:op=new ConstantOp( ID_SM_BRAREVEL , Series);break;
-				case ID_AVERAGE:op=new ConstantOp( ID_LIN_DIFF , Series);break;
-				case ID_PTDEV:op=new SelfOp(31, Series);break;
-				case ID_FILTER_RAW_DATA:op=new SelfOp( ID_FILTER_RAW_DATA , Series);break;
+				case ID_SUM_ALL:op=new SelfOp(SelfOp.SUM_ALL , Series);break;
+				case ID_SUM:op=new ConstantOp( ConstantOp.SUM , Series);break;
+				case ID_AVERAGE:op=new ConstantOp( ConstantOp.AVERAGE , Series);break;
+				case ID_PTDEV:op=new SelfOp(SelfOp.PTDEV, Series);break;
+				case ID_FILTER_RAW_DATA:op=new SelfOp( SelfOp.FILTER_SPIKES , Series);break;
 					
-				case ID_REGRESSION_LINE:op=new SelfOp( ID_SM_SG , Series);break;
-				case ID_DUPLICATE:op=new SelfOp( ID_DELTA_NO_AVG , Series);break;
-				case ID_TOBARCHART:op=new SelfOp( ID_REGRESSIZE , Series);break;
-				case ID_BARTODATACHART:op=new SelfOp( ID_SG_DERIVATIVE , Series);break;
-				case ID_COMPENSATIONPT:op=new SelfOp( ID_ROUND_TO , Series);break;
-				case ID_PT_DELTA:op=new SelfOp( ID_REGRESSION_LINE , Series);break;
-				case ID_SQRT:op=new SelfOp( ID_DUPLICATE , Series);break;
-				case ID_ABS:op=new SelfOp(290 , Series);break;
-				case ID_FREQUENCY:op=new SelfOp( ID_EXPO_FIT , Series);break;
+				case ID_REGRESSION_LINE:op=new SelfOp( SelfOp.REGRESSION_LINE , Series);break;
+				case ID_DUPLICATE:op=new SelfOp( SelfOp.DUPLICATE , Series);break;
+				case ID_TOBARCHART:op=new SelfOp( SelfOp.TOBARCHART , Series);break;
+				case ID_BARTODATACHART:op=new SelfOp( SelfOp.BARTODATACHART , Series);break;
+				case ID_COMPENSATIONPT:op=new SelfOp( SelfOp.COMPENSATIONPT , Series);break;
+				case ID_PT_DELTA:op=new SelfOp( SelfOp.PTDELTA , Series);break;
+				case ID_SQRT:op=new SelfOp( SelfOp.SQRT , Series);break;
+				case ID_ABS:op=new SelfOp(SelfOp.ABS , Series);break;
+				case ID_FREQUENCY:op=new SelfOp( SelfOp.FREQUENCY , Series);break;
 
-				case ID_PEAKS:op=new SelfOp( ID_PEAKS , Series);break;
-				case ID_LOWER_PEAKS:op=new SelfOp( 1000 , Series);break;
-				case ID_HIGHER_PEAKS:op=new SelfOp( 1100 , Series);break;
-				case ID_AVERAGE_PEAK_AMPLITUDE:op=new SelfOp( 1300 , Series);break;
-				case ID_AVERAGE_PEAK_PHASE:op=new SelfOp( 1400 , Series);break;
+				case ID_PEAKS:op=new SelfOp( SelfOp.ALL_PEAKS , Series);break;
+				case ID_LOWER_PEAKS:op=new SelfOp( SelfOp.NEGATIVE_PEAKS , Series);break;
+				case ID_HIGHER_PEAKS:op=new SelfOp( SelfOp.POSITIVE_PEAKS , Series);break;
+				case ID_AVERAGE_PEAK_AMPLITUDE:op=new SelfOp( SelfOp.AVERAGE_PEAK_AMPLITUDE , Series);break;
+				case ID_AVERAGE_PEAK_PHASE:op=new SelfOp( SelfOp.AVERAGE_PEAK_PHASE , Series);break;
 				case Op.SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL:op=new SelfOp( Op.SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL , Series);break;
 
 
@@ -81,7 +81,7 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_EXPO_FIT:op=new ComplexOp(ID_INT , Series , Divs , Rgs);break;
+				case ID_EXPO_FIT:op=new ComplexOp(ComplexOp.EXPO_FIT , Series , Divs , Rgs);break;
 			}
 		}
 		public Calculation(int OpID, DataSeries Series,double Value)
@@ -89,32 +89,32 @@ namespace DataViewer
 			this.OpID=OpID;
 			switch(OpID)
 			{
-				case ID_ADD: op=new SingleOp( ID_ADD, Series, Value); break;
-				case ID_SUB: op=new SingleOp( ID_SUB, Series, Value); break;
-				case ID_MUL: op=new SingleOp( ID_MUL, Series, Value);break;
-				case ID_DIV: op=new SingleOp( ID_DIV,Series , Value);break;
+				case ID_ADD: op=new SingleOp( SingleOp.ADD, Series, Value); break;
+				case ID_SUB: op=new SingleOp( SingleOp.SUB, Series, Value); break;
+				case ID_MUL: op=new SingleOp( SingleOp.MUL, Series, Value);break;
+				case ID_DIV: op=new SingleOp( SingleOp.DIV,Series , Value);break;
 					
-				case ID_SM_AVERAGE:op=new SingleOp( ID_SUM, Series, Value); break;
-				case ID_SM_M_AVERAGE:op=new SingleOp( ID_AVERAGE, Series, Value); break;
-				case ID_SM_BRAREVEL:op=new SingleOp( ID_SM_M_AVERAGE, Series, Value); break;
-				case ID_SM_BRAREVEL_2:op=new SingleOp( ID_SM_BRAREVEL_2, Series, Value); break;
-				case ID_AVERAGE_KEEP_PTS:op=new SingleOp( ID_AVERAGE_KEEP_PTS, Series, Value); break;
-				case ID_LIN_DIFF:op=new SingleOp( ID_SM_BRAREVEL, Series, Value); break;
-				case ID_AVERAGE_OF:op=new SingleOp( ID_LIN_DIFF, Series, Value); break;
-				case ID_STDDEV_OF:op=new SingleOp( ID_DIX_DELTA, Series, Value); break;
-				case ID_SM_SG:op=new SingleOp( ID_SM_SG, Series, Value); break;
+				case ID_SM_AVERAGE:op=new SingleOp( SingleOp.SM_AVERAGE, Series, Value); break;
+				case ID_SM_M_AVERAGE:op=new SingleOp( SingleOp.SM_M_AVERAGE, Series, Value); break;
+				case ID_SM_BRAREVEL:op=new SingleOp( SingleOp.SM_BRAREVEL, Series, Value); break;
+				case ID_SM_BRAREVEL_2:op=new SingleOp( SingleOp.SM_BRAREVEL_2, Series, Value); break;
+				case ID_AVERAGE_KEEP_PTS:op=new SingleOp( SingleOp.SM_AVERAGE_KEEP_PTS, Series, Value); break;
+				case ID_LIN_DIFF:op=new SingleOp( SingleOp.LIN_DIFF, Series, Value); break;
+				case ID_AVERAGE_OF:op=new SingleOp( SingleOp.AVERAGE_OF, Series, Value); break;
+				case ID_STDDEV_OF:op=new SingleOp( SingleOp.STDDEV_OF, Series, Value); break;
+				case ID_SM_SG:op=new SingleOp( SingleOp.SM_SG, Series, Value); break;
 
-				case ID_REGRESSIZE:op=new SingleOp( ID_DELTA_NO_AVG , Series , Value);break;
-				case ID_SG_DERIVATIVE:op=new SingleOp( ID_REGRESSIZE , Series , Value);break;
-				case ID_ROUND_TO:op=new SingleOp( ID_SG_DERIVATIVE , Series , Value);break;
-				case ID_DECIMATE:op=new SingleOp( 290 , Series, Value);break;
-				case ID_BRAREVEL_NOISE_FILTER:op=new SingleOp( ID_DECIMATE , Series, Value);break;
-				case ID_COV:op=new SingleOp( 310 , Series , Value);break;
+				case ID_REGRESSIZE:op=new SingleOp( SingleOp.SM_REGRESSIZE , Series , Value);break;
+				case ID_SG_DERIVATIVE:op=new SingleOp( SingleOp.SG_DERIVATIVE , Series , Value);break;
+				case ID_ROUND_TO:op=new SingleOp( SingleOp.ROUND_TO , Series , Value);break;
+				case ID_DECIMATE:op=new SingleOp( SingleOp.DECIMATE , Series, Value);break;
+				case ID_BRAREVEL_NOISE_FILTER:op=new SingleOp( SingleOp.BRAREVEL_NOISE_FILTER , Series, Value);break;
+				case ID_COV:op=new SingleOp( SingleOp.COV , Series , Value);break;
 
-				case ID_CI_MODEL: op=new ComplexOp(ID_DIFF , Series , Value);break;
+				case ID_CI_MODEL: op=new ComplexOp(ComplexOp.ACI_MODEL , Series , Value);break;
 
-				case ID_POWER:op=new SingleOp( 320 , Series , Value);break;
-				case ID_LOG:op=new SingleOp( 330 , Series , Value);break;
+				case ID_POWER:op=new SingleOp( SingleOp.POW , Series , Value);break;
+				case ID_LOG:op=new SingleOp( SingleOp.LOG , Series , Value);break;
 
 			}
 		}
@@ -122,21 +122,21 @@ namespace DataViewer
 		{
 			if(OpID==ID_DIX_DELTA)
 			{
-				op=new DixOp( ID_DIFF , Series , Dixes);
+				op=new DixOp( DixOp.DELTA , Series , Dixes);
 			}
 			else if(OpID==ID_DELTA_SUM)
 			{
-				op=new DixOp( ID_INT , Series , Dixes);
+				op=new DixOp( DixOp.DELTA_SUM , Series , Dixes);
 			}
 
 			else if(OpID==ID_DELTA_NO_AVG)
 			{
-				op=new DixOp(ID_POW, Series,Dixes);
+				op=new DixOp(DixOp.DELTA_NO_AVG, Series,Dixes);
 			}
 
 			else if(OpID==ID_EXCLUDE_BETWEEN)
 			{
-				op=new DixOp( ID_ADD , Series , Dixes);
+				op=new DixOp( DixOp.EXCLUDE_BETWEEN , Series , Dixes);
 			}
 		}
 
@@ -147,12 +147,12 @@ namespace DataViewer
 			{
 					
 				//DOUBLE
-				case ID_ADD:op=new DoubleOp( ID_SUM, Series1, Series2); break;
-				case ID_SUB:op=new DoubleOp( ID_AVERAGE, Series1, Series2); break;
-				case ID_MUL:op=new DoubleOp( ID_SM_AVERAGE, Series1, Series2); break;
-				case ID_DIV:op=new DoubleOp( ID_SM_M_AVERAGE, Series1, Series2); break;
-				case ID_CROSS_CO:op=new DoubleOp( ID_SM_BRAREVEL, Series1, Series2); break;
-				case ID_LINFITX:op=new DoubleOp(ID_LIN_DIFF,Series1,Series2);break;
+				case ID_ADD:op=new DoubleOp( DoubleOp.ADD, Series1, Series2); break;
+				case ID_SUB:op=new DoubleOp( DoubleOp.SUB, Series1, Series2); break;
+				case ID_MUL:op=new DoubleOp( DoubleOp.MUL, Series1, Series2); break;
+				case ID_DIV:op=new DoubleOp( DoubleOp.DIV, Series1, Series2); break;
+				case ID_CROSS_CO:op=new DoubleOp( DoubleOp.CROSSCO, Series1, Series2); break;
+				case ID_LINFITX:op=new DoubleOp(DoubleOp.LINFITX,Series1,Series2);break;
 			}
 		}
 		
@@ -206,19 +206,19 @@ namespace DataViewer
 				
 				case ID_SUM_ALL:return "Sum";
 				
-				case 1236:return "Average and StdDev";
+				case Calculations.ID_AVERAGE_AND_STDDEV:return "Average and StdDev";
 
-				case 3400:return "Cascade Vertical +";
-				case 3700:return "Cascade Vertical -";
-				case 3500:return "Cascade Vertical *";
-				case 3600:return "Cascade Vertical /";
-				case 3800:return "Cascade Vertical Average";
-				case 4400:return "Cascade Horyzontal +";
-				case 4700:return "Cascade Horyzontal -";
-				case 4500:return "Cascade Horyzontal *";
-				case 4600:return "Cascade Horyzontal /";
-				case 4800:return "Cascade Horyzontal Average Y";
-				case 4900:return "Cascade Horyzontal Average X and Y";
+				case Calculations.ID_CASCADE_ADD:return "Cascade Vertical +";
+				case Calculations.ID_CASCADE_SUB:return "Cascade Vertical -";
+				case Calculations.ID_CASCADE_MUL:return "Cascade Vertical *";
+				case Calculations.ID_CASCADE_DIV:return "Cascade Vertical /";
+				case Calculations.ID_CASCADE_AVERAGE:return "Cascade Vertical Average";
+				case Calculations.ID_TANDEM_ADD:return "Cascade Horyzontal +";
+				case Calculations.ID_TANDEM_SUB:return "Cascade Horyzontal -";
+				case Calculations.ID_TANDEM_MUL:return "Cascade Horyzontal *";
+				case Calculations.ID_TANDEM_DIV:return "Cascade Horyzontal /";
+				case Calculations.ID_TANDEM_AVERAGE_BYPT:return "Cascade Horyzontal Average Y";
+				case Calculations.ID_TANDEM_AVERAGE_BYRANGE:return "Cascade Horyzontal Average X and Y";
 				default:return "";
 
 			}
