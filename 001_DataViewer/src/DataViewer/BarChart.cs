@@ -428,8 +428,8 @@ namespace DataViewer
 			else sc = Data;
 
 			Calculations c1 = new Calculations();
-			AvData = c1.DoCalc(160, sc, av*2.0);
-			StddevData = c1.DoCalc(170, sc, av*2.0);
+			AvData = c1.DoCalc(Calculation.ID_AVERAGE_OF, sc, av*2.0);
+			StddevData = c1.DoCalc(Calculation.ID_STDDEV_OF, sc, av*2.0);
 			for(int k=0;k<AvData.Series(0).PointsCount;k+=2)
 			{
 				double max = 0, min = 0;
@@ -743,7 +743,7 @@ namespace DataViewer
 				double [] d = new double[Data.SeriesCount];
 				for(int i=0;i<Data.SeriesCount;i++)
 				{
-					Calculation sum = new Calculation(160, Data.Series(i), (double)Data.Series(i).PointsCount);
+					Calculation sum = new Calculation(Calculation.ID_AVERAGE_OF, Data.Series(i), (double)Data.Series(i).PointsCount);
 					d[i] = ((DataSeries)sum.Result).DataPoint(0).y;
 				}
 				DataSeries ds = new DataSeries(d);

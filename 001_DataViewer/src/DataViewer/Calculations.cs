@@ -58,7 +58,7 @@ namespace DataViewer
 				if(sviewoptions!=null) count=sviewoptions.Count;
 				for(int i=0;i<count;i++){
 					if(sviewoptions==null||((SeriesViewOptions)sviewoptions[i]).Show){
-						Calculation c=new Calculation(270,Data.Series(i));
+						Calculation c=new Calculation(Calculation.ID_REGRESSION_LINE,Data.Series(i));
 						int lastIdx=((DataSeries)c.Result).PointsCount-1;
 						double a=(((DataSeries)c.Result).DataPoint(lastIdx).y-((DataSeries)c.Result).DataPoint(0).y)/(((DataSeries)c.Result).DataPoint(lastIdx).x-((DataSeries)c.Result).DataPoint(0).x);
 						double b=((DataSeries)c.Result).DataPoint(1).y-a*((DataSeries)c.Result).DataPoint(1).x;
@@ -115,9 +115,9 @@ namespace DataViewer
 					//find StdDev
 					DataSeries dsx=new DataSeries((double[])xvals.ToArray(typeof(double)));
 					DataSeries dsy=new DataSeries((double[])yvals.ToArray(typeof(double)));
-					Calculation c=new Calculation(170,dsx,dsx.PointsCount);
+					Calculation c=new Calculation(Calculation.ID_STDDEV_OF,dsx,dsx.PointsCount);
 					saverX.Add(((DataSeries)c.Result).DataPoint(0));
-					Calculation c2=new Calculation(170,dsy,dsy.PointsCount);
+					Calculation c2=new Calculation(Calculation.ID_STDDEV_OF,dsy,dsy.PointsCount);
 					saverY.Add(((DataSeries)c2.Result).DataPoint(0));
 				}
 				SeriesCollection newDat=Data.Clone();
@@ -177,9 +177,9 @@ namespace DataViewer
 					//find StdDev
 					DataSeries dsx=new DataSeries((double[])xvals.ToArray(typeof(double)));
 					DataSeries dsy=new DataSeries((double[])yvals.ToArray(typeof(double)));
-					Calculation c=new Calculation(170,dsx,dsx.PointsCount);
+					Calculation c=new Calculation(Calculation.ID_STDDEV_OF,dsx,dsx.PointsCount);
 					saverX.Add(((DataSeries)c.Result).DataPoint(0));
-					Calculation c2=new Calculation(170,dsy,dsy.PointsCount);
+					Calculation c2=new Calculation(Calculation.ID_STDDEV_OF,dsy,dsy.PointsCount);
 					saverY.Add(((DataSeries)c2.Result).DataPoint(0));
 				}
 				SeriesCollection newDat=Data.Clone();
@@ -207,8 +207,8 @@ namespace DataViewer
 					}
 				for(int i=0;i<seriesIndex.Count;i++){
 					if((bool)(seriesIndex[i])){
-					SelfOp average=new SelfOp(600,Data.Series(i));
-					SelfOp stddev=new SelfOp(700,Data.Series(i));
+					SelfOp average=new SelfOp(SelfOp.AVERAGE_ALL,Data.Series(i));
+					SelfOp stddev=new SelfOp(SelfOp.STDDEV_ALL,Data.Series(i));
 					
 					collection.AddSeriesNoTrim((DataSeries)average.Result());
 					collection.AddSeriesNoTrim((DataSeries)stddev.Result());
@@ -458,7 +458,7 @@ namespace DataViewer
 				}
 			}
 			
-			if(OpID==150){
+			if(OpID==Calculation.ID_DIX_DELTA){
 				returnData.Name=" Delta / hour ";
 			}else
 				returnData.Name=" Sum Of the Deltas in the Specified time Period";

@@ -13,7 +13,7 @@ namespace DataViewer
 			Calculations calcs = new Calculations();
 			SeriesCollection c_dc = Data.GetModeXCollection().TrimByPointsNumber();
 			SeriesCollection c_bc;
-			SeriesCollection c_result = calcs.DoCalc(280,c_dc);
+			SeriesCollection c_result = calcs.DoCalc(Calculation.ID_DUPLICATE,c_dc);
 			c_bc = c_result;
 			BarChart result = new BarChart(c_bc,500,500);
 

@@ -576,7 +576,7 @@ namespace DataViewer
 		public ArrayList GetSignificance(SeriesCollection Data,ArrayList svo,int RSeries,int Alpha_p_index)
 		{
 			Calculations CALCS=new Calculations();
-			SeriesCollection Std2=CALCS.DoCalc(300,Data,2); /// create data series with 2 * stddev
+			SeriesCollection Std2=CALCS.DoCalc(Calculation.ID_DECIMATE,Data,2); /// create data series with 2 * stddev
 			ArrayList outv=new ArrayList();
 
 			for(int dp=0;dp<Std2.Series(0).PointsCount;dp++)
@@ -634,17 +634,17 @@ namespace DataViewer
 			TResult[] means=new TResult[Data.SeriesCount];
 
 			Calculations CALCS=new Calculations();
-			Calculation CALC=new Calculation(170,Data.Series(RSeries),Data.Series(RSeries).PointsCount);
+			Calculation CALC=new Calculation(Calculation.ID_STDDEV_OF,Data.Series(RSeries),Data.Series(RSeries).PointsCount);
 			double std_1=Math.Pow(((DataSeries)CALC.Result).DataPoint(0).y,2);
 
-			CALC=new Calculation(100,Data.Series(RSeries));
+			CALC=new Calculation(Calculation.ID_AVERAGE,Data.Series(RSeries));
 			double mx1=(double)CALC.Result;
 			for(int i=0;i<Data.SeriesCount;i++) // for each r
 			{
-				CALC=new Calculation(170,Data.Series(i),Data.Series(i).PointsCount);
+				CALC=new Calculation(Calculation.ID_STDDEV_OF,Data.Series(i),Data.Series(i).PointsCount);
 				double std_2=Math.Pow(((DataSeries)CALC.Result).DataPoint(0).y,2);
 
-				CALC=new Calculation(100,Data.Series(i));
+				CALC=new Calculation(Calculation.ID_AVERAGE,Data.Series(i));
 				double mx2=(double)CALC.Result;
 				double T=(Math.Abs(mx1-mx2)) / Math.Sqrt(std_2/Data.Series(i).PointsCount+std_1/Data.Series(RSeries).PointsCount);
 				bool status=this.IsSignificant(T,Alpha_p_index,(Data.Series(RSeries).PointsCount+Data.Series(i).PointsCount-2)); 

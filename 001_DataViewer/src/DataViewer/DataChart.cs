@@ -1185,7 +1185,7 @@ namespace DataViewer
 			}
 
 			Calculations calc = new Calculations(sviewoptions);
-			SeriesCollection sc = calc.DoCalc(1236, Data);
+			SeriesCollection sc = calc.DoCalc(Calculations.ID_AVERAGE_AND_STDDEV, Data);
 			
 			Data = sc;
 			for(int i = 0; i<svocopy.Count; i++)
@@ -2012,8 +2012,8 @@ namespace DataViewer
 								sc.AddSeriesNoTrim(Data.Series(i));
 								sc.AddSeriesNoTrim(Data.Series(ydevind));
 
-								SeriesCollection rsc = calc.DoCalc(40, sc, Data.Series(ydevind));
-								SeriesCollection rscm = calc.DoCalc(50, sc, Data.Series(ydevind));
+								SeriesCollection rsc = calc.DoCalc(Calculation.ID_ADD, sc, Data.Series(ydevind));
+								SeriesCollection rscm = calc.DoCalc(Calculation.ID_SUB, sc, Data.Series(ydevind));
 
 								smallYData = rsc.Series(0).DataPoint(rsc.Series(0).Biggest());
 								bigYData = rscm.Series(0).DataPoint(rscm.Series(0).Smallest());

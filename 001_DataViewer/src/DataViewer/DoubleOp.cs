@@ -41,9 +41,9 @@ namespace DataViewer
 			Calculation c1 = new  Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria1);				
             Calculation c2 = new Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria2);
 			double Shift = Seria2.DataPoint(0).y - Seria1.DataPoint(0).y;
-			Calculation c3 = new Calculation(50,(DataSeries)c2.Result,Shift);
+			Calculation c3 = new Calculation(Calculation.ID_SUB,(DataSeries)c2.Result,Shift);
 			double Mul = ((DataSeries)c3.Result).DataPoint(((DataSeries)c3.Result).PointsCount-1).y/((DataSeries)c1.Result).DataPoint(((DataSeries)c1.Result).PointsCount-1).y;
-			Calculation c5 = new Calculation(70,(DataSeries)c3.Result,Mul);
+			Calculation c5 = new Calculation(Calculation.ID_DIV,(DataSeries)c3.Result,Mul);
 			_Result = _Series1.Clone();
 			_Result.SetXSeries((DataSeries)c5.Result);
         
@@ -51,10 +51,10 @@ namespace DataViewer
         public void CrossCo()
         {
             ArrayList al_cc = new ArrayList();
-            Calculation c_av1 = new Calculation(SUB,_Series1);
+            Calculation c_av1 = new Calculation(Calculation.ID_AVERAGE,_Series1);
 
             double av1 = (double)c_av1.Result;
-            Calculation c_av2 = new Calculation(SUB,_Series2);
+            Calculation c_av2 = new Calculation(Calculation.ID_AVERAGE,_Series2);
 
             double av2 = (double)c_av2.Result;
             

@@ -567,7 +567,7 @@ namespace DataViewer
                 }
             }
             DataSeries ds = new DataSeries((DataPoint[])al.ToArray(typeof(DataPoint)));
-            Calculation c2 = new Calculation(10, ds);
+            Calculation c2 = new Calculation(Calculation.ID_DIFF, ds);
             return (DataSeries)c2.Result;
         }
 

@@ -388,7 +388,7 @@ namespace DataViewer
 		}
 		public void StddevAll()
 		{
-			SingleOp s1=new SingleOp(150,this._Series1,this._Series1.PointsCount);
+			SingleOp s1=new SingleOp(SingleOp.STDDEV_OF,this._Series1,this._Series1.PointsCount);
 			DataSeries Series=(DataSeries)s1.Result();
 
 			DataPoint[] ResultSeries=new DataPoint[2];

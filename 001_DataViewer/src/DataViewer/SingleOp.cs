@@ -362,7 +362,7 @@ namespace DataViewer
 			if(_Value >= _Series1.PointsCount)
 			{
 				_Value = _Series1.PointsCount;
-				SelfOp ave = new SelfOp(600 , _Series1);
+				SelfOp ave = new SelfOp(SelfOp.AVERAGE_ALL , _Series1);
 				double Ave = ((DataSeries)(ave.Result())).DataPoint(0).y;
 				ArrayList arr = new ArrayList();
 				for(int i=0;i<_Series1.PointsCount;i++)

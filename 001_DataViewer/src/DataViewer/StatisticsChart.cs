@@ -82,7 +82,7 @@ namespace DataViewer
             Calculations cal=new Calculations();
             foreach (BarChart bc in BarCharts)
             {
-                SeriesCollection sc=cal.DoCalc(300,bc.Data,2);
+                SeriesCollection sc=cal.DoCalc(Calculation.ID_DECIMATE,bc.Data,2);
                 for (int counter=0;counter<sc.SeriesCount;counter++)
                     for (int counter2=0;counter2<sc.Series(counter).PointsCount;counter2++)
                     {
@@ -243,7 +243,7 @@ namespace DataViewer
             Calculations cal=new Calculations();
             for (int counter=0;counter<BarCharts.Count;counter++)
             {
-                SeriesCollection sc=cal.DoCalc(300,((BarChart)BarCharts[counter]).Data,2);
+                SeriesCollection sc=cal.DoCalc(Calculation.ID_DECIMATE,((BarChart)BarCharts[counter]).Data,2);
                 for (int counter2=0;counter2<((BarChart)BarCharts[counter]).Data.SeriesCount;counter2++)
                 {
                     ArrayList Ind=new ArrayList();
@@ -596,7 +596,7 @@ namespace DataViewer
                 int HiAdd=(int)(FSize.Height*2);			
                 DrawBorderAndLabels(g);
                 double Mult=XMult();
-                Calculation cal = new Calculation(100,AllSeriesData);
+                Calculation cal = new Calculation(Calculation.ID_AVERAGE,AllSeriesData);
                 double Avg=(double)cal.Result;
                 for (int counter=0;counter<Groups.Count;counter++)
                 {
@@ -659,8 +659,8 @@ namespace DataViewer
                         if (((StatisticsGroup)Groups[counter]).Indices.Length>0)
                         {
                             DataSeries ds=new DataSeries((DataPoint [])dp_a.ToArray(typeof(DataPoint)));
-                            Calculation cal2=new Calculation(160,ds,ds.PointsCount);
-                            Calculation cal3=new Calculation(170,ds,ds.PointsCount);
+                            Calculation cal2=new Calculation(Calculation.ID_AVERAGE_OF,ds,ds.PointsCount);
+                            Calculation cal3=new Calculation(Calculation.ID_STDDEV_OF,ds,ds.PointsCount);
                             sd=((DataSeries)cal2.Result).DataPoint(0).y;
                             v=((DataSeries)cal3.Result).DataPoint(0).y;
                         }
@@ -681,7 +681,7 @@ namespace DataViewer
                                     DPA.Add(AllSeriesData.DataPoint(((StatisticsGroup)Groups[counter]).Indices[c_count]).Clone());
                             if (DPA.Count!=0)
                             {
-                                Calculation tc=new Calculation(170,new DataSeries((DataPoint [])DPA.ToArray(typeof(DataPoint))),DPA.Count);
+                                Calculation tc=new Calculation(Calculation.ID_STDDEV_OF,new DataSeries((DataPoint [])DPA.ToArray(typeof(DataPoint))),DPA.Count);
                                 double vs1=Math.Pow(((DataSeries)tc.Result).DataPoint(0).y,2);
                                 //second one
                                 ArrayList DPA2=new ArrayList();
@@ -695,7 +695,7 @@ namespace DataViewer
                                 if (DPA2.Count>0)
                                 {
                                     sum/=DPA2.Count;
-                                    Calculation tc2=new Calculation(170,new DataSeries((DataPoint [])DPA2.ToArray(typeof(DataPoint))),DPA2.Count);
+                                    Calculation tc2=new Calculation(Calculation.ID_STDDEV_OF,new DataSeries((DataPoint [])DPA2.ToArray(typeof(DataPoint))),DPA2.Count);
                                     double vs2=Math.Pow(((DataSeries)tc2.Result).DataPoint(0).y,2);
                                     //calcfinal
                                     double t=Math.Abs(sum-sd)/Math.Sqrt(vs1/DPA.Count+vs2/DPA2.Count);
@@ -872,7 +872,7 @@ namespace DataViewer
                 DataSeries ds=CreateSeriesFromGroup(counter);
                 if (ds.PointsCount!=0)
                 {
-                    Calculation cal=new Calculation(170,ds,ds.PointsCount);
+                    Calculation cal=new Calculation(Calculation.ID_STDDEV_OF,ds,ds.PointsCount);
                     if (cal.Result!=null)
                         if (((DataSeries)cal.Result).PointsCount>0)
                         {
