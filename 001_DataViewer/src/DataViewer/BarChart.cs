@@ -254,7 +254,7 @@ namespace DataViewer
 				cviewoptions.NLaddersFont = (Font)cviewoptions.LaddersFont.Clone();
 			
 			string maxString = "";
-			if (cviewoptions.BarChartXScaleMode == 3 || cviewoptions.BarChartXScaleMode == 5 || cviewoptions.BarChartXScaleMode == 0)
+			if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_TX1 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1)
 				pts /= 2;
 				
 			if (cviewoptions.XTagsMode != 0 && Data.Imprinted == false)
@@ -560,8 +560,8 @@ namespace DataViewer
 			string s = "";
 
 
-			if (cviewoptions.BarChartXScaleMode == 0)
-				if (Data.DataXMode == -1 && Data.Imprinted == false)
+			if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1)
+				if (Data.DataXMode == SeriesCollection.TIME_AS_X && Data.Imprinted == false)
 					s = "[ time ]";
 				else if (Data.Imprinted == false)
 					s = ((SeriesViewOptions)sviewoptions[Data.DataXMode]).Name + " [ "+ ((SeriesViewOptions)sviewoptions[Data.DataXMode]).Units + " ] ";
@@ -590,7 +590,7 @@ namespace DataViewer
 			SizeF sCheck = g.MeasureString(MLengthString, cviewoptions.LaddersFont);
 			SizeF sCheck2 = g.MeasureString(MLengthString, ret);
 
-			if (sCheck.Width < 250 )
+			if (sCheck.Width < ChartViewOptions.MAX_LIST_WIDTH )
 			{
 					ret = (Font)cviewoptions.LaddersFont.Clone();
 					return;
@@ -604,11 +604,11 @@ namespace DataViewer
 					return;
 				}
 			}
-			else if (sCheck.Width > 250 && sCheck2.Width < 250)
+			else if (sCheck.Width > ChartViewOptions.MAX_LIST_WIDTH && sCheck2.Width < ChartViewOptions.MAX_LIST_WIDTH)
 				return;
-			else if (sCheck2.Width>250)
+			else if (sCheck2.Width>ChartViewOptions.MAX_LIST_WIDTH)
 			{
-				if (sCheck.Width<250)
+				if (sCheck.Width<ChartViewOptions.MAX_LIST_WIDTH)
 				{
 					ret = (Font)cviewoptions.LaddersFont.Clone();
 					return;
@@ -616,7 +616,7 @@ namespace DataViewer
 				if (ret.Size > 2)
 				{
 					ret = new Font(cviewoptions.LaddersFont.Name, ret.Size - 1.1f);
-					if (g.MeasureString(MLengthString, ret).Width > 250) AdjustUnitsFontX(g,ref ret);
+					if (g.MeasureString(MLengthString, ret).Width > ChartViewOptions.MAX_LIST_WIDTH) AdjustUnitsFontX(g,ref ret);
 				}
 			}
 		}
@@ -855,8 +855,8 @@ namespace DataViewer
 				}
 			if (ShowLastValue && max<200)
 				max = 200;
-			if (max > 250)
-				max = 250;
+			if (max > ChartViewOptions.MAX_LIST_WIDTH)
+				max = ChartViewOptions.MAX_LIST_WIDTH;
 			return max += cviewoptions.TagWidth*2;
 		}
 
@@ -881,10 +881,10 @@ namespace DataViewer
 				return;
 			if (cviewoptions.IsSinglePointChart && OnAverageMode == false)
 			{
-				if (cviewoptions.BarChartXScaleMode == 2 || cviewoptions.BarChartXScaleMode == 4)
+				if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1X2 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_TX1X2)
 					cviewoptions.BarChartXScaleMode += 1;
-				if (cviewoptions.BarChartXScaleMode == 1)
-					cviewoptions.BarChartXScaleMode = 0;
+				if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1_X2)
+					cviewoptions.BarChartXScaleMode = ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1;
 			}
 			cviewoptions.AdjustRoundToDecimals(Data.MaxValue(), Data.MinValue());
 			ApproveSelection();
@@ -1002,7 +1002,7 @@ namespace DataViewer
 							{
 								SinglePtMult2 = SinglePtXMult(CurrIndex, ref LArea, ref RArea);
 								XScreenMult = SinglePtMult2;
-								if (cviewoptions.BarChartXScaleMode != 0)
+								if (cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1)
 								{
 									BarX = LArea/2 + (int)(XScreenMult*(dp1.x-SC2.Series(CurrIndex).StartTime)+cviewoptions.XOffset);
 									EndX = LArea/2 + (int)(XScreenMult*(dp2.x-SC2.Series(CurrIndex).StartTime)+cviewoptions.XOffset);
@@ -1015,7 +1015,7 @@ namespace DataViewer
 							}
 							else 
 							{
-								if (cviewoptions.BarChartXScaleMode != 0 && Data.Imprinted==false)
+								if (cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1 && Data.Imprinted==false)
 								{
 									BarX = XScreenMult*(dp1.x-SC2.Series(CurrIndex).DataPoint(0).x)+cviewoptions.XOffset;
 									EndX = XScreenMult*(dp2.x-SC2.Series(CurrIndex).DataPoint(0).x)+cviewoptions.XOffset;
@@ -1164,7 +1164,7 @@ namespace DataViewer
 						if (LBarIndex == 0)
 						{
 							string CurrMinStr, CurrYearStr, NextMinStr, NextYearStr;
-							if (cviewoptions.BarChartXScaleMode != 0 && cviewoptions.BarChartXScaleMode != 1)
+							if (cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1 && cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1_X2)
 							{
 								if (cviewoptions.ShowLongTime)
 									CurrMinStr = _Time.ToLongTimeString(dp1.x);
@@ -1188,11 +1188,11 @@ namespace DataViewer
 							SizeF sizeCurrYr = g.MeasureString(CurrYearStr, cviewoptions.NLaddersFont);
 							SizeF sizeNextMin = g.MeasureString(NextMinStr, cviewoptions.NLaddersFont);
 							SizeF sizeNextYr = g.MeasureString(NextYearStr, cviewoptions.NLaddersFont);
-							if (cviewoptions.BarChartXScaleMode != 6 && cviewoptions.BarChartXScaleMode!= 0)
+							if (cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_DATE && cviewoptions.BarChartXScaleMode != ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1)
 							{
 								if (index2 == _XTags)
 								{
-									if (cviewoptions.BarChartXScaleMode == 3 || cviewoptions.BarChartXScaleMode == 5)
+									if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_TX1)
 									{
 										g.DrawString(CurrMinStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(BarX-cviewoptions.TagWidth-sizeCurrMin.Width/2), Height-cviewoptions.YOffset+1);
 									}
@@ -1200,7 +1200,7 @@ namespace DataViewer
 										g.DrawString(CurrMinStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(BarX-cviewoptions.TagWidth), Height-cviewoptions.YOffset+1);
 
 							
-									if (cviewoptions.BarChartXScaleMode == 2 || cviewoptions.BarChartXScaleMode == 4 || cviewoptions.BarChartXScaleMode == 1)
+									if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1X2 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_TX1X2 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1_X2)
 									{
 										g.DrawString(NextMinStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(EndX-sizeNextMin.Width+2*cviewoptions.TagWidth), Height-cviewoptions.YOffset+1);
 										// x 틱스, 2nd graduation scale
@@ -1211,11 +1211,11 @@ namespace DataViewer
 									g.DrawLine(LinePen,(int)BarX,Height-cviewoptions.YOffset-cviewoptions.TagWidth,(int)BarX, Height-cviewoptions.YOffset+cviewoptions.TagWidth);
 
 
-									if (cviewoptions.BarChartXScaleMode == 3)
+									if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1)
 									{
 										g.DrawString(CurrYearStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(BarX-cviewoptions.TagWidth-sizeCurrYr.Width/2), Height-cviewoptions.YOffset+1+sizeCurrMin.Height+1);
 									}
-									else if (cviewoptions.BarChartXScaleMode == 2)
+									else if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1X2)
 									{
 										g.DrawString(CurrYearStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(BarX-cviewoptions.TagWidth), Height-cviewoptions.YOffset+1+sizeCurrMin.Height+1);
 										g.DrawString(NextYearStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(EndX-sizeNextYr.Width), (int)(Height-cviewoptions.YOffset+1+sizeNextMin.Height+1));
@@ -1225,7 +1225,7 @@ namespace DataViewer
 								}
 								index2++;
 							}
-							else if (cviewoptions.BarChartXScaleMode == 6)
+							else if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DATE)
 							{
 								if (index2 == _XTags)
 								{
@@ -1624,7 +1624,7 @@ namespace DataViewer
 
 			double EndX;
 			double StartX;
-			if (Data.DataXMode == -1)
+			if (Data.DataXMode == SeriesCollection.TIME_AS_X)
 			{
 				EndX = Data.Series(seriesindex).DataPoint(Data.Series(seriesindex).PointsCount-1).x;
 				StartX = Data.Series(seriesindex).DataPoint(0).x;
@@ -1668,7 +1668,7 @@ namespace DataViewer
 			DataSeries FORWD = new DataSeries((double[])EARR.ToArray(typeof(double)));
 			REVER.SortByY();
 			FORWD.SortByY();
-			if (Data.DataXMode == -1 || Data.Imprinted == true)
+			if (Data.DataXMode == SeriesCollection.TIME_AS_X || Data.Imprinted == true)
 			{
 				max = REVER.BiggestValue();
 				min = FORWD.SmallestValue();

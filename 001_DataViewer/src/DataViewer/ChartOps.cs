@@ -21,7 +21,7 @@ namespace DataViewer
 
 			result.cviewoptions.IsSinglePointChart = true;
 			result.Data.Imprinted = Data.Imprinted;
-			if (Data.DataXMode != -1 || Data.Imprinted) 
+			if (Data.DataXMode != SeriesCollection.TIME_AS_X || Data.Imprinted) 
 			{
 				result.cviewoptions.BarChartXScaleMode = ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1; 
 				if (Data.Imprinted)

@@ -212,7 +212,7 @@ namespace DataViewer
 			SizeF s0 = g.MeasureString(largest, cviewoptions.LaddersFont);
 			SizeF s1 = g.MeasureString(largest, ret);
 
-			if(s0.Width < 250)
+			if(s0.Width < ChartViewOptions.MAX_LIST_WIDTH)
 			{					
 				ret = (Font)cviewoptions.LaddersFont.Clone();
 				return;
@@ -228,13 +228,13 @@ namespace DataViewer
 					AdjustUnitsFontX(g, ref ret);
 				}
 			}
-			else if(s0.Width > 250 && s1.Width<250)
+			else if(s0.Width > ChartViewOptions.MAX_LIST_WIDTH && s1.Width<ChartViewOptions.MAX_LIST_WIDTH)
 			{
 				return;
 			}
-			else if(s1.Width>250)
+			else if(s1.Width>ChartViewOptions.MAX_LIST_WIDTH)
 			{
-				if(s0.Width<250)
+				if(s0.Width<ChartViewOptions.MAX_LIST_WIDTH)
 				{
 					ret = (Font)cviewoptions.LaddersFont.Clone();															
 					return;
@@ -243,7 +243,7 @@ namespace DataViewer
 				if(ret.Size>2)
 				{					
 				 	ret = new Font(cviewoptions.LaddersFont.Name, ret.Size-1.1f);
-					if(g.MeasureString(largest, ret).Width>250) AdjustUnitsFontX(g, ref ret);
+					if(g.MeasureString(largest, ret).Width>ChartViewOptions.MAX_LIST_WIDTH) AdjustUnitsFontX(g, ref ret);
 				}
 			}
 		}
@@ -319,9 +319,9 @@ namespace DataViewer
 				ret = 200;
 			}
 
-			if(ret>250)
+			if(ret>ChartViewOptions.MAX_LIST_WIDTH)
 			{
-				ret = 250;
+				ret = ChartViewOptions.MAX_LIST_WIDTH;
 			}
 
 			ret = ret + cviewoptions.TagWidth*2;
@@ -458,7 +458,7 @@ namespace DataViewer
 		public void SetAutoTags(bool AutoTagsOn)
 		{
 			AutoTags = AutoTagsOn;
-			cviewoptions.XTagsMode = 0;
+			cviewoptions.XTagsMode = ChartViewOptions.TAGS_MODE_EVERY_PERIOD;
 		}
 
 		public void UpdateMousePos(int x, int y)
@@ -1360,7 +1360,7 @@ namespace DataViewer
 			}
 
 			n.Name = Data.Name;
-			if(Data.DataXMode != -1 && !Data.Imprinted)
+			if(Data.DataXMode != SeriesCollection.TIME_AS_X && !Data.Imprinted)
 			{
 				for(int i =0; i<n.SeriesCount; i++)
 				{
@@ -1695,7 +1695,7 @@ namespace DataViewer
 							
 							DataPoint ps = DataSc.Series(i).DataPoint(j);
 
-							if(DataSc.DataXMode!=-1)
+							if(DataSc.DataXMode != SeriesCollection.TIME_AS_X)
 							{
 								ps.x = DataSc.Series(DataSc.DataXMode).DataPoint(j).y;
 							}
@@ -1715,9 +1715,9 @@ namespace DataViewer
 
 								int xoffset = 0;
 
-								if(DataSc.DataXMode == -1 && !DataSc.Imprinted)
+								if(DataSc.DataXMode == SeriesCollection.TIME_AS_X && !DataSc.Imprinted)
 									xoffset = (int)((double)(ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset;
-								else if (DataSc.DataXMode != -1)
+								else if (DataSc.DataXMode != SeriesCollection.TIME_AS_X)
 									xoffset = (int)((double)((ps.x - DataSc.Series(DataSc.DataXMode).SmallestValue())*xsca)+1+cviewoptions.XOffset);
 								else if (DataSc.Imprinted)
 									xoffset = (int)((double)((ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset);
@@ -1870,7 +1870,7 @@ namespace DataViewer
 						{
 							for(int j = 0; j<Scr.Count-1; j++)
 							{
-								if(Selected == i && cviewoptions.XTagsMode == 2)
+								if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 								{
 									XScLadder.Add((System.Drawing.Point)Scr[j]);									
 									XDiLadder.Add((DataPoint)XV[j]);									
@@ -1970,7 +1970,7 @@ namespace DataViewer
 								}								
 							}
 
-							if(Selected == i && cviewoptions.XTagsMode == 2)
+							if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 							{
 								this.DrawXLadderRealValuesMode(g, XDiLadder, XScLadder, i);
 								this.CalcViewFinder(new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData),i);
@@ -1982,11 +1982,11 @@ namespace DataViewer
 						
 						if(!cviewoptions.OneScaleForAll && i==Selected)
 						{
-							if(cviewoptions.XTagsMode == 0)
+							if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 							{
 								DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
-							else if(cviewoptions.XTagsMode == 1)
+							else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 							{
 								DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
@@ -2071,11 +2071,11 @@ namespace DataViewer
 				{
 					this.DrawBoxAndTitle(g);
 					int index = this.FindNotSoleIndex();
-					if(cviewoptions.XTagsMode == 0)
+					if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 					{
 						this.DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), index);
 					}
-					else if(cviewoptions.XTagsMode == 1)
+					else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 					{
 						DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData), new DuPoint(smallPointX, smallXData), index);
 					}
@@ -2300,7 +2300,7 @@ namespace DataViewer
 					
 							DataPoint ps = Data.Series(i).DataPoint(j);
 
-							if(Data.DataXMode!=-1)
+							if(Data.DataXMode != SeriesCollection.TIME_AS_X)
 							{
 								ps.x = Data.Series(Data.DataXMode).DataPoint(j).y;
 							}
@@ -2320,9 +2320,9 @@ namespace DataViewer
 
 								int xoffset = 0;
 
-								if(Data.DataXMode == -1 && !Data.Imprinted)
+								if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 									xoffset = (int)((double)(ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset;
-								else if (Data.DataXMode != -1)
+								else if (Data.DataXMode != SeriesCollection.TIME_AS_X)
 									xoffset = (int)((double)((ps.x - Data.Series(Data.DataXMode).SmallestValue())*xsca)+1+cviewoptions.XOffset);
 								else if (Data.Imprinted)
 									xoffset = (int)((double)((ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset);
@@ -2476,7 +2476,7 @@ namespace DataViewer
 						{
 							for(int j = 0; j<Scr.Count-1; j++)
 							{
-								if(Selected == i && cviewoptions.XTagsMode == 2)
+								if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 								{
 									XScLadder.Add((System.Drawing.Point)Scr[j]);									
 									XDiLadder.Add((DataPoint)XV[j]);									
@@ -2577,7 +2577,7 @@ namespace DataViewer
 								}								
 							}
 
-							if(Selected == i && cviewoptions.XTagsMode == 2)
+							if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 							{
 								this.DrawXLadderRealValuesMode(g, XDiLadder, XScLadder, i);
 								this.CalcViewFinder(new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData),i);
@@ -2589,11 +2589,11 @@ namespace DataViewer
 						
 						if(!cviewoptions.OneScaleForAll && i==Selected)
 						{
-							if(cviewoptions.XTagsMode == 0)
+							if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 							{
 								DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
-							else if(cviewoptions.XTagsMode == 1)
+							else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 							{
 								DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
@@ -2628,11 +2628,11 @@ namespace DataViewer
 				{
 					this.DrawBoxAndTitle(g);
 					int index = this.FindNotSoleIndex();
-					if(cviewoptions.XTagsMode == 0)
+					if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 					{
 						this.DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), index);
 					}
-					else if(cviewoptions.XTagsMode == 1)
+					else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 					{
 						DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData), new DuPoint(smallPointX, smallXData), index);
 					}
@@ -2771,18 +2771,18 @@ namespace DataViewer
 			
 			int frequency = 0;
 
-			if(cviewoptions.XTagsMode == 1)
+			if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 			{
 				frequency = cviewoptions._XTagsCount;
 			}
-			else if(cviewoptions.XTagsMode == 0)
+			else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 			{	//Time Mode
 				double large = Data.LargestTime();
 				double small = Data.SmallestTime();
 
 				frequency = (int)((large-small)/(double)cviewoptions._TimeTagsEverySecs)+1;
 			}
-			else if(cviewoptions.XTagsMode == 2)
+			else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 			{
 				int maxpts = Data.MaxPoints();				
 				frequency = (int)((double)maxpts/(double)cviewoptions._XTagsCount);
@@ -2805,7 +2805,7 @@ namespace DataViewer
 				}
 
 			}
-			else if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE || cviewoptions.ViewMode == 1 || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
+			else if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME || cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_RELATIVE_ALL)
 			{
 				if(cviewoptions.ShowLongTime)
 				{
@@ -3101,7 +3101,7 @@ namespace DataViewer
 							
 							DataPoint ps = Data.Series(i).DataPoint(j);
 
-							if(Data.DataXMode!=-1)
+							if(Data.DataXMode != SeriesCollection.TIME_AS_X)
 							{
 								ps.x = Data.Series(Data.DataXMode).DataPoint(j).y;
 							}
@@ -3121,9 +3121,9 @@ namespace DataViewer
 
 								int xoffset = 0;
 
-								if(Data.DataXMode == -1 && !Data.Imprinted)
+								if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 									xoffset = (int)((double)(ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset;
-								else if (Data.DataXMode != -1)
+								else if (Data.DataXMode != SeriesCollection.TIME_AS_X)
 									xoffset = (int)((double)((ps.x - Data.Series(Data.DataXMode).SmallestValue())*xsca)+1+cviewoptions.XOffset);
 								else if (Data.Imprinted)
 									xoffset = (int)((double)((ps.x - this.ImpMinXVal)*xsca)+1+cviewoptions.XOffset);
@@ -3277,7 +3277,7 @@ namespace DataViewer
 						{
 							for(int j = 0; j<Scr.Count-1; j++)
 							{
-								if(Selected == i && cviewoptions.XTagsMode == 2)
+								if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 								{
 									XScLadder.Add((System.Drawing.Point)Scr[j]);									
 									XDiLadder.Add((DataPoint)XV[j]);									
@@ -3378,7 +3378,7 @@ namespace DataViewer
 								}								
 							}
 							
-							if(Selected == i && cviewoptions.XTagsMode == 2)
+							if(Selected == i && cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_REAL_POINTS)
 							{
 								this.DrawXLadderRealValuesMode(g, XDiLadder, XScLadder, i);
 								this.CalcViewFinder(new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData),i);
@@ -3390,11 +3390,11 @@ namespace DataViewer
 						
 						if(!cviewoptions.OneScaleForAll && i==Selected)
 						{
-							if(cviewoptions.XTagsMode == 0)
+							if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 							{
 								DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
-							else if(cviewoptions.XTagsMode == 1)
+							else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 							{
 								DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), i);
 							}
@@ -3429,11 +3429,11 @@ namespace DataViewer
 				{
 					this.DrawBoxAndTitle(g);
 					int index = this.FindNotSoleIndex();
-					if(cviewoptions.XTagsMode == 0)
+					if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 					{
 						this.DrawXLadderAndCalcViewFinder(g, new DuPoint(bigPointX, bigXData),new DuPoint(smallPointX, smallXData), index);
 					}
-					else if(cviewoptions.XTagsMode == 1)
+					else if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 					{
 						DrawXLadderNumberTagsMode(g, new DuPoint(bigPointX, bigXData), new DuPoint(smallPointX, smallXData), index);
 					}
@@ -3771,9 +3771,9 @@ namespace DataViewer
 
 			switch(cviewoptions.XTagsMode)
 			{
-				case 0: case 2:
+				case ChartViewOptions.TAGS_MODE_EVERY_PERIOD: case ChartViewOptions.TAGS_MODE_REAL_POINTS:
 					return;
-				case 1:
+				case ChartViewOptions.TAGS_MODE_GIVEN_NUMBER:
 					SizeF s = g.MeasureString(Example, cviewoptions.NLaddersFont);
 					while((float)(s.Width*(double)cviewoptions._XTagsCount)>(float)(Bmp.Width-cviewoptions.XOffset*2))
 					{
@@ -3845,9 +3845,9 @@ namespace DataViewer
 				
 				double scl = scr_inc/sc;
 				
-				if(Data.DataXMode == -1)
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 				{
-					if(cviewoptions.XTagsMode == 0)
+					if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_EVERY_PERIOD)
 					{
 						scr_inc = scl;
 						sc = cviewoptions._TimeTagsEverySecs;	
@@ -3858,7 +3858,7 @@ namespace DataViewer
 						sc/=(cviewoptions._XTagsCount);						
 					}
 				}
-				else if(cviewoptions.XTagsMode!=2)
+				else if(cviewoptions.XTagsMode != ChartViewOptions.TAGS_MODE_REAL_POINTS)
 				{
 					sc/=cviewoptions._XTagsCount;
 					scr_inc/=(cviewoptions._XTagsCount);	
@@ -3886,7 +3886,7 @@ namespace DataViewer
 				double valin = 0;
 				int y = (int)(min.scrP.X+(start-(double)(min.dataP.x))*scr_inc)+1;
 
-				if(Data.DataXMode == -1)
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 				{
 					scrin = cviewoptions._TimeTagsEverySecs;
 					valin = start;
@@ -3897,7 +3897,7 @@ namespace DataViewer
 					valin = (double)(min.dataP.x);
 				}
 
-				if(cviewoptions.XTagsMode == 1)
+				if(cviewoptions.XTagsMode == ChartViewOptions.TAGS_MODE_GIVEN_NUMBER)
 				{
 					scrin = sc;
 					valin = (double)(min.dataP.x);
@@ -3908,7 +3908,7 @@ namespace DataViewer
 				{
 					string test = "";					
 					string test1 = "";
-					if(Data.DataXMode == -1 && !Data.Imprinted)
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 					{
 						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{
@@ -3923,7 +3923,7 @@ namespace DataViewer
 							
 							test1 = _time.ToDateString(i);
 						}                                        
-						if(cviewoptions.ViewMode == 1)
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME)
 						{
 							if(!cviewoptions.ShowLongTime)
 							{
@@ -3984,7 +3984,7 @@ namespace DataViewer
 					
 					SizeF s = g.MeasureString(test, cviewoptions.NLaddersFont);				
 					
-					if(Data.DataXMode == -1)
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 					{
 						g.DrawLine(
 							pen, 
@@ -4047,7 +4047,7 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4124,7 +4124,7 @@ namespace DataViewer
 						double xval = ((DataPoint)XData[i]).x;
 						int svl = ((System.Drawing.Point)Scr[i]).X;
 
-						if(Data.DataXMode == -1 && !Data.Imprinted)
+						if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 						{							
 							if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 							{
@@ -4139,7 +4139,7 @@ namespace DataViewer
 								
 								test1 = _time.ToDateString(xval);
 							}                                        
-							if(cviewoptions.ViewMode == 1)
+							if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME)
 							{
 								if(cviewoptions.ShowLongTime)
 								{
@@ -4198,7 +4198,7 @@ namespace DataViewer
 						
 						SizeF s = g.MeasureString(test, cviewoptions.NLaddersFont);				
 
-						if(Data.DataXMode == -1 && !Data.Imprinted)
+						if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 						{
 							g.DrawLine(
 								pen, 
@@ -4261,7 +4261,7 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES )
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4353,7 +4353,7 @@ namespace DataViewer
 					double xval = i*sc+min.dataP.x;
 					int svl = (int)(i*scr_inc+min.scrP.X);
 
-					if(Data.DataXMode == -1 && !Data.Imprinted)
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted)
 					{
 						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{
@@ -4368,7 +4368,7 @@ namespace DataViewer
 							
 							test1 = _time.ToDateString(xval);
 						}                                        
-						if(cviewoptions.ViewMode == 1)
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME)
 						{
 							if(!cviewoptions.ShowLongTime)
 							{
@@ -4429,7 +4429,7 @@ namespace DataViewer
 					}
 						
 					SizeF s = g.MeasureString(test, cviewoptions.NLaddersFont);				
-					if(Data.DataXMode == -1)
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 					{
 						g.DrawLine(
 							pen, 
@@ -4491,7 +4491,7 @@ namespace DataViewer
 									
 				string name = "";
 				SizeF namesize;
-				if(Data.DataXMode == -1 && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES)
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X && !Data.Imprinted && cviewoptions.ViewMode != ChartViewOptions.VIEW_MODE_VALUES)
 				{
 					name =  "[ " + xden + " ]"; 
 					namesize = g.MeasureString(name, cviewoptions.NLaddersFont);			
@@ -4701,7 +4701,7 @@ namespace DataViewer
 				{
 					string t1 = "";
 					string t2 = "";
-					if(Data.DataXMode== -1 )
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X )
 					{					
 						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME_AND_DATE) 
 						{                                        
@@ -4709,7 +4709,7 @@ namespace DataViewer
 							t1 = _time.ToTimeString(day);
 							t2 = _time.ToDateString(day);
 						}
-						if(cviewoptions.ViewMode == 1) 
+						if(cviewoptions.ViewMode == ChartViewOptions.VIEW_MODE_TIME) 
 						{                                        
 							int day = (int)(minx+i*xinc);
 							t1 = _time.ToTimeString(day);
@@ -4764,7 +4764,7 @@ namespace DataViewer
 						b,
 						minxs+i*(int)xincs-(int)(s.Width/2),
 						Bmp.Height-cviewoptions.YOffset+cviewoptions.TagWidth*2);
-					if(Data.DataXMode == -1)
+					if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 					{
 						SizeF s1 = g.MeasureString(t2, cviewoptions.NLaddersFont);
 						
@@ -4893,7 +4893,7 @@ namespace DataViewer
 
 				string xden1 = "";
 
-				if(Data.DataXMode == -1)
+				if(Data.DataXMode == SeriesCollection.TIME_AS_X)
 				{
 					xden1 = "[ " + xden + " ]";
 					ss = g.MeasureString(xden1, cviewoptions.NLaddersFont);			
@@ -5236,7 +5236,7 @@ namespace DataViewer
 			bigs.SortByY();
 			smalls.SortByY();
     			
-			if(Data.DataXMode == -1 || Data.Imprinted)
+			if(Data.DataXMode == SeriesCollection.TIME_AS_X || Data.Imprinted)
 			{
 				max = bigs.BiggestValue();
 				min = smalls.SmallestValue();

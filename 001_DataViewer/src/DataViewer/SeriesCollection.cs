@@ -8,7 +8,7 @@ namespace DataViewer
 	{
 		readonly ArrayList                                 SeriesArr = new ArrayList();
 		readonly ArrayList Ops = new ArrayList();
-		int                                            XMode = -1; //Time mode
+		int                                            XMode = TIME_AS_X; //Time mode
 		public string                                       Name = "";
 		public string                              HistoryLog = "";
 
@@ -162,7 +162,7 @@ namespace DataViewer
 				var DataSer = new ArrayList();
 				for(int j = 0; j < TrimmedSeries.Series(i).PointsCount; j++)
 				{
-                    if(DataXMode == -1 && !Imprinted)
+                    if(DataXMode == TIME_AS_X && !Imprinted)
                     {
                         var dpt = TrimmedSeries.Series(i).DataPoint(j);
 
@@ -177,7 +177,7 @@ namespace DataViewer
                     else
                     {
                         var dpt = TrimmedSeries.Series(i).DataPoint(j);
-                        if(DataXMode != -1)
+                        if(DataXMode != TIME_AS_X)
                         {
                             dpt.x = Series(DataXMode).DataPoint(j).y;
                         }
@@ -256,7 +256,7 @@ namespace DataViewer
 		public bool Imprinted;
 		public void Imprint()  //Means x-values match the Xmode time series y-pts
 		{
-			if(DataXMode == -1) {Imprinted = true; return;}
+			if(DataXMode == TIME_AS_X) {Imprinted = true; return;}
 			for(int i = 0; i < SeriesCount; i++)
 			{
 				DataPoint[] pts = Series(i).GetAllPoints();

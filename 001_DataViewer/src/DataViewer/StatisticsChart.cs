@@ -132,7 +132,7 @@ namespace DataViewer
             if (AllSeriesData.PointsCount==0) return;
             Graphics g;
             int Width,counter;
-            if (Average||AllSeriesData.PointsCount>300)
+            if (Average||AllSeriesData.PointsCount>ChartViewOptions.STATISTICS_MAX_SERIES)
             {
                 NHighLight=cviewoptions.Highlight;
                 cviewoptions.Highlight=false;
@@ -213,7 +213,7 @@ namespace DataViewer
                 for (int counter=0;counter<sviewoptions.Count;counter++)
                     if (((SeriesViewOptions)sviewoptions[counter]).Show)
                         ToCheck.Add((string)AllSeriesNames[counter]);
-                if (AllSeriesData.PointsCount>300) 
+                if (AllSeriesData.PointsCount>ChartViewOptions.STATISTICS_MAX_SERIES) 
                 {
                     ToCheck.Clear();
                     foreach (StatisticsGroup sg in Groups)
@@ -359,7 +359,7 @@ namespace DataViewer
                     LongestSeries=(string)AllSeriesNames[counter];
             SizeF FullSize=g.MeasureString(LongestSeries,cviewoptions.LaddersFont);
             SizeF CurSize=g.MeasureString(LongestSeries,ret);
-            if (FullSize.Width<250) 
+            if (FullSize.Width<ChartViewOptions.MAX_LIST_WIDTH) 
             {
                 ret=(System.Drawing.Font)cviewoptions.LaddersFont.Clone();
                 return;
@@ -375,10 +375,10 @@ namespace DataViewer
             }
             else
             {
-                if (FullSize.Width>250&&CurSize.Width<250) return;
-                if (CurSize.Width>250) //decremanting
+                if (FullSize.Width>ChartViewOptions.MAX_LIST_WIDTH&&CurSize.Width<ChartViewOptions.MAX_LIST_WIDTH) return;
+                if (CurSize.Width>ChartViewOptions.MAX_LIST_WIDTH) //decremanting
                 {
-                    if (FullSize.Width<250) //decremanting
+                    if (FullSize.Width<ChartViewOptions.MAX_LIST_WIDTH) //decremanting
                     {
                         ret=(System.Drawing.Font)cviewoptions.LaddersFont.Clone();
                         return;
@@ -408,7 +408,7 @@ namespace DataViewer
         {
             //important is that Height!
             int Count=ShowingCount();
-            if (Average||AllSeriesData.PointsCount>300) Count=Groups.Count;
+            if (Average||AllSeriesData.PointsCount>ChartViewOptions.STATISTICS_MAX_SERIES) Count=Groups.Count;
             SizeF FullSize=g.MeasureString("L",cviewoptions.LaddersFont);
             SizeF CurSize=g.MeasureString("L",ret);
             float FullHeight=Count*FullSize.Height;
