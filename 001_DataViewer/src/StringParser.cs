@@ -36,52 +36,51 @@ public class StringParser
     }
     public static bool StringEqualsWordByWord(string Word1, string Word2)
     {
-        string[] strArray = new string[] { " ", ".", ",", "'", "\"", "-" };
-        string str = Word1.ToLower();
-        string str2 = Word2.ToLower();
-        string[] strArray2 = str.Split(strArray, StringSplitOptions.RemoveEmptyEntries);
-        string[] strArray3 = str2.Split(strArray, StringSplitOptions.RemoveEmptyEntries);
-        bool flag = true;
-        foreach (string str3 in strArray3)
+        string[] separators = new string[] { " ", ".", ",", "'", "\"", "-" };
+        string lower1 = Word1.ToLower();
+        string lower2 = Word2.ToLower();
+        string[] words1 = lower1.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+        string[] words2 = lower2.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+        bool allFound = true;
+        foreach (string word in words2)
         {
-            if (Array.IndexOf(strArray2, str3) == -1)
+            if (Array.IndexOf(words1, word) == -1)
             {
-                flag = false;
+                allFound = false;
             }
         }
 
-        return flag;
+        return allFound;
     }
     public static DateTime GetDateFromReuDataString(string DateStr)
     {
         try
         {
-            char[] chArray = new char[] { ' ', '\\', '"', ',' };
-            string[] strArray = DateStr.Split(chArray, StringSplitOptions.RemoveEmptyEntries);
-            string str = strArray[1];
-            int num = 0;
+            char[] separators = new char[] { ' ', '\\', '"', ',' };
+            string[] parts = DateStr.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+            int month = 0;
             int index = 0;
-            while (index < strArray.Length)
+            while (index < parts.Length)
             {
-                num = FindMonthIndex(strArray[index]);
-                if (num == -1)
+                month = FindMonthIndex(parts[index]);
+                if (month == -1)
                 {
-                    num = FindLongMonthIndex(strArray[index]);
+                    month = FindLongMonthIndex(parts[index]);
                 }
-                if (num != -1)
+                if (month != -1)
                 {
                     break;
                 }
                 index++;
             }
-            int num3 = 0;
-            int num4 = 0;
-            while (num4 < strArray.Length)
+            int day = 0;
+            int dayIndex = 0;
+            while (dayIndex < parts.Length)
             {
                 try
                 {
-                    num3 = int.Parse(strArray[num4]);
-                    if (num3 < 50)
+                    day = int.Parse(parts[dayIndex]);
+                    if (day < 50)
                     {
                         break;
                     }
@@ -89,15 +88,15 @@ public class StringParser
                 catch (Exception)
                 {
                 }
-                num4++;
+                dayIndex++;
             }
-            int num5 = 0;
-            for (int i = 0; i < strArray.Length; i++)
+            int year = 0;
+            for (int i = 0; i < parts.Length; i++)
             {
                 try
                 {
-                    num5 = int.Parse(strArray[i]);
-                    if (num5 > 0x3e8)
+                    year = int.Parse(parts[i]);
+                    if (year > 1000)
                     {
                         break;
                     }
@@ -106,9 +105,9 @@ public class StringParser
                 {
                 }
             }
-            if (num != -1)
+            if (month != -1)
             {
-                return new DateTime(num5, num, num3);
+                return new DateTime(year, month, day);
             }
             return DateTime.Now;
         }
@@ -124,20 +123,19 @@ public class StringParser
     public static string ClearSpaces(string Str)
     {
         string[] words = GetWordsOnly(Str);
-        string str = "";
-        foreach (string str2 in words)
+        string result = "";
+        foreach (string word in words)
         {
-            str = str + str2 + " ";
+            result = result + word + " ";
         }
-        if (str.Length > 1)
+        if (result.Length > 1)
         {
-            str = str.Remove(str.Length - 1, 1);
+            result = result.Remove(result.Length - 1, 1);
         }
-        return str;
+        return result;
     }
     public static string[] GetWordsOnly(string Str)
     {
-        new ArrayList();
         string[] splitter = new string[] { "&#174;" };
         Str = ClearOccurences(Str, splitter);
         string[] separator = new string[] { " ", ".", ",", ";", ":", "!", "?", "@", "#", "%", "$", "+" };
@@ -149,59 +147,56 @@ public class StringParser
     }
     public static ArrayList ReturnBetweenTags(string Left, string Right, string source, int StartIndex, int EndIndex)
     {
-        int num = StartIndex;
+        int lastIndex = StartIndex;
         ArrayList list = new ArrayList();
-        while (num < EndIndex)
+        while (lastIndex < EndIndex)
         {
-            int num2 = ParseForWord(Left, source, num);
-            int num3 = 0;
-            if (num2 != -1)
+            int leftIndex = ParseForWord(Left, source, lastIndex);
+            int rightIndex = 0;
+            if (leftIndex != -1)
             {
-                num3 = ParseForWord(Right, source, num2);
+                rightIndex = ParseForWord(Right, source, leftIndex);
             }
-            if ((num2 == -1) || (num3 == -1))
+            if ((leftIndex == -1) || (rightIndex == -1))
             {
                 return list;
             }
-            if (num2 < num3)
+            if (leftIndex < rightIndex)
             {
-                char[] dst = new char[(num3 - num2) - Left.Length];
-                source.CopyTo(num2 + Left.Length, dst, 0, (num3 - num2) - Left.Length);
-                num = num3;
-                if (num < EndIndex)
+                char[] dst = new char[(rightIndex - leftIndex) - Left.Length];
+                source.CopyTo(leftIndex + Left.Length, dst, 0, (rightIndex - leftIndex) - Left.Length);
+                lastIndex = rightIndex;
+                if (lastIndex < EndIndex)
                 {
                     list.Add(new string(dst));
                 }
             }
             else
             {
-                num++;
+                lastIndex++;
             }
         }
         return list;
     }
     public static string ReturnBetweenFirstTags(string Left, string Right, string source, int StartIndex)
     {
-        int num = StartIndex;
-        string str2 = "";
-        int num2 = ParseForWord(Left, source, num);
-        int num3 = 0;
-        if (num2 != -1)
+        int leftIndex = ParseForWord(Left, source, StartIndex);
+        int rightIndex = 0;
+        if (leftIndex != -1)
         {
-            num3 = ParseForWord(Right, source, num2);
+            rightIndex = ParseForWord(Right, source, leftIndex);
         }
-        if ((num2 == -1) || (num3 == -1))
+        if ((leftIndex == -1) || (rightIndex == -1))
         {
             return null;
         }
-        if (num2 >= num3)
+        if (leftIndex >= rightIndex)
         {
             return null;
         }
-        char[] dst = new char[(num3 - num2) - Left.Length];
-        source.CopyTo(num2 + Left.Length, dst, 0, (num3 - num2) - Left.Length);
-        str2 = new string(dst);
-        return str2;
+        char[] dst = new char[(rightIndex - leftIndex) - Left.Length];
+        source.CopyTo(leftIndex + Left.Length, dst, 0, (rightIndex - leftIndex) - Left.Length);
+        return new string(dst);
     }
     public static int ParseForWord(string word, string Src, int Start)
     {
@@ -234,38 +229,38 @@ public class StringParser
     }
     public static string ClearOccurences(string Source, string[] SplitStrs)
     {
-        string[] strArray = Source.Split(SplitStrs, StringSplitOptions.RemoveEmptyEntries);
-        string str = "";
-        foreach (string str2 in strArray)
+        string[] parts = Source.Split(SplitStrs, StringSplitOptions.RemoveEmptyEntries);
+        string result = "";
+        foreach (string part in parts)
         {
-            str = str + str2;
+            result = result + part;
         }
-        return str;
+        return result;
     }
     public static string ClearHTML(string html)
     {
         string[] separator = new string[] { "\n", "\r" };
-        string[] strArray2 = html.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-        string str = "";
-        foreach (string str2 in strArray2)
+        string[] lines = html.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+        string result = "";
+        foreach (string line in lines)
         {
-            str = str + str2 + " ";
+            result = result + line + " ";
         }
-        return str;
+        return result;
     }
     public static string OpenTextFile(string FileName)
     {
         FileStream s = File.Open(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         StreamReader reader = new StreamReader(s);
-        string str = reader.ReadToEnd();
+        string text = reader.ReadToEnd();
         reader.Close();
-        return str;
+        return text;
     }
     public static void SaveTextFile(string FileName, string Contents)
     {
         try
         {
-            FileStream s = File.Open(FileName, FileMode.Create, (FileAccess.Read | FileAccess.Write), FileShare.ReadWrite);
+            FileStream s = File.Open(FileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
             StreamWriter writer = new StreamWriter(s);
             writer.Write(Contents);
             writer.Close();
@@ -277,31 +272,31 @@ public class StringParser
     }
     public static string DeleteBetweenTags(string Left, string Right, string source)
     {
-        int num = 0;
-        string str = source;
-        while (num < source.Length)
+        int lastIndex = 0;
+        string result = source;
+        while (lastIndex < source.Length)
         {
-            int num2 = ParseForWord(Left, str, num);
-            int num3 = 0;
-            if (num2 != -1)
+            int leftIndex = ParseForWord(Left, result, lastIndex);
+            int rightIndex = 0;
+            if (leftIndex != -1)
             {
-                num3 = ParseForWord(Right, str, num2);
+                rightIndex = ParseForWord(Right, result, leftIndex);
             }
-            if ((num2 == -1) || (num3 == -1))
+            if ((leftIndex == -1) || (rightIndex == -1))
             {
-                return str;
+                return result;
             }
-            if (num2 < num3)
+            if (leftIndex < rightIndex)
             {
-                str = str.Remove(num2, (num3 - num2) + Right.Length);
-                num = num2;
+                result = result.Remove(leftIndex, (rightIndex - leftIndex) + Right.Length);
+                lastIndex = leftIndex;
             }
             else
             {
-                num++;
+                lastIndex++;
             }
         }
-        return str;
+        return result;
     }
 
     public static string[] Months = new string[] { "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec" };
