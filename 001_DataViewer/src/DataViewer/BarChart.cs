@@ -743,8 +743,8 @@ namespace DataViewer
 				double [] d = new double[Data.SeriesCount];
 				for(int i=0;i<Data.SeriesCount;i++)
 				{
-					Calculation sum = new Calculation(Calculation.ID_AVERAGE_OF, Data.Series(i), (double)Data.Series(i).PointsCount);
-					d[i] = ((DataSeries)sum.Result).DataPoint(0).y;
+					Calculation average = new Calculation(Calculation.ID_AVERAGE_OF, Data.Series(i), (double)Data.Series(i).PointsCount);
+					d[i] = ((DataSeries)average.Result).DataPoint(0).y;
 				}
 				DataSeries ds = new DataSeries(d);
 				ds.SortByY();
@@ -937,15 +937,15 @@ namespace DataViewer
 				SC2 = Data;
 
 			// Drawing of Pt ladders  - DrawPoints
-			ArrayList [] AlAl = new ArrayList[Data.SeriesCount];
+			ArrayList [] StdevScreenPts = new ArrayList[Data.SeriesCount];
 			if (OnAverageMode == false)
 			for(int i=0;i<Data.SeriesCount;i++)
 			{
-				AlAl[i] = new ArrayList();
+				StdevScreenPts[i] = new ArrayList();
 				if (((SeriesViewOptions)sviewoptions[i]).Show && ((SeriesViewOptions)sviewoptions[i]).YStdevOfSeries != -1)
 					for(int j=0;j<Data.Series(i).PointsCount;j++)
 					{
-						AlAl[i].Add(new Point(i, (int)(Data.Series(i).DataPoint(j).y*yMult)));
+						StdevScreenPts[i].Add(new Point(i, (int)(Data.Series(i).DataPoint(j).y*yMult)));
 					}
 			}
 
@@ -1140,7 +1140,7 @@ namespace DataViewer
 						// Ysigma
 						if (SerIndex != - 1 && OnAverageMode == false)
 						{
-							int pttemp = ((Point)AlAl[SerIndex][i]).Y;
+							int pttemp = ((Point)StdevScreenPts[SerIndex][i]).Y;
 						Point LBarStart = new Point((int)(StartingPoint+BarX+LBarIndex*LittleBarWidth+(StartingPoint+BarX+LittleBarWidth-1+LBarIndex*LittleBarWidth))/2, P1Y-pttemp);
 						Point RBarStart = new Point((int)(BarX)/2, P1Y+pttemp);
 						g.DrawLine(LinePen, LBarStart.X, LBarStart.Y, LBarStart.X, RBarStart.Y);
@@ -1299,7 +1299,7 @@ namespace DataViewer
 				}
 			}
 			YScrMult = (TMax-TMin)/((double)MaxScreenY-MinScreenY);
-			bool Basturd = false;
+			bool TagsFromTop = false;
 			MaxYVal = TMax + SigDiff;
 			MinYVal = TMin - SigDiff;
 			TMin = MinYVal; TMax = MaxYVal;
@@ -1307,7 +1307,7 @@ namespace DataViewer
 			{
 				MinScreenY = (int)(Height - cviewoptions.YOffset*1.4);
 				MaxScreenY = (int)((cviewoptions.YOffset*1.4));
-				Basturd = true;
+				TagsFromTop = true;
 			}
 
 			// null line is above the plot
@@ -1323,7 +1323,7 @@ namespace DataViewer
 				TMin = 0;
 				MaxScreenY = (int)((cviewoptions.YOffset*1.4));
 				MinScreenY = NullLineDist;
-				Basturd = true;
+				TagsFromTop = true;
 			}
 		
 			double YDistBetween = (double)(MaxScreenY - MinScreenY) / cviewoptions._YTagsCount;
@@ -1332,7 +1332,7 @@ namespace DataViewer
 			for(int i=0;i<=cviewoptions._YTagsCount; i++)
 			{
 				string YTagVal = "";
-				if (Basturd == false)
+				if (TagsFromTop == false)
 				{
 					MaxYVal = TMax;
 					this.MinScreenY = MaxScreenY;
@@ -1643,15 +1643,15 @@ namespace DataViewer
 		private double XMult(int SeriesIndex)
 		{
 			double max = 0, min = 0;
-			ArrayList EARR = new ArrayList();
-			ArrayList EARR2 = new ArrayList();
+			ArrayList Starts = new ArrayList();
+			ArrayList Ends = new ArrayList();
 			if (OnAverageMode == false)
 			{
 				for(int i=0;i<Data.SeriesCount;i++)
 					if (((SeriesViewOptions)sviewoptions[i]).Show)
 					{
-						EARR.Add(Data.Series(i).DataPoint(0).x);
-						EARR2.Add(Data.Series(i).DataPoint(Data.Series(i).PointsCount-1).x);
+						Starts.Add(Data.Series(i).DataPoint(0).x);
+						Ends.Add(Data.Series(i).DataPoint(Data.Series(i).PointsCount-1).x);
 					}
 			}
 			else 
@@ -1659,19 +1659,19 @@ namespace DataViewer
 				for(int i=0;i<this.AvData.SeriesCount;i++)
 					if (((SeriesViewOptions)sviewoptions[i]).Show)
 					{
-						EARR.Add(AvData.Series(i).DataPoint(0).x);
-						EARR2.Add(AvData.Series(i).DataPoint(AvData.Series(i).PointsCount-1).x);
+						Starts.Add(AvData.Series(i).DataPoint(0).x);
+						Ends.Add(AvData.Series(i).DataPoint(AvData.Series(i).PointsCount-1).x);
 					}
 			}
 
-			DataSeries REVER = new DataSeries((double[])EARR2.ToArray(typeof(double)));
-			DataSeries FORWD = new DataSeries((double[])EARR.ToArray(typeof(double)));
-			REVER.SortByY();
-			FORWD.SortByY();
+			DataSeries EndsSeries = new DataSeries((double[])Ends.ToArray(typeof(double)));
+			DataSeries StartsSeries = new DataSeries((double[])Starts.ToArray(typeof(double)));
+			EndsSeries.SortByY();
+			StartsSeries.SortByY();
 			if (Data.DataXMode == SeriesCollection.TIME_AS_X || Data.Imprinted == true)
 			{
-				max = REVER.BiggestValue();
-				min = FORWD.SmallestValue();
+				max = EndsSeries.BiggestValue();
+				min = StartsSeries.SmallestValue();
 			}
 			else 
 			{

@@ -110,26 +110,26 @@ namespace DataViewer
                 al_VL.Add(new DataPoint(((DataSeries)c.Result).DataPoint(i).x, Values[i]));
             }
             sc_CurveData.AddSeriesNoTrim(new DataSeries((DataPoint[])al_VL.ToArray(typeof(DataPoint)), "Values"));
-            ArrayList al_OrginalWevQuery = new ArrayList();
-            ArrayList al_OrginalWevQuery1 = new ArrayList();
-            ArrayList al_OrginalWevQuery2 = new ArrayList();
+            ArrayList al_TakenPts = new ArrayList();
+            ArrayList al_TakenPtsMeanX = new ArrayList();
+            ArrayList al_TakenPtsValues = new ArrayList();
 			for (int i = 0; i < Values.Length; i++)
 			{
 				if(i<AllPts.Count)
                     foreach (DataPoint dp in (ArrayList)AllPts[i])
                     {
-                        al_OrginalWevQuery.Add(dp);
-                        al_OrginalWevQuery1.Add(new DataPoint((double)Ret2[i], dp.y));
-                        al_OrginalWevQuery2.Add(new DataPoint((double)Values[i], dp.y));
+                        al_TakenPts.Add(dp);
+                        al_TakenPtsMeanX.Add(new DataPoint((double)Ret2[i], dp.y));
+                        al_TakenPtsValues.Add(new DataPoint((double)Values[i], dp.y));
                     }
 			}
-            DataSeries CR = new DataSeries((DataPoint[])al_OrginalWevQuery.ToArray(typeof(DataPoint)),"Taken Original Points");
+            DataSeries CR = new DataSeries((DataPoint[])al_TakenPts.ToArray(typeof(DataPoint)),"Taken Original Points");
             sc_CurveData.AddSeriesNoTrim(CR);
-            DataSeries CR1 = new DataSeries((DataPoint[])al_OrginalWevQuery1.ToArray(typeof(DataPoint)), "Taken Original Points With Mean X");
+            DataSeries CR1 = new DataSeries((DataPoint[])al_TakenPtsMeanX.ToArray(typeof(DataPoint)), "Taken Original Points With Mean X");
             sc_CurveData.AddSeriesNoTrim(CR1);
             CurveData = sc_CurveData;
             CurveData2 = new SeriesCollection("Calibration Curve With Scaling Units");
-            DataSeries CR2 = new DataSeries((DataPoint[])al_OrginalWevQuery2.ToArray(typeof(DataPoint)), "Taken Original Points With Mean X");
+            DataSeries CR2 = new DataSeries((DataPoint[])al_TakenPtsValues.ToArray(typeof(DataPoint)), "Taken Original Points With Mean X");
             CurveData2.AddSeriesNoTrim(CR2);
             ArrayList alPointsRegr = new ArrayList();
             for (int i = 0; i < PointsCount; i++)

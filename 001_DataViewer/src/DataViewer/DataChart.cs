@@ -2098,11 +2098,11 @@ namespace DataViewer
 					{
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
-							System.Drawing.Point lp = new System.Drawing.Point(eg-qty, zj);
-							System.Drawing.Point rp = new System.Drawing.Point(eg+qty, zj);
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
+							System.Drawing.Point lp = new System.Drawing.Point(centerX-deviation, centerY);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX+deviation, centerY);
 							
 							if(lp.X < cviewoptions.XOffset )
 							{
@@ -2127,9 +2127,9 @@ namespace DataViewer
 								
 								if(this.IsPointInBounds(rp))
 								{
-									g.DrawLine(pen, lp.X, zj, rp.X, zj);
-									g.DrawLine(pen, lp.X, zj-cviewoptions.TagWidth, lp.X, zj+cviewoptions.TagWidth);
-									g.DrawLine(pen, rp.X, zj-cviewoptions.TagWidth, rp.X, zj+cviewoptions.TagWidth);
+									g.DrawLine(pen, lp.X, centerY, rp.X, centerY);
+									g.DrawLine(pen, lp.X, centerY-cviewoptions.TagWidth, lp.X, centerY+cviewoptions.TagWidth);
+									g.DrawLine(pen, rp.X, centerY-cviewoptions.TagWidth, rp.X, centerY+cviewoptions.TagWidth);
 								}
 							}
 						}
@@ -2139,17 +2139,17 @@ namespace DataViewer
 						
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
 							
-							System.Drawing.Point lp = new System.Drawing.Point(eg, zj-qty);
-							System.Drawing.Point rp = new System.Drawing.Point(eg, zj+qty);
+							System.Drawing.Point lp = new System.Drawing.Point(centerX, centerY-deviation);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX, centerY+deviation);
 							if(this.IsPointInBounds(lp) && this.IsPointInBounds(rp))
 							{
-								g.DrawLine(pen, eg, zj-qty, eg, zj+qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj-qty, eg+cviewoptions.TagWidth, zj-qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj+qty, eg+cviewoptions.TagWidth, zj+qty);
+								g.DrawLine(pen, centerX, centerY-deviation, centerX, centerY+deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY-deviation, centerX+cviewoptions.TagWidth, centerY-deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY+deviation, centerX+cviewoptions.TagWidth, centerY+deviation);
 							}
 						}					
 					}
@@ -2655,11 +2655,11 @@ namespace DataViewer
 					{
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
-							System.Drawing.Point lp = new System.Drawing.Point(eg-qty, zj);
-							System.Drawing.Point rp = new System.Drawing.Point(eg+qty, zj);
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
+							System.Drawing.Point lp = new System.Drawing.Point(centerX-deviation, centerY);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX+deviation, centerY);
 							
 							if(lp.X < cviewoptions.XOffset )
 							{
@@ -2684,9 +2684,9 @@ namespace DataViewer
 								
 								if(this.IsPointInBounds(rp))
 								{
-									g.DrawLine(pen, lp.X, zj, rp.X, zj);
-									g.DrawLine(pen, lp.X, zj-cviewoptions.TagWidth, lp.X, zj+cviewoptions.TagWidth);
-									g.DrawLine(pen, rp.X, zj-cviewoptions.TagWidth, rp.X, zj+cviewoptions.TagWidth);
+									g.DrawLine(pen, lp.X, centerY, rp.X, centerY);
+									g.DrawLine(pen, lp.X, centerY-cviewoptions.TagWidth, lp.X, centerY+cviewoptions.TagWidth);
+									g.DrawLine(pen, rp.X, centerY-cviewoptions.TagWidth, rp.X, centerY+cviewoptions.TagWidth);
 								}
 							}
 						}
@@ -2695,17 +2695,17 @@ namespace DataViewer
 					{						
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
 							
-							System.Drawing.Point lp = new System.Drawing.Point(eg, zj-qty);
-							System.Drawing.Point rp = new System.Drawing.Point(eg, zj+qty);
+							System.Drawing.Point lp = new System.Drawing.Point(centerX, centerY-deviation);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX, centerY+deviation);
 							if(this.IsPointInBounds(lp) && this.IsPointInBounds(rp))
 							{
-								g.DrawLine(pen, eg, zj-qty, eg, zj+qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj-qty, eg+cviewoptions.TagWidth, zj-qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj+qty, eg+cviewoptions.TagWidth, zj+qty);
+								g.DrawLine(pen, centerX, centerY-deviation, centerX, centerY+deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY-deviation, centerX+cviewoptions.TagWidth, centerY-deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY+deviation, centerX+cviewoptions.TagWidth, centerY+deviation);
 							}
 						}					
 					}
@@ -3456,11 +3456,11 @@ namespace DataViewer
 					{
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
-							System.Drawing.Point lp = new System.Drawing.Point(eg-qty, zj);
-							System.Drawing.Point rp = new System.Drawing.Point(eg+qty, zj);
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._XStdevOfSeries])[l]).Y;	
+							System.Drawing.Point lp = new System.Drawing.Point(centerX-deviation, centerY);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX+deviation, centerY);
 							
 							if(lp.X < cviewoptions.XOffset )
 							{
@@ -3485,9 +3485,9 @@ namespace DataViewer
 								
 								if(this.IsPointInBounds(rp))
 								{
-									g.DrawLine(pen, lp.X, zj, rp.X, zj);
-									g.DrawLine(pen, lp.X, zj-cviewoptions.TagWidth, lp.X, zj+cviewoptions.TagWidth);
-									g.DrawLine(pen, rp.X, zj-cviewoptions.TagWidth, rp.X, zj+cviewoptions.TagWidth);
+									g.DrawLine(pen, lp.X, centerY, rp.X, centerY);
+									g.DrawLine(pen, lp.X, centerY-cviewoptions.TagWidth, lp.X, centerY+cviewoptions.TagWidth);
+									g.DrawLine(pen, rp.X, centerY-cviewoptions.TagWidth, rp.X, centerY+cviewoptions.TagWidth);
 								}
 							}
 						}
@@ -3497,17 +3497,17 @@ namespace DataViewer
 						
 						for(int l = 0; l<scaledpts[k].Count; l++)
 						{
-							int eg = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
-							int qty = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
-							int zj = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
+							int centerX = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).X;
+							int deviation = ((System.Drawing.Point)(scaledpts[k])[l]).Y;
+							int centerY = ((System.Drawing.Point)(scaledpts[((SeriesViewOptions)sviewoptions[k])._YStdevOfSeries])[l]).Y;	
 							
-							System.Drawing.Point lp = new System.Drawing.Point(eg, zj-qty);
-							System.Drawing.Point rp = new System.Drawing.Point(eg, zj+qty);
+							System.Drawing.Point lp = new System.Drawing.Point(centerX, centerY-deviation);
+							System.Drawing.Point rp = new System.Drawing.Point(centerX, centerY+deviation);
 							if(this.IsPointInBounds(lp) && this.IsPointInBounds(rp))
 							{
-								g.DrawLine(pen, eg, zj-qty, eg, zj+qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj-qty, eg+cviewoptions.TagWidth, zj-qty);
-								g.DrawLine(pen, eg-cviewoptions.TagWidth, zj+qty, eg+cviewoptions.TagWidth, zj+qty);
+								g.DrawLine(pen, centerX, centerY-deviation, centerX, centerY+deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY-deviation, centerX+cviewoptions.TagWidth, centerY-deviation);
+								g.DrawLine(pen, centerX-cviewoptions.TagWidth, centerY+deviation, centerX+cviewoptions.TagWidth, centerY+deviation);
 							}
 						}					
 					}
@@ -3593,15 +3593,15 @@ namespace DataViewer
 					}
 				}
 
-				int degsh = 0;
-				int zcxw = 0;
+				int ladderShift = 0;
+				int tagX = 0;
 				bool forward = false;
 
 
 
 				if(this.IsOpposite(index) & cviewoptions.DisplayAllLadders || ((SeriesViewOptions)sviewoptions[index]).AlwaysSoleScaled)
 				{
-					degsh = this.WindowWidth - cviewoptions.XOffset*2;
+					ladderShift = this.WindowWidth - cviewoptions.XOffset*2;
 					forward = true;
 				}
 
@@ -3621,7 +3621,7 @@ namespace DataViewer
 
 					if(forward)
 					{
-						zcxw = (int)(degsh-s.Width);
+						tagX = (int)(ladderShift-s.Width);
 					}
 
 					if(!cviewoptions._DisplayLegendOutside)
@@ -3630,7 +3630,7 @@ namespace DataViewer
 							units, 
 							cviewoptions.NLaddersFont,
 							brush,
-							zcxw+cviewoptions.XOffset + cviewoptions.TagWidth,
+							tagX+cviewoptions.XOffset + cviewoptions.TagWidth,
 							(int)(max.scrP.Y - i*scr_inc - (int)(s.Height/2)) );
 					}
 					else
@@ -3642,7 +3642,7 @@ namespace DataViewer
 							units, 
 							cviewoptions.NLaddersFont,
 							brush,
-							(int)(zcxw+cviewoptions.XOffset-s.Width-cviewoptions.TagWidth),
+							(int)(tagX+cviewoptions.XOffset-s.Width-cviewoptions.TagWidth),
 							(int)(max.scrP.Y - i*scr_inc - (int)(s.Height/2)) );
 						}
 						else
@@ -3657,8 +3657,8 @@ namespace DataViewer
 					}					
 					g.DrawLine(
 						pen, 
-						(int)(degsh+cviewoptions.XOffset-cviewoptions.TagWidth), (int)(max.scrP.Y - i*scr_inc),
-						cviewoptions.XOffset+cviewoptions.TagWidth+degsh, (int)(max.scrP.Y - i*scr_inc));
+						(int)(ladderShift+cviewoptions.XOffset-cviewoptions.TagWidth), (int)(max.scrP.Y - i*scr_inc),
+						cviewoptions.XOffset+cviewoptions.TagWidth+ladderShift, (int)(max.scrP.Y - i*scr_inc));
 
 					if(cviewoptions.ShowHorizontalGrid)
 					{
@@ -3682,7 +3682,7 @@ namespace DataViewer
 				
 				if(forward)
 				{
-					zcxw = (int)(degsh-ss0.Width);
+					tagX = (int)(ladderShift-ss0.Width);
 				}
 
 				if(cviewoptions.OneScaleForAll && !((SeriesViewOptions)sviewoptions[index]).AlwaysSoleScaled)
@@ -3732,7 +3732,7 @@ namespace DataViewer
 						name, 
 						cviewoptions.NLaddersFont,
 						brush,
-						cviewoptions.XOffset+zcxw + cviewoptions.TagWidth,
+						cviewoptions.XOffset+tagX + cviewoptions.TagWidth,
 						min.scrP.Y-ss0.Height);
 				}
 				else					
@@ -4952,21 +4952,21 @@ namespace DataViewer
 		{
 			double max = 0;
 			double min = 0;
-			double difma = 0;
+			double top = 0;
 			double sc3;
 			double sc4;
-			double difma1=0;
+			double devMargin=0;
 			bool first = true;
 
 			for(int i = 0; i<Data.SeriesCount; i++)
 			{				
 				if(((SeriesViewOptions)sviewoptions[i]).Show && !((SeriesViewOptions)sviewoptions[i]).AlwaysSoleScaled && ((SeriesViewOptions)sviewoptions[i])._XStdevOfSeries==-1 && ((SeriesViewOptions)sviewoptions[i])._YStdevOfSeries == -1)
 				{
-					int pedi = FindYStddev(i);
-					difma1 = 0;
-					if(pedi!=-1)
+					int ydevindex = FindYStddev(i);
+					devMargin = 0;
+					if(ydevindex!=-1)
 					{
-						difma1+= Data.Series(pedi).BiggestValue();
+						devMargin+= Data.Series(ydevindex).BiggestValue();
 					}
 					
 					if(first)
@@ -4976,10 +4976,10 @@ namespace DataViewer
 						first = false;
 					}
 
-					difma = Data.Series(i).BiggestValue()+difma1;
-					if(difma>min)
+					top = Data.Series(i).BiggestValue()+devMargin;
+					if(top>min)
 					{
-						min = difma;
+						min = top;
 					}
 
 					sc4 = Data.Series(i).SmallestValue();
@@ -5162,12 +5162,12 @@ namespace DataViewer
 			System.Collections.ArrayList x1 = new System.Collections.ArrayList();
 			double ScaleConst = this.ScaleConst(SeriesIndex);
 			int ydevindex = this.FindYStddev(SeriesIndex);
-			double difma1 = 0;
+			double devMargin = 0;
 			if(ydevindex!=-1)
 			{
-				difma1+= Data.Series(ydevindex).BiggestValue();
+				devMargin+= Data.Series(ydevindex).BiggestValue();
 			}
-			max = DataSc.Series(SeriesIndex).BiggestValue()-ScaleConst+difma1;
+			max = DataSc.Series(SeriesIndex).BiggestValue()-ScaleConst+devMargin;
 			
 			if(max==0)
 			{

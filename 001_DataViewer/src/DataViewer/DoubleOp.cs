@@ -36,14 +36,14 @@ namespace DataViewer
         }
         public void LinFitX()
         { 
-			DataSeries Seria1 = _Series1.XSeries();
-            DataSeries Seria2 = _Series2.XSeries();
-			Calculation c1 = new  Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria1);				
-            Calculation c2 = new Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, Seria2);
-			double Shift = Seria2.DataPoint(0).y - Seria1.DataPoint(0).y;
+			DataSeries XSeries1 = _Series1.XSeries();
+            DataSeries XSeries2 = _Series2.XSeries();
+			Calculation c1 = new  Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, XSeries1);				
+            Calculation c2 = new Calculation(SORT_INCREMENTAL_X_BUT_ASIS_Y_VALUE_SERIAL, XSeries2);
+			double Shift = XSeries2.DataPoint(0).y - XSeries1.DataPoint(0).y;
 			Calculation c3 = new Calculation(Calculation.ID_SUB,(DataSeries)c2.Result,Shift);
-			double Mul = ((DataSeries)c3.Result).DataPoint(((DataSeries)c3.Result).PointsCount-1).y/((DataSeries)c1.Result).DataPoint(((DataSeries)c1.Result).PointsCount-1).y;
-			Calculation c5 = new Calculation(Calculation.ID_DIV,(DataSeries)c3.Result,Mul);
+			double Ratio = ((DataSeries)c3.Result).DataPoint(((DataSeries)c3.Result).PointsCount-1).y/((DataSeries)c1.Result).DataPoint(((DataSeries)c1.Result).PointsCount-1).y;
+			Calculation c5 = new Calculation(Calculation.ID_DIV,(DataSeries)c3.Result,Ratio);
 			_Result = _Series1.Clone();
 			_Result.SetXSeries((DataSeries)c5.Result);
         

@@ -285,12 +285,12 @@ namespace DataViewer
                 }
             }
             DataSeries ds = new DataSeries(dpsum);
-            double sb = ds.BiggestValue();
+            double biggest = ds.BiggestValue();
             double high = this.Med;
-            double sl = ds.SmallestValue();
-            double d3 = sb - sl;
-            double low = (double)(this.Low * d3 + sl);
-            double medium = (double)(high * d3 + low);
+            double smallest = ds.SmallestValue();
+            double span = biggest - smallest;
+            double low = (double)(this.Low * span + smallest);
+            double medium = (double)(high * span + low);
             int[] ret = new int[(int)LineCounter];
             int i1 = 0;
             int j1 = 0;
@@ -299,7 +299,7 @@ namespace DataViewer
             {                
                 if ((this.Med != 0 && this.Low != 0))
                 {
-                    if ((double)ds.DataPoint(i).y >= (double)sl && (double)ds.DataPoint(i).y <= low)
+                    if ((double)ds.DataPoint(i).y >= (double)smallest && (double)ds.DataPoint(i).y <= low)
                     {
                         Color co = Color.Black;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
@@ -309,7 +309,7 @@ namespace DataViewer
                         Color co = Color.Gray;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
                     }
-                    else if ((double)ds.DataPoint(i).y >= medium && (double)ds.DataPoint(i).y <= sb)
+                    else if ((double)ds.DataPoint(i).y >= medium && (double)ds.DataPoint(i).y <= biggest)
                     {
                         Color co = Color.White;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
@@ -349,18 +349,18 @@ namespace DataViewer
                     LineCounter++;
                 }
             }
-            double b = ds.BiggestValue();
-            double d = ds.SmallestValue();
-            double d1 = b - d;
-            double low = Low * d1 + d;
-            double medium = Med * d1 + low;
+            double biggest = ds.BiggestValue();
+            double smallest = ds.SmallestValue();
+            double span = biggest - smallest;
+            double low = Low * span + smallest;
+            double medium = Med * span + low;
             int[] ret = new int[(int)LineCounter];
             
 
             for (int i = 0; i < ret.Length; i++)
             {
                 
-                if (ds.DataPoint(i).y >= d && ds.DataPoint(i).y <= low)
+                if (ds.DataPoint(i).y >= smallest && ds.DataPoint(i).y <= low)
                 {
                     ret[i] = DataViewer.ImageOp.NOT_FOUND;
                 }
@@ -368,7 +368,7 @@ namespace DataViewer
                 {
                     ret[i] = 0;
                 }
-                else if (ds.DataPoint(i).y >= medium && ds.DataPoint(i).y <= b)
+                else if (ds.DataPoint(i).y >= medium && ds.DataPoint(i).y <= biggest)
                 {
                     ret[i] = 1;
                 }

@@ -227,9 +227,9 @@ namespace DataViewer
             }
             for (int counter=0;counter<ToCheck.Count;counter++)
             {
-                String FFF="";
-                if (cviewoptions.ShowSeriesNumbering) FFF=counter.ToString()+" ";
-                string s=FFF+(string)ToCheck[counter];
+                String numbering="";
+                if (cviewoptions.ShowSeriesNumbering) numbering=counter.ToString()+" ";
+                string s=numbering+(string)ToCheck[counter];
                 SizeF sf=g.MeasureString(s,cviewoptions.NUnitsFont);
                 if (sf.Width>Width) Width=(int)sf.Width;
             }
@@ -647,8 +647,8 @@ namespace DataViewer
                     }
                     else
                     {
-                        double sd=0;
-                        double v=0;
+                        double mean=0;
+                        double deviation=0;
                         //calculating average
                         ArrayList dp_a=new ArrayList();
                         for (int count2=0;count2<((StatisticsGroup)Groups[counter]).Indices.Length;count2++)
@@ -661,17 +661,17 @@ namespace DataViewer
                             DataSeries ds=new DataSeries((DataPoint [])dp_a.ToArray(typeof(DataPoint)));
                             Calculation cal2=new Calculation(Calculation.ID_AVERAGE_OF,ds,ds.PointsCount);
                             Calculation cal3=new Calculation(Calculation.ID_STDDEV_OF,ds,ds.PointsCount);
-                            sd=((DataSeries)cal2.Result).DataPoint(0).y;
-                            v=((DataSeries)cal3.Result).DataPoint(0).y;
+                            mean=((DataSeries)cal2.Result).DataPoint(0).y;
+                            deviation=((DataSeries)cal3.Result).DataPoint(0).y;
                         }
                         Pen Pen1=new Pen(new SolidBrush(((StatisticsGroup)Groups[counter]).ViewColor),(float)cviewoptions.LineWidth);
                         Pen Pen2=new Pen(new SolidBrush(cviewoptions.LaddersColor),2);
-                        double X=((sd-(AllSeriesData.DataPoint(SmallestShowingIndex()).y))+Stddev())*Mult+cviewoptions.TagWidth+cviewoptions.LineWidth*2;
-                        g.DrawLine(Pen2,(int)(X-v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2,(int)(X+v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2); //+2 is LineWidth
-                        g.DrawLine(Pen2,(int)(X-v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2-2,(int)(X-v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2+2);
-                        g.DrawLine(Pen2,(int)(X+v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2-2,(int)(X+v*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2+2);
+                        double X=((mean-(AllSeriesData.DataPoint(SmallestShowingIndex()).y))+Stddev())*Mult+cviewoptions.TagWidth+cviewoptions.LineWidth*2;
+                        g.DrawLine(Pen2,(int)(X-deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2,(int)(X+deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2); //+2 is LineWidth
+                        g.DrawLine(Pen2,(int)(X-deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2-2,(int)(X-deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2+2);
+                        g.DrawLine(Pen2,(int)(X+deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2-2,(int)(X+deviation*Mult+cviewoptions.XOffset),Hi+(GroupsHeight-2*HiAdd)/2+2);
                         g.DrawLine(Pen1,(int)X+cviewoptions.XOffset,Y1,(int)X+cviewoptions.XOffset,Y2); //+2 is LineWidth
-                        string line="[ Value = "+Math.Round(sd,cviewoptions.NRoundToDecimals)+" ] [ Standard deviation = "+Math.Round(v,cviewoptions.NRoundToDecimals)+" ]";
+                        string line="[ Value = "+Math.Round(mean,cviewoptions.NRoundToDecimals)+" ] [ Standard deviation = "+Math.Round(deviation,cviewoptions.NRoundToDecimals)+" ]";
                         if (TTestGroup!=-1)
                         {
                             //testing if test possible
@@ -698,7 +698,7 @@ namespace DataViewer
                                     Calculation tc2=new Calculation(Calculation.ID_STDDEV_OF,new DataSeries((DataPoint [])DPA2.ToArray(typeof(DataPoint))),DPA2.Count);
                                     double vs2=Math.Pow(((DataSeries)tc2.Result).DataPoint(0).y,2);
                                     //calcfinal
-                                    double t=Math.Abs(sum-sd)/Math.Sqrt(vs1/DPA.Count+vs2/DPA2.Count);
+                                    double t=Math.Abs(sum-mean)/Math.Sqrt(vs1/DPA.Count+vs2/DPA2.Count);
                                     int n=DPA2.Count+DPA.Count-2;
                                     bool IsSig=_TTable.IsSignificant(t,Alpha_p_index,n);
                                     if (IsSig) line+=" [ T Test Relatively To "+((StatisticsGroup)Groups[TTestGroup]).Name+" : p = "+_TTable.ALPHA_PS[Alpha_p_index]+" t = "+Math.Round(t,cviewoptions.NRoundToDecimals)+" * ]";
@@ -720,10 +720,10 @@ namespace DataViewer
         public void AdjustLaddersFontX(Graphics g)
         {
             float size_increment=0;
-            double vvv=(double)AllSeriesData.BiggestValue();
+            double biggest=(double)AllSeriesData.BiggestValue();
             string ADD="";
             for (int counter=0;counter<cviewoptions.NRoundToDecimals;counter++) ADD+="L";
-            string PRE=((double)System.Math.Round(vvv,0)).ToString()+ADD+".-";
+            string PRE=((double)System.Math.Round(biggest,0)).ToString()+ADD+".-";
             String s="";
             string s3="";
             //aranging s
@@ -839,12 +839,12 @@ namespace DataViewer
             int counter=0;
             foreach (SeriesViewOptions j in sviewoptions)
             {
-                bool COntains=false;
+                bool Contains=false;
                 if (j.Show)
                 {
                     foreach (StatisticsGroup g in Groups)
-                        if (g.ContainsIndex(counter)) COntains=true;
-                    if (COntains) _indices.Add(AllSeriesData.DataPoint(counter));
+                        if (g.ContainsIndex(counter)) Contains=true;
+                    if (Contains) _indices.Add(AllSeriesData.DataPoint(counter));
                 }
                 counter++;
             }
@@ -886,11 +886,11 @@ namespace DataViewer
 
         private DataSeries CreateSeriesFromGroup(int index)
         {
-            ArrayList names=new ArrayList();
+            ArrayList points=new ArrayList();
             for (int counter=0;counter<((StatisticsGroup)Groups[index]).Indices.Length;counter++)
                 if (((SeriesViewOptions)sviewoptions[((StatisticsGroup)Groups[index]).Indices[counter]]).Show)
-                    names.Add(AllSeriesData.DataPoint(((StatisticsGroup)Groups[index]).Indices[counter]).Clone());
-            return new DataSeries((DataPoint [])names.ToArray(typeof(DataPoint)));
+                    points.Add(AllSeriesData.DataPoint(((StatisticsGroup)Groups[index]).Indices[counter]).Clone());
+            return new DataSeries((DataPoint [])points.ToArray(typeof(DataPoint)));
         }
 
         private void DrawBorderAndLabels(Graphics g)
@@ -922,27 +922,27 @@ namespace DataViewer
             double MaxVal=YDiff*Mult;
             Brush b=new SolidBrush(cviewoptions.LaddersColor);
             XValMult=MaxVal/YDiff;
-            double sdsd=0;
+            double firstTagValue=0;
             if (!Average)
             {
                 SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y)*Mult-cviewoptions.TagWidth-cviewoptions.LineWidth*2;	
-                sdsd=(AllSeriesData.DataPoint(SmallestShowingIndex())).y;
+                firstTagValue=(AllSeriesData.DataPoint(SmallestShowingIndex())).y;
             }
             else
             {
                 SmScrX=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev())*Mult-cviewoptions.TagWidth-cviewoptions.LineWidth*2;
-                sdsd=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev());
+                firstTagValue=((AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev());
             }
             for (int counter=0;counter<cviewoptions._YTagsCount+1;counter++)
             {
-                double vvvv=System.Math.Round(sdsd+YDiff*counter,cviewoptions.NRoundToDecimals);
-                string SssSs=vvvv.ToString();
-                SizeF Sf=g.MeasureString(SssSs,cviewoptions.NLaddersFont);
+                double tagValue=System.Math.Round(firstTagValue+YDiff*counter,cviewoptions.NRoundToDecimals);
+                string tagText=tagValue.ToString();
+                SizeF Sf=g.MeasureString(tagText,cviewoptions.NLaddersFont);
                 g.DrawLine(p,(int)(cviewoptions.XOffset+cviewoptions.TagWidth+counter*MaxVal+cviewoptions.LineWidth*2),
                     this.Height-cviewoptions.YOffset-cviewoptions.TagWidth,
                     (int)(cviewoptions.XOffset+cviewoptions.TagWidth+counter*MaxVal+cviewoptions.LineWidth*2),
                     this.Height-cviewoptions.YOffset+cviewoptions.TagWidth);
-                g.DrawString(SssSs,cviewoptions.NLaddersFont,b,(float)(int)(cviewoptions.XOffset+cviewoptions.TagWidth+counter*MaxVal-(int)(Sf.Width/2)+cviewoptions.LineWidth*2),
+                g.DrawString(tagText,cviewoptions.NLaddersFont,b,(float)(int)(cviewoptions.XOffset+cviewoptions.TagWidth+counter*MaxVal-(int)(Sf.Width/2)+cviewoptions.LineWidth*2),
                     (float)(this.Height-cviewoptions.YOffset+cviewoptions.TagWidth));
             }
         }

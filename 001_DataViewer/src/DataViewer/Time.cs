@@ -44,8 +44,8 @@ namespace DataViewer
 		public DateTime FromExcelTime(double excelTime)
 		{
 			DateTime t=new DateTime(1900,1,1,0,0,0);
-			long long1=(long)(excelTime*24*60*60*cTicksSecs);
-			return new DateTime(t.Ticks+long1-(long)(172800*cTicksSecs));
+			long ticks=(long)(excelTime*24*60*60*cTicksSecs);
+			return new DateTime(t.Ticks+ticks-(long)(172800*cTicksSecs));
 		}
 		public double ToExcelTime(double secs)
 		{
@@ -92,8 +92,8 @@ namespace DataViewer
 		public DateTime FromDAQFactory(double secsSince1970)
 		{
 			DateTime t=new DateTime(1970,1,1,0,0,0);
-			long long1=(long)(secsSince1970*cTicksSecs);
-			return new DateTime(t.Ticks+long1);
+			long ticks=(long)(secsSince1970*cTicksSecs);
+			return new DateTime(t.Ticks+ticks);
 		}
 		public double SecsFromDAQFactory(double secsSince1970)
 		{
