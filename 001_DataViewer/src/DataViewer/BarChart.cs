@@ -248,7 +248,7 @@ namespace DataViewer
 				AVP *= 2;
 		
 			// количество pts in a width
-			int pts = (int)(Data.Series(0).PointsCount/(cviewoptions._XTagsCount*(double)(AVP)));
+			int pts = (int)(Data.Series(0).PointsCount/(cviewoptions._XTagsCount*AVP));
 
 			if (cviewoptions.NLaddersFont == null)
 				cviewoptions.NLaddersFont = (Font)cviewoptions.LaddersFont.Clone();
@@ -743,7 +743,7 @@ namespace DataViewer
 				double [] d = new double[Data.SeriesCount];
 				for(int i=0;i<Data.SeriesCount;i++)
 				{
-					Calculation average = new Calculation(Calculation.ID_AVERAGE_OF, Data.Series(i), (double)Data.Series(i).PointsCount);
+					Calculation average = new Calculation(Calculation.ID_AVERAGE_OF, Data.Series(i), Data.Series(i).PointsCount);
 					d[i] = ((DataSeries)average.Result).DataPoint(0).y;
 				}
 				DataSeries ds = new DataSeries(d);
@@ -849,7 +849,6 @@ namespace DataViewer
 						s += " "  + Math.Round(Data.Series(i).DataPoint(Data.Series(i).PointsCount-1).y, this.cviewoptions.NRoundToDecimals);
 					}
 					SizeF s1 =  g.MeasureString(s, cviewoptions.NUnitsFont);
-					SizeF s2 =  g.MeasureString(s, cviewoptions.LaddersFont);
 					if (s1.Width > max)
 						max = (int)s1.Width;
 				}
@@ -889,7 +888,6 @@ namespace DataViewer
 			cviewoptions.AdjustRoundToDecimals(Data.MaxValue(), Data.MinValue());
 			ApproveSelection();
 			Graphics g = Graphics.FromImage(Bmp);
-			SizeF s1 = g.MeasureString(this.MaxDigitsString(), cviewoptions.NLaddersFont);
 			AdjustChartOptions();
 			AdjustSingleBarWidth();
 			int _XTags = cviewoptions._XTagsCount;
@@ -1072,7 +1070,7 @@ namespace DataViewer
 							}
 						}
 						if (dp1.y+SigDiff < TMin)
-									TMin = TMin = dp1.y+SigDiff;
+									TMin = dp1.y+SigDiff;
 
 						FillRightRect(g, ((SeriesViewOptions)sviewoptions[CurrIndex]).ViewColor, (int)(StartingPoint+BarX+LBarIndex*LittleBarWidth), P1Y, (int)(StartingPoint+BarX+LittleBarWidth-1+LBarIndex*LittleBarWidth), NullLineDist);
 
@@ -1571,7 +1569,7 @@ namespace DataViewer
 
 		private double OneYMult(double ScaleConst)
 		{
-			double max = 0, min=0, h;
+			double max = 0, h;
 			for(int i=0;i<Data.SeriesCount;i++)
 			{
 				if (((SeriesViewOptions)sviewoptions[i]).Show)

@@ -12,12 +12,8 @@ namespace DataViewer
 		{
 			Calculations calcs = new Calculations();
 			SeriesCollection c_dc = Data.GetModeXCollection().TrimByPointsNumber();
-			SeriesCollection c_bc;
-			SeriesCollection c_result = calcs.DoCalc(Calculation.ID_DUPLICATE,c_dc);
-			c_bc = c_result;
+			SeriesCollection c_bc = calcs.DoCalc(Calculation.ID_DUPLICATE,c_dc);
 			BarChart result = new BarChart(c_bc,500,500);
-
-			ArrayList series = new ArrayList();
 
 			result.cviewoptions.IsSinglePointChart = true;
 			result.Data.Imprinted = Data.Imprinted;

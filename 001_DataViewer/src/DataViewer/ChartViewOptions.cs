@@ -161,7 +161,7 @@ namespace DataViewer
 		{
 			get 
 			{
-				return this.ViewModes[this.ViewMode].ToString();
+				return this.ViewModes[this.ViewMode];
 			}
 		}
 
@@ -371,7 +371,7 @@ namespace DataViewer
 			result.GridColor = Color.FromArgb(this.GridColor.A,this.GridColor.R,this.GridColor.G,this.GridColor.B);
 			result.UnitsBackGround = Color.FromArgb(this.UnitsBackGround.A,this.UnitsBackGround.R,this.UnitsBackGround.G,this.UnitsBackGround.B);
 			result._DisplayStValues = this._DisplayStValues;
-			result.Remarks = (string)this.Remarks.Clone();
+			result.Remarks = this.Remarks;
 			result.RemarksFont = (Font)this.RemarksFont.Clone();
 			result.IsMinMaxChart = this.IsMinMaxChart;
 			result.AutoArrangeSeries = this.AutoArrangeSeries;

@@ -633,7 +633,6 @@ namespace DataViewer
 		{
 			TResult[] means=new TResult[Data.SeriesCount];
 
-			Calculations CALCS=new Calculations();
 			Calculation CALC=new Calculation(Calculation.ID_STDDEV_OF,Data.Series(RSeries),Data.Series(RSeries).PointsCount);
 			double std_1=Math.Pow(((DataSeries)CALC.Result).DataPoint(0).y,2);
 

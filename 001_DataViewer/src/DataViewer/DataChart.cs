@@ -48,7 +48,6 @@ namespace DataViewer
 		//Variables that are changing during the mouse move event.
 		private int MouseX, MouseY;
 		private double _MouseXValue;
-		private double _MouseYValue;
 		private int _SmDrawedPtX =0; 
 		private int _SmDrawedPtY =0; 
 		private double _SmPtValX =0d;
@@ -220,8 +219,6 @@ namespace DataViewer
 
 			if(s1.Width<230)
 			{
-				float size = s0.Width;
-				float nsize = s1.Width;
 				if(cviewoptions.NUnitsFont.Size<20)
 				{
 					ret = new Font(cviewoptions.LaddersFont.Name, ret.Size+1);
@@ -305,7 +302,6 @@ namespace DataViewer
 					}
 
 					SizeF s = g.MeasureString(n, cviewoptions.NUnitsFont);
-					SizeF s0 = g.MeasureString(n, cviewoptions.LaddersFont);
 					
 					if(s.Width>ret)
 					{
@@ -1920,7 +1916,6 @@ namespace DataViewer
 									}
 									else if(IsPointInBounds((System.Drawing.Point)(Scr[j])) || IsPointInBounds((System.Drawing.Point)(Scr[j+1])))
 									{
-										int width1 = 0;
 										System.Drawing.Point point = new System.Drawing.Point();
 
 										if(IsPointInBounds((System.Drawing.Point)(Scr[j])))
@@ -2527,7 +2522,6 @@ namespace DataViewer
 									}
 									else if(IsPointInBounds((System.Drawing.Point)(Scr[j])) || IsPointInBounds((System.Drawing.Point)(Scr[j+1])))
 									{
-										int width1 = 0;
 										System.Drawing.Point point = new System.Drawing.Point();
 
 										if(IsPointInBounds((System.Drawing.Point)(Scr[j])))
@@ -3328,7 +3322,6 @@ namespace DataViewer
 									}
 									else if(IsPointInBounds((System.Drawing.Point)(Scr[j])) || IsPointInBounds((System.Drawing.Point)(Scr[j+1])))
 									{
-										int width1 = 0;
 										System.Drawing.Point point = new System.Drawing.Point();
 
 										if(IsPointInBounds((System.Drawing.Point)(Scr[j])))
@@ -4953,7 +4946,6 @@ namespace DataViewer
 			double max = 0;
 			double min = 0;
 			double top = 0;
-			double sc3;
 			double sc4;
 			double devMargin=0;
 			bool first = true;

@@ -10,8 +10,6 @@ namespace DataViewer
         public const int EXCLUDE_BETWEEN = 40;
         public const int DELTA_SUM = 20;
 
-        private double _ResultValue;
-
         public DixOp(int OpID,DataSeries series,DiX[] dixes)
         {
             _Series1 = series;

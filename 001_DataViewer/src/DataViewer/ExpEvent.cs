@@ -79,7 +79,7 @@ namespace DataViewer {
 
         public ExpEvent Clone()
         {
-            ExpEvent evt = new ExpEvent(this.AtTime, this.YPos, (string) this.Desc.Clone(), this.IsNorth);
+            ExpEvent evt = new ExpEvent(this.AtTime, this.YPos, this.Desc, this.IsNorth);
             evt.SeriesIndex = this.SeriesIndex;
             evt.Link = this.Link;
             evt.Bounds = this.Bounds;

@@ -226,9 +226,9 @@ namespace DataViewer
 
 
 
-                    double RC = Math.Pow((double)R, this.Contrast);
-                    double GC = Math.Pow((double)G, this.Contrast);
-                    double BC = Math.Pow((double)B, this.Contrast);
+                    double RC = Math.Pow(R, this.Contrast);
+                    double GC = Math.Pow(G, this.Contrast);
+                    double BC = Math.Pow(B, this.Contrast);
                     if (RC > 255)
                     {
                         RC = 255;
@@ -289,8 +289,8 @@ namespace DataViewer
             double high = this.Med;
             double smallest = ds.SmallestValue();
             double span = biggest - smallest;
-            double low = (double)(this.Low * span + smallest);
-            double medium = (double)(high * span + low);
+            double low = this.Low * span + smallest;
+            double medium = high * span + low;
             int[] ret = new int[(int)LineCounter];
             int i1 = 0;
             int j1 = 0;
@@ -299,17 +299,17 @@ namespace DataViewer
             {                
                 if ((this.Med != 0 && this.Low != 0))
                 {
-                    if ((double)ds.DataPoint(i).y >= (double)smallest && (double)ds.DataPoint(i).y <= low)
+                    if (ds.DataPoint(i).y >= smallest && ds.DataPoint(i).y <= low)
                     {
                         Color co = Color.Black;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
                     }
-                    else if ((double)ds.DataPoint(i).y >= low && (double)ds.DataPoint(i).y <= medium)
+                    else if (ds.DataPoint(i).y >= low && ds.DataPoint(i).y <= medium)
                     {
                         Color co = Color.Gray;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
                     }
-                    else if ((double)ds.DataPoint(i).y >= medium && (double)ds.DataPoint(i).y <= biggest)
+                    else if (ds.DataPoint(i).y >= medium && ds.DataPoint(i).y <= biggest)
                     {
                         Color co = Color.White;
                         Bmp.SetPixel(i1 + Bounds.X, j1 + Bounds.Y, co);
@@ -362,7 +362,7 @@ namespace DataViewer
                 
                 if (ds.DataPoint(i).y >= smallest && ds.DataPoint(i).y <= low)
                 {
-                    ret[i] = DataViewer.ImageOp.NOT_FOUND;
+                    ret[i] = NOT_FOUND;
                 }
                 else if (ds.DataPoint(i).y >= low && ds.DataPoint(i).y <= medium)
                 {
@@ -380,7 +380,7 @@ namespace DataViewer
                 for (int j = Bounds.Y; j < Bounds.Bottom; j++)
                 {
                     Color c = Color.Wheat;
-                    if (ret[(int)LineCounter] == DataViewer.ImageOp.NOT_FOUND)
+                    if (ret[(int)LineCounter] == NOT_FOUND)
                     {
                         c = Color.Black;
                     }
@@ -475,9 +475,9 @@ namespace DataViewer
                 for (int j = Bounds.Y; j < Bounds.Bottom; j++)
                 {
                     Color c = Bmp.GetPixel(i, j);
-                    double R = Math.Pow((double)c.R, this.Sensitivity);
-                    double G = Math.Pow((double)c.G, this.Sensitivity);
-                    double B = Math.Pow((double)c.B, this.Sensitivity);
+                    double R = Math.Pow(c.R, this.Sensitivity);
+                    double G = Math.Pow(c.G, this.Sensitivity);
+                    double B = Math.Pow(c.B, this.Sensitivity);
                     r.AddPoint(new DataPoint(LineCounter,R));
                     g.AddPoint(new DataPoint(LineCounter, G));
                     b.AddPoint(new DataPoint(LineCounter, B));
@@ -495,9 +495,9 @@ namespace DataViewer
                 for (int j = Bounds.Y; j < Bounds.Bottom; j++)
                 {
                     Color c = Bmp.GetPixel(i, j);
-                    int R = (int)(Math.Pow((double)c.R, this.Sensitivity) / rdiv);
-                    int G = (int)(Math.Pow((double)c.G, this.Sensitivity) / gdiv);
-                    int B = (int)(Math.Pow((double)c.B, this.Sensitivity) / bdiv);
+                    int R = (int)(Math.Pow(c.R, this.Sensitivity) / rdiv);
+                    int G = (int)(Math.Pow(c.G, this.Sensitivity) / gdiv);
+                    int B = (int)(Math.Pow(c.B, this.Sensitivity) / bdiv);
                     if (R > 255)
                     {
                         R = 255;
@@ -590,8 +590,8 @@ namespace DataViewer
             System.Collections.ArrayList al3=new System.Collections.ArrayList();
             for (int i = Bounds.Y; i < Bounds.Bottom; i++)
             {
-                int pos = GetVibEscaPoint(DataViewer.ImageOp.ORI_LEFT, i, m);
-                int pos2 = GetVibEscaPoint(DataViewer.ImageOp.ORI_RIGHT, i, m);
+                int pos = GetVibEscaPoint(ORI_LEFT, i, m);
+                int pos2 = GetVibEscaPoint(ORI_RIGHT, i, m);
                 if (pos != NOT_FOUND && pos2 != NOT_FOUND)
                 {
                     al.Add(new DataPoint(i, pos));
@@ -605,8 +605,8 @@ namespace DataViewer
             System.Collections.ArrayList al6 = new System.Collections.ArrayList();
             for (int i = Bounds.X; i < Bounds.Right; i++)
             {
-                int poss = GetVibEscaPoint(DataViewer.ImageOp.ORI_TOP, i, m);
-                int poss2 = GetVibEscaPoint(DataViewer.ImageOp.ORI_BOTTOM, i, m);
+                int poss = GetVibEscaPoint(ORI_TOP, i, m);
+                int poss2 = GetVibEscaPoint(ORI_BOTTOM, i, m);
                 if (poss != NOT_FOUND && poss2 != NOT_FOUND)
                 {
                     al4.Add(new DataPoint(i, poss));
@@ -635,7 +635,6 @@ namespace DataViewer
                 
             }
             Rectangle ret = new Rectangle();
-            ret = new Rectangle();
             double smallestx = sp1.SmallestValue();
             double biggestx = sp2.BiggestValue();
             double smallesty = sp3.SmallestValue();
@@ -651,7 +650,7 @@ namespace DataViewer
         private int GetVibEscaPoint(int Orientation,int Pos,double VibMax)
         {
             DataSeries ds=null;
-            if (Orientation == DataViewer.ImageOp.ORI_LEFT || Orientation == DataViewer.ImageOp.ORI_RIGHT)
+            if (Orientation == ORI_LEFT || Orientation == ORI_RIGHT)
             {
                 ds = CalcLineColorVibration(Bounds.X, Pos, true);
             }
@@ -659,17 +658,17 @@ namespace DataViewer
             {
                 ds = CalcLineColorVibration(Pos, Bounds.Y, false);
             }
-            if (Orientation == DataViewer.ImageOp.ORI_LEFT|| Orientation == DataViewer.ImageOp.ORI_TOP)
+            if (Orientation == ORI_LEFT|| Orientation == ORI_TOP)
             {
                 for (int i = 0; i < ds.PointsCount; i++)
                 {
                     if (Math.Abs(ds.DataPoint(i).y) > VibMax)
                     {
-                        if (Orientation == DataViewer.ImageOp.ORI_LEFT)
+                        if (Orientation == ORI_LEFT)
                         {
                             return i + Bounds.X;
                         }
-                        else if (Orientation == DataViewer.ImageOp.ORI_TOP)
+                        else if (Orientation == ORI_TOP)
                         {
                             return i + Bounds.Y;
                         }
@@ -682,11 +681,11 @@ namespace DataViewer
                 {
                     if (Math.Abs(ds.DataPoint(i).y) > VibMax)
                     {                        
-                        if (Orientation == DataViewer.ImageOp.ORI_RIGHT)
+                        if (Orientation == ORI_RIGHT)
                         {
                             return i + Bounds.X;
                         }
-                        else if (Orientation == DataViewer.ImageOp.ORI_BOTTOM)
+                        else if (Orientation == ORI_BOTTOM)
                         {
                             return i + Bounds.Y;
                         }

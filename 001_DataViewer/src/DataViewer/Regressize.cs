@@ -21,7 +21,6 @@ namespace DataViewer
 			this.series = series;
 			
 			int Count=  (series.PointsCount+pts-1)/pts;
-			int Mod=series.PointsCount;
 			ArrayList al_res = new ArrayList();
 			for (int j = 0; j < Count; j++)
 			{				
@@ -33,7 +32,7 @@ namespace DataViewer
 				RegLine rl = new RegLine(al_pts);
 				for (int i = 0; i < rl.Result.Count; i++)
 				{
-					al_res.Add((DataPoint)rl.Result[i]);
+					al_res.Add(rl.Result[i]);
 				}
             }
             Result = new DataSeries((DataPoint[])al_res.ToArray(typeof(DataPoint)));

@@ -596,8 +596,6 @@ namespace DataViewer
                 int HiAdd=(int)(FSize.Height*2);			
                 DrawBorderAndLabels(g);
                 double Mult=XMult();
-                Calculation cal = new Calculation(Calculation.ID_AVERAGE,AllSeriesData);
-                double Avg=(double)cal.Result;
                 for (int counter=0;counter<Groups.Count;counter++)
                 {
                     int Hi=counter*GroupsHeight+HiAdd+cviewoptions.YOffset;
@@ -720,10 +718,10 @@ namespace DataViewer
         public void AdjustLaddersFontX(Graphics g)
         {
             float size_increment=0;
-            double biggest=(double)AllSeriesData.BiggestValue();
+            double biggest=AllSeriesData.BiggestValue();
             string ADD="";
             for (int counter=0;counter<cviewoptions.NRoundToDecimals;counter++) ADD+="L";
-            string PRE=((double)System.Math.Round(biggest,0)).ToString()+ADD+".-";
+            string PRE=System.Math.Round(biggest,0).ToString()+ADD+".-";
             String s="";
             string s3="";
             //aranging s
@@ -738,12 +736,12 @@ namespace DataViewer
             s="";
             if (Average) s=" [ Value = "+PRE+" ] [ Standard deviation = "+PRE+" ] ";
             if (TTestGroup!=-1) s+=" [ T Test Relatively To "+ADD+" : p = "+PRE+" t = "+PRE+" * ]";
-            SizeF YSTags=g.MeasureString((PRE).ToString(),cviewoptions.LaddersFont); 
+            SizeF YSTags=g.MeasureString(PRE,cviewoptions.LaddersFont); 
             int YSTAdd=(int)(YSTags.Width*cviewoptions._YTagsCount);
             SizeF YTP=g.MeasureString(s,cviewoptions.LaddersFont);
             int YTPAdd=YSTAdd;
             if (YTP.Width>YSTAdd) YTPAdd=(int)YTP.Width;
-            SizeF NSTags=g.MeasureString((PRE).ToString(),cviewoptions.NLaddersFont);
+            SizeF NSTags=g.MeasureString(PRE,cviewoptions.NLaddersFont);
             int NSTAdd=(int)(NSTags.Width*cviewoptions._YTagsCount);
             SizeF NTP=g.MeasureString(s,cviewoptions.NLaddersFont);
             int NTPAdd=NSTAdd;
@@ -910,13 +908,13 @@ namespace DataViewer
             double SY=0;
             if (!Average)
             {
-                BY=((DataPoint)AllSeriesData.DataPoint(LargestShowingIndex())).y;
-                SY=((DataPoint)AllSeriesData.DataPoint(SmallestShowingIndex())).y;
+                BY=(AllSeriesData.DataPoint(LargestShowingIndex())).y;
+                SY=(AllSeriesData.DataPoint(SmallestShowingIndex())).y;
             }
             else
             {
-                BY=((DataPoint)AllSeriesData.DataPoint(LargestShowingIndex())).y+Stddev();
-                SY=((DataPoint)AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev();
+                BY=(AllSeriesData.DataPoint(LargestShowingIndex())).y+Stddev();
+                SY=(AllSeriesData.DataPoint(SmallestShowingIndex())).y-Stddev();
             }
             YDiff=(BY-SY)/cviewoptions._YTagsCount;
             double MaxVal=YDiff*Mult;

@@ -13,7 +13,7 @@ namespace DataViewer
 	
 		public  StatisticsGroup(int[] Indices, string Name, Color color) {this.Indices = Indices; this.Name = Name; ViewColor = color;}
 	
-		public void ConvToIndices() {int[] indices = (int[])_Indices.ToArray(typeof(int)); Indices = new int [indices.Length]; Indices = indices;}
+		public void ConvToIndices() {Indices = (int[])_Indices.ToArray(typeof(int));}
 		public void Clear_Indices() {_Indices.Clear();}
 	
 		public StatisticsGroup() {}

@@ -107,7 +107,7 @@ namespace DataViewer
 
 		public double ToSecondUnits(DateTime datetime)
 		{
-			double ans=(double)( (double)(datetime.Ticks - RelativePoint.Ticks)/(double)cTicksSecs );
+			double ans=(datetime.Ticks - RelativePoint.Ticks)/cTicksSecs;
 			return ans;
 		}
 
@@ -220,11 +220,11 @@ namespace DataViewer
 		}
 		public void Eq()
 		{
-			this.pos=(-1)*(double)(mass*g/k);
+			this.pos=(-1)*(mass*g/k);
 		}
 		public void Eq(double value)
 		{
-			this.pos=(-1)*(double)(mass*g/k)*value;
+			this.pos=(-1)*(mass*g/k)*value;
 		}
 
 		public void Act()
@@ -237,8 +237,8 @@ namespace DataViewer
 				v=0;
 				return;
 			}
-			double Fg=(double)(this.mass)*(double)this.g;
-			double Fs=(-1)*(double)((double)this.k*(double)this.pos);
+			double Fg=this.mass*this.g;
+			double Fs=(-1)*(this.k*this.pos);
 			double Fnet=Fs-Fg;
 			double a=Fnet/this.mass;
 			v=v+a;
