@@ -247,7 +247,7 @@ namespace DataViewer
 			if (cviewoptions.XTagsMode == 4 || cviewoptions.XTagsMode == 2)
 				AVP *= 2;
 		
-			// количество pts in a width
+			// number of pts in a width
 			int pts = (int)(Data.Series(0).PointsCount/(cviewoptions._XTagsCount*AVP));
 
 			if (cviewoptions.NLaddersFont == null)
@@ -1201,11 +1201,11 @@ namespace DataViewer
 									if (cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_DTX1X2 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_TX1X2 || cviewoptions.BarChartXScaleMode == ChartViewOptions.BAR_CHART_XSCALE_MODE_VALUES_X1_X2)
 									{
 										g.DrawString(NextMinStr, cviewoptions.NLaddersFont, new SolidBrush(cviewoptions.LaddersColor), (int)(EndX-sizeNextMin.Width+2*cviewoptions.TagWidth), Height-cviewoptions.YOffset+1);
-										// x 틱스, 2nd graduation scale
+										// x ticks, 2nd graduation scale
 										g.DrawLine(LinePen, (int)EndX, Height-cviewoptions.YOffset-cviewoptions.TagWidth, (int)EndX, Height-cviewoptions.YOffset+cviewoptions.TagWidth);
 									}
 									
-									// x 틱스
+									// x ticks
 									g.DrawLine(LinePen,(int)BarX,Height-cviewoptions.YOffset-cviewoptions.TagWidth,(int)BarX, Height-cviewoptions.YOffset+cviewoptions.TagWidth);
 
 

@@ -576,7 +576,7 @@ namespace DataViewer
 		public ArrayList GetSignificance(SeriesCollection Data,ArrayList svo,int RSeries,int Alpha_p_index)
 		{
 			Calculations CALCS=new Calculations();
-			SeriesCollection Std2=CALCS.DoCalc(Calculation.ID_DECIMATE,Data,2); /// create data series with 2 * stddev
+			SeriesCollection Std2=CALCS.DoCalc(Calculation.ID_DECIMATE,Data,2); // one point of each bar, as the series hold two
 			ArrayList outv=new ArrayList();
 
 			for(int dp=0;dp<Std2.Series(0).PointsCount;dp++)

@@ -18,7 +18,7 @@ namespace DataViewer
         /// </summary>
         public double y;
         /// <summary>
-        /// this DataPoint isWhether special point of be read
+        /// whether this DataPoint is a special point or not
         /// </summary>
         public bool Original = true;
         /// <summary>

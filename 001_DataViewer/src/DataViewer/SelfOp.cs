@@ -716,8 +716,8 @@ namespace DataViewer
 
 			for(int j=0;j<this._Series1.PointsCount-1;j++)
 			{
-				// Calculem el ·rea del trapezi
-				// Trapezi = (b + B) * h /2
+				// Calculate the area of the trapezoid
+				// Trapezoid = (b + B) * h /2
 				// b is the before y
 				// B is the after y
 				// h = after x - before x
