@@ -661,7 +661,7 @@ namespace DataViewer
 
 		public System.Collections.ArrayList GetListOfEventsRectangles()
 		{
-			System.Collections.ArrayList lel = new System.Collections.ArrayList();
+			System.Collections.ArrayList ladders = new System.Collections.ArrayList();
 
 			int ladincrement=0;
 
@@ -669,7 +669,7 @@ namespace DataViewer
 			{
 				if(((SeriesViewOptions)sviewoptions[i]).Show && ((SeriesViewOptions)sviewoptions[i]).ShowEventsForSeries)
 				{
-					System.Collections.ArrayList incrlel = new System.Collections.ArrayList();
+					System.Collections.ArrayList ladderEvents = new System.Collections.ArrayList();
                     double k = XMult(0);
 
                     for (int p = 0; p < EventsData.Series(i).PointsCount; p++)
@@ -681,13 +681,13 @@ namespace DataViewer
                         evinf.Link = dp.Text2;
                         evinf.AtTime = dp.x;
                         evinf.Bounds = new Rectangle(x, cviewoptions.YOffset + EventsLadderHeight * ladincrement, EventsLadderHeight, EventsLadderHeight);
-                        incrlel.Add(evinf);
+                        ladderEvents.Add(evinf);
                     }
-                    lel.Add(incrlel);
+                    ladders.Add(ladderEvents);
                     ladincrement++;
                 }
 			}
-			return lel;
+			return ladders;
 		}
 
 		public void DrawEventsComplexStyle(Graphics g)
@@ -2723,10 +2723,10 @@ namespace DataViewer
 			}
 
 			SizeF ss = g.MeasureString(Data.Name, cviewoptions.TitleFont);
-			SizeF zz = g.MeasureString(Data.Name, cviewoptions.NTitleFont);
+			SizeF nSize = g.MeasureString(Data.Name, cviewoptions.NTitleFont);
 			
 			int diff = this.WindowWidth-(int)ss.Width;
-			int diff1 = this.WindowWidth-(int)zz.Width;
+			int diff1 = this.WindowWidth-(int)nSize.Width;
 
 	
 			if(diff > 0)
