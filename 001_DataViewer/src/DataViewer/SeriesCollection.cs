@@ -91,7 +91,7 @@ namespace DataViewer
 
 		public static SeriesCollection MergeWithCollections(bool trim, ArrayList ToMergeWith)
 		{
-			var test = new SeriesCollection();
+			var merged = new SeriesCollection();
 
 
 			if(ToMergeWith.Count == 0)           {return new SeriesCollection();      }
@@ -99,16 +99,16 @@ namespace DataViewer
 			
 			for(int i = 0; i < ToMergeWith.Count; i++) 
 			{
-				test.AppendToLog( ((SeriesCollection)ToMergeWith[i]).HistoryLog);
-				test.Name += " " + ((SeriesCollection)ToMergeWith[i]).Name;
+				merged.AppendToLog( ((SeriesCollection)ToMergeWith[i]).HistoryLog);
+				merged.Name += " " + ((SeriesCollection)ToMergeWith[i]).Name;
 				for(int j = 0; j < ((SeriesCollection)ToMergeWith[i]).SeriesCount; j++)
 				{
-                    if(trim) {test.AddSeries(((SeriesCollection)ToMergeWith[i]).Series(j).Clone());}
-                    else {test.AddSeriesNoTrim(((SeriesCollection)ToMergeWith[i]).Series(j).Clone());}
+                    if(trim) {merged.AddSeries(((SeriesCollection)ToMergeWith[i]).Series(j).Clone());}
+                    else {merged.AddSeriesNoTrim(((SeriesCollection)ToMergeWith[i]).Series(j).Clone());}
 				}
 			}
-			test.Name = "(Merged) " + test.Name;
-			return test;
+			merged.Name = "(Merged) " + merged.Name;
+			return merged;
 		}
 
         public static SeriesCollection CombineCollections(ArrayList SC)
@@ -136,7 +136,6 @@ namespace DataViewer
 				}
 				var TempSeries = new DataSeries((DataPoint[])DataPts.ToArray(typeof(DataPoint)), ((SeriesCollection) SC[0]).Series(i).Name);
                 TempSeries.SortByX();
-                TempSeries.GetAllPoints();
 				res.AddSeriesNoTrim(TempSeries);
 			}
 			return res;
@@ -216,8 +215,7 @@ namespace DataViewer
                 t2.ToDateString((int)Series(0).StartTime);
                 t2.ToTimeString((int)Series(0).StartTime);
 
-                var name = Series(i).Name;
-                SeriesArr[i] = new DataSeries((DataPoint[])TrimTo.ToArray(typeof(DataPoint)),name);
+                SeriesArr[i] = new DataSeries((DataPoint[])TrimTo.ToArray(typeof(DataPoint)),Series(i).Name);
             }
 
             var pts = new ArrayList();
@@ -229,8 +227,7 @@ namespace DataViewer
                     pts.Add(dpt);
                 }
             }
-            var name1 = series.Name;
-            return new DataSeries((DataPoint[])pts.ToArray(typeof(DataPoint)), name1);
+            return new DataSeries((DataPoint[])pts.ToArray(typeof(DataPoint)), series.Name);
         } 
 
 		public bool IsEmpty()
